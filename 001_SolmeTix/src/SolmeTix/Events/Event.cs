@@ -1,0 +1,88 @@
+using System;
+using System.Threading;
+
+namespace SolmeTix.Events
+{
+	public class Event : EventBase
+	{
+		public SubscriptionToken Subscribe(Action action)
+		{
+			return Subscribe(action, ThreadOption.PublisherThread);
+		}
+
+		public SubscriptionToken Subscribe(Action action, ThreadOption threadOption)
+		{
+			return Subscribe(action, threadOption, false);
+		}
+
+		public SubscriptionToken Subscribe(Action action, bool keepSubscriberReferenceAlive)
+		{
+			return Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive );
+		}
+
+		public SubscriptionToken Subscribe(Action action, ThreadOption threadOption, 
+			bool keepSubscriberReferenceAlive )
+		{
+			return Subscribe( action, threadOption, keepSubscriberReferenceAlive, () => true );
+		}
+
+		public virtual SubscriptionToken Subscribe( 
+			Action action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, 
+			Func<bool> filter )
+		{
+			// The subscriber's parameterless action and filter are adapted to the generic
+			// EmptyArgs pipeline; the argument is ignored.
+			Action<EmptyArgs> castAction = x => action();
+			Predicate<EmptyArgs> castFilter = x => filter();
+
+			// Both the action and the filter share the same keep-alive choice, so a weak
+			// subscription can lose either one.
+			IDelegateReference actionReference =
+				new DelegateReference( castAction, keepSubscriberReferenceAlive );
+			IDelegateReference filterReference =
+				new DelegateReference( castFilter, keepSubscriberReferenceAlive );
+
+			EventSubscription<EmptyArgs> result;
+
+			switch ( threadOption )
+			{
+				case ThreadOption.BackgroundThread:
+					result = new BackgroundEventSubscription<EmptyArgs>( 
+						actionReference, filterReference );
+					break;
+
+				case ThreadOption.SubscriberAffinityThread:
+					// Captures the SynchronizationContext of the subscribing thread, so subscribe
+					// from the thread that should receive the callbacks.
+					result = new SubscriberAffinityEventSubscription<EmptyArgs>( 
+						actionReference, filterReference, SynchronizationContext.Current );
+					break;
+
+				case ThreadOption.PublisherThread:
+				// Unknown option values fall back to delivery on the publisher's thread.
+				default:
+					result = new EventSubscription<EmptyArgs>( 
+						actionReference, filterReference );
+					break;
+			}			
+
+			return InternalSubscribe( result );			
+		}		
+
+		public virtual void Publish()
+		{
+			// Every publish passes the single shared EmptyArgs instance.
+			InternalPublish( new[]{EmptyArgs.Instance} );
+		}
+
+		public virtual void Unsubscribe( Action subscriber )
+		{
+			throw new NotSupportedException();
+		}
+
+		public virtual bool Contains( Action subscriber )
+		{
+			throw new NotSupportedException();
+		}
+	}
+}

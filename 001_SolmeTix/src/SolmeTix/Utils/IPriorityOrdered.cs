@@ -1,0 +1,13 @@
+namespace SolmeTix.Utils
+{
+    /// <summary>
+    /// Объект с приоритетом.
+    /// </summary>
+    public interface IPriorityOrdered
+    {
+        /// <summary>
+        /// Приоритет.
+        /// </summary>
+        int Priority { get; }
+    }
+}

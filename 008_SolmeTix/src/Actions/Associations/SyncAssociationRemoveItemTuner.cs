@@ -1,0 +1,50 @@
+using System;
+
+using System.Reflection;
+
+using SolmeTix.Actions.PropertyAccess;
+using SolmeTix.Actions.Collections;
+
+namespace SolmeTix.Actions.Associations
+{
+    /// <summary>
+    /// Keeps the opposite end of a collection association in step when an item is removed.
+    /// </summary>
+    public class SyncAssociationRemoveItemTuner<ENTITY, ITEM> :
+        RemoveItemActionTuner<ENTITY, ITEM>
+        where ENTITY : class
+    {
+        IAssociationManager _associationManager = Type<IAssociationManager>.GetInstance();
+
+        bool CanDecorate(PropertyInfo property)
+        {
+            return _associationManager.IsCollectionAssociationEnd(property);
+        }
+
+        protected override void Tune(IRemoveCollectionItemAction<ENTITY, ITEM> action, IActionManager actionManager)
+        {
+            var addAction = action as RemoveCollectionItemAction<ENTITY, ITEM>;
+            if (addAction == null) return;
+            var property = addAction.Property;
+            if (!CanDecorate(property)) return;
+            var interceptor = CreateInterceptor(property, actionManager);
+            action.AddInterceptor(interceptor, order: 1000);
+        }
+
+        ActionInterceptor<ChangeCollectionActionArgs<ENTITY, ITEM>, bool> CreateInterceptor(PropertyInfo property, IActionManager actionManager)
+        {
+            var syncronizer = _associationManager.GetAssociatedSyncronizer(property, actionManager);
+            return new ActionInterceptor<ChangeCollectionActionArgs<ENTITY, ITEM>, bool>((args, inner) =>
+            {
+                // An item that is not in the collection returns false without calling the inner
+                // removal or touching the other end.
+                if (!args.Collection.Contains(args.Item)) return false;
+                if (!inner(args)) return false;
+                // The other end is detached only after the inner removal succeeds, so a refused
+                // removal leaves both ends unchanged.
+                syncronizer.Remove(args.Item, args.Owner);
+                return true;
+            });
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using SolmeTix.Utils;
+
+namespace SolmeTix.Actions.CustomActions
+{
+    /// <summary>
+    /// Method call actions carry the target and arguments bundled as one tuple-like argument.
+    /// </summary>
+    class MethodCallAction<TYPE, ARGS, RESULT>
+        : CustomAction<Pair<TYPE, ARGS>, RESULT>, IMethodCallAction<TYPE, ARGS, RESULT>
+    {
+
+    }
+
+    class MethodCallAction<TYPE, ARG1, ARG2, RESULT>
+        : CustomAction<Triple<TYPE, ARG1, ARG2>, RESULT>, IMethodCallAction<TYPE, ARG1, ARG2, RESULT>
+    {
+
+    }
+
+    class MethodCallAction<TYPE, ARG1, ARG2, ARG3, RESULT>
+        : CustomAction<Quad<TYPE, ARG1, ARG2, ARG3>, RESULT>, IMethodCallAction<TYPE, ARG1, ARG2, ARG3, RESULT>
+    {
+
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using SolmeTix.Utils;
+
+namespace SolmeTix.Actions
+{
+    /// <summary>
+    /// Entries are kept by strong reference, so an instance stays reachable until all of its
+    /// interceptors are removed.
+    /// </summary>
+    internal static class ObjectActionsInterceptors
+    {
+        private static Dictionary<object, Dictionary<ObjectActionType, Dictionary<string, IObjectInterceptor>>> _map = new Dictionary<object, Dictionary<ObjectActionType, Dictionary<string, IObjectInterceptor>>>();
+
+        public static void SetInterceptor(object instance, ObjectActionType type, string key, IObjectInterceptor interceptor)
+        {
+            // Creates both inner levels on first use; setting an interceptor again under the same
+            // key replaces the old one.
+            var interceptors = _map.FindOrAdd(instance, () => new Dictionary<ObjectActionType, Dictionary<string, IObjectInterceptor>>()).FindOrAdd(type, () => new Dictionary<string, IObjectInterceptor>());
+
+            interceptors[key] = interceptor;
+        }
+
+        public static IObjectInterceptor GetInterceptor(object instance, ObjectActionType type, string key)
+        {
+            var dependsHash = _map.FindOrDefault(instance);
+
+            if (dependsHash == null)
+            {
+                return null;
+            }
+
+            var hash = dependsHash.FindOrDefault(type);
+
+            if (hash == null)
+            {
+                return null;
+            }
+
+            return hash.FindOrDefault(key);
+        }
+
+        public static void RemoveInterceptor(object instance, ObjectActionType type, string key)
+        {
+            var dependsHash = _map.FindOrDefault(instance);
+
+            if (dependsHash == null)
+            {
+                return;
+            }
+
+            var hash = dependsHash.FindOrDefault(type);
+
+            if (hash == null)
+            {
+                return;
+            }
+
+            if (!hash.TryRemove(key))
+            {
+                return;
+            }
+
+            // Empty inner tables are removed from the bottom up, so an instance with no
+            // interceptors leaves no entry behind.
+            if(hash.Count == 0)
+            {
+                dependsHash.Remove(type);
+            }
+
+            if (dependsHash.Count == 0)
+            {
+                _map.Remove(instance);
+            }
+        }
+    }
+}

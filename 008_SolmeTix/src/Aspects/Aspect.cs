@@ -1,0 +1,21 @@
+using SolmeTix.Proxy.ComponentModel;
+
+using SolmeTix.Proxy.Generators;
+
+using P = SolmeTix.Proxy.Generators.CodeGeneratorPriority;
+
+namespace SolmeTix.Aspects
+{
+    /// <summary>
+    /// Base for aspects bound to one owner. The owner is set once, in the constructor, and only
+    /// derived types can read it.
+    /// </summary>
+    public abstract class Aspect<T>
+    {
+        public Aspect(T owner)
+        {
+            Owner = owner;
+        }
+        protected T Owner { get; private set; }
+    }
+}

@@ -1,0 +1,7 @@
+using SolmeTix.Metadata.Filter;
+using SolmeTix.Metadata;
+using SolmeTix.Mapping.Ann;
+
+namespace SolmeTix.Entities.Mappings
+{
+}

@@ -1,0 +1,6 @@
+using SolmeTix.Metadata;
+using SolmeTix.Utils;
+
+namespace SolmeTix.Entities.Mappings
+{
+}

@@ -1,0 +1,45 @@
+namespace SolmeTix.Entities
+{
+    /// <summary>
+    /// Begins a transaction on creation if the session supports it; any Dispose without a prior
+    /// Commit rolls it back.
+    /// </summary>
+    internal class Transaction : ITransaction
+    {
+        private ISession _session;
+        private bool _commited;
+
+        public Transaction(ISession session)
+        {
+            _session = session;
+            
+            ITransactionable transactionSession = _session as ITransactionable;
+            
+            if (transactionSession != null)
+                transactionSession.BeginTransaction();
+        }
+
+        public void Commit()
+        {
+            // Set before submitting, so Dispose will not roll back even if the submit or commit
+            // throws.
+            _commited = true;
+            _session.SubmitChanges();
+            ITransactionable transactionSession = _session as ITransactionable;
+            
+            if (transactionSession != null)
+                transactionSession.CommitTransaction();
+        }
+
+        public void Dispose()
+        {
+            if (_commited)
+                return;
+
+            ITransactionable transactionSession = _session as ITransactionable;
+            
+            if (transactionSession != null)
+                transactionSession.RollbackTransaction();
+        }
+    }
+}

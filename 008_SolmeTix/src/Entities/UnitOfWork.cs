@@ -1,0 +1,28 @@
+using System;
+
+namespace SolmeTix.Entities {
+    /// <summary>
+    /// Thin wrapper that forwards to the registered IUnitOfWork implementation.
+    /// </summary>
+    public class UnitOfWork : IUnitOfWork {
+        readonly IUnitOfWork _inner;
+
+        public static UnitOfWork Start() {
+            // Resolves a new implementation each time it is started.
+            var uof = Type<IUnitOfWork>.GetInstance();
+            return new UnitOfWork(uof);
+        }
+
+        UnitOfWork(IUnitOfWork inner) {
+            _inner = inner;
+        }
+
+        public void SubmitChanges() {
+            _inner.SubmitChanges();
+        }
+        
+        public void Dispose() {
+            _inner.Dispose();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace SolmeTix {
+	[AttributeUsage(AttributeTargets.Property)]
+	public class GeneratedAttribute : Attribute {}
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Globalization;
+using System.IO;
+using SolmeTix.Properties;
+
+namespace SolmeTix.Logging
+{
+    public class TextLogger : ILogger, IDisposable
+    {
+        private readonly TextWriter writer;
+
+        public TextLogger() : this(Console.Out) { }
+
+        public TextLogger(TextWriter writer)
+        {
+            if (writer == null)
+                throw new ArgumentNullException("writer");
+
+            this.writer = writer;
+        }
+
+        #region ILogger Members
+
+        public void Log(string message, Category category, Priority priority)
+        {
+            // The invariant culture and the upper-cased category keep the line layout the same
+            // under any current culture.
+            string pattern = string.Format(CultureInfo.InvariantCulture, Resources.DefaultTextLoggerPattern,
+                                           DateTime.Now, category.ToString().ToUpper(CultureInfo.InvariantCulture), message, priority);
+            writer.WriteLine(pattern);
+        }
+
+        #endregion
+
+        protected virtual void Dispose(bool disposing)
+        {
+            // The writer is disposed with the logger, and that includes Console.Out when the
+            // default constructor was used.
+            if (disposing && writer != null)
+                writer.Dispose();
+        }
+
+    #region IDisposable Members
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace SolmeTix.Modularity
+{
+    /// <summary>
+    /// States a module goes through, in order, up to Initialized.
+    /// </summary>
+    enum ModuleState
+    {
+        NotStarted,
+        ReadyForInitialization,
+        Initializing,
+        Initialized
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolmeTix
+{
+    /// <summary>
+    /// Handler signature for collection change events.
+    /// </summary>
+    public delegate void NotifyCollectionChangedEventHandler(object sender, NotifyCollectionChangedEventArgs e);
+}
