@@ -114,7 +114,7 @@ namespace Dorlevex.Utils
             {
                 store.Save(ms, friendlyName.ToCharArray(), new SecureRandom());
                 ms.Position = 0;
-                var test = new X509Certificate2(ms.GetBuffer(), friendlyName, X509KeyStorageFlags.Exportable);
+                var test = new X509Certificate2(ms.ToArray(), friendlyName, X509KeyStorageFlags.Exportable);
                 return test;
             }
         }
@@ -134,7 +134,7 @@ namespace Dorlevex.Utils
                     cert.GetExtensionValue(new DerObjectIdentifier("0.0")).GetOctets();
 
             result.IssuedTo =
-                cert.SubjectDN.GetValues(new DerObjectIdentifier(X509Name.CN.Id)).Cast<string>().FirstOrDefault();
+                cert.SubjectDN.GetValueList(new DerObjectIdentifier(X509Name.CN.Id)).Cast<string>().FirstOrDefault();
 
             return result;
         }
