@@ -15,8 +15,9 @@ namespace Dorlevex.Utils
             if (value == 0)
                 return 0;
 
-            int order = Math.Min(0, (int) Math.Ceiling(Math.Log10((double) Math.Abs(value))));
-            return decimal.Round(value, significantDigits - order);
+            int order = (int) Math.Ceiling(Math.Log10((double) Math.Abs(value)));
+            decimal scale = (decimal) Math.Pow(10, Math.Max(0, order - significantDigits));
+            return decimal.Round(value / scale, Math.Max(0, significantDigits - order)) * scale;
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace Dorlevex.Utils
 
             var now = DateTime.Now;
             certificateGenerator.SetNotBefore(now.AddDays(-1));
-            certificateGenerator.SetNotAfter(now.AddYears(1));
+            certificateGenerator.SetNotAfter(now.AddDays(parameters.DaysValidPeriod));
 
             // Subject Public Key
             var publicKey = new RsaKeyParameters(

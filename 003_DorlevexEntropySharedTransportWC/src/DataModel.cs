@@ -187,7 +187,7 @@ namespace Dorlevex.Entropy.Shared.Transport.WCF
       bw.Write(Dbts);
       bw.Write(CommandID ?? String.Empty);
       TransportMessageFlags messageFlags = TransportMessageFlags.None;
-      if (stream != null && stream.Length >= 4096)
+      if (stream != null && stream.Length >= 4096 && version.ZipStreamSupported)
         messageFlags |= TransportMessageFlags.Zipped;
       bw.Write((int)messageFlags);
 
