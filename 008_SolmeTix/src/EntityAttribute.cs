@@ -1,6 +1,5 @@
 using System;
 
-using SolmeTix.Proxy.ComponentModel;
 
 namespace SolmeTix
 {

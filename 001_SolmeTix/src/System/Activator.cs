@@ -17,7 +17,7 @@ namespace System
 
         private static Type GetActivationType(string context)
         {
-            var typeProvider = Service<ITypeProvider>.GetInstance();
+            var typeProvider = Type<ITypeProvider>.GetInstance();
             return typeProvider.GetRealType<TYPE>(context);
         }
 
@@ -75,7 +75,7 @@ namespace System
 
         private TYPE DefaultFactoryWithParams(IDictionary<string, object> parameters)
         {
-            var typeProvider = Service<ITypeProvider>.GetInstance();
+            var typeProvider = Type<ITypeProvider>.GetInstance();
             Type type = typeProvider.GetRealType<TYPE>(_context);
 
             var ctor = ReflectionHelper.GetConstructor<IDictionary<string, object>>(type);
@@ -87,7 +87,7 @@ namespace System
 
         private TYPE DefaultFactory()
         {
-            var typeProvider = Service<ITypeProvider>.GetInstance();
+            var typeProvider = Type<ITypeProvider>.GetInstance();
             Type type = typeProvider.GetRealType<TYPE>(_context);
 
             var ctor = ReflectionHelper.GetConstructor(type);

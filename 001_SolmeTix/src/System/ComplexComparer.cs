@@ -19,8 +19,8 @@ namespace System
 
         #region _provider
 
-        private static readonly ExternalService<SolmeTix.Utils.IComplexComparerProvider> _provider =
-            new ExternalService<SolmeTix.Utils.IComplexComparerProvider>();
+        private static readonly SystemService<SolmeTix.Utils.IComplexComparerProvider> _provider =
+            new SystemService<SolmeTix.Utils.IComplexComparerProvider>();
 
         #endregion
     }

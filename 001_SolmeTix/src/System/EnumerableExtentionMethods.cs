@@ -72,8 +72,8 @@ namespace System
 
         #region DependencySolver
 
-        private static readonly ExternalService<IDependencySolver> _dependencySolver =
-            new ExternalService<IDependencySolver>();
+        private static readonly SystemService<IDependencySolver> _dependencySolver =
+            new SystemService<IDependencySolver>();
 
         public static IEnumerable<ITEM> SolveDependencies<ITEM>(this IEnumerable<ITEM> items)
         {

@@ -4,12 +4,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using SolmeTix.Actions.Collections;
-using SolmeTix.Actions.Operations;
 using SolmeTix.Actions.PropertyAccess;
-using SolmeTix.Actions.Transactions;
-using SolmeTix.Complection;
-using SolmeTix.Expressions;
-using SolmeTix.Internal;
 using SolmeTix.Utils;
 
 namespace SolmeTix.Actions

@@ -1,8 +1,6 @@
 using System;
 using SolmeTix.Actions.PropertyAccess;
-using SolmeTix.Exceptions;
 using SolmeTix.Properties;
-using SolmeTix.Extentions;
 
 namespace SolmeTix.Actions
 {
@@ -29,7 +27,7 @@ namespace SolmeTix.Actions
                 // The interceptor may call the inner set with a different value. The owner stays
                 // the same.
                 Func<PROPERTY, Boolean> invokeInner = value => inner(new SetPropertyActionArgs<TYPE, PROPERTY>(args.Owner, value));
-                return (bool)interceptor(args.Value, invokeInner);
+                return (bool)interceptor.Invoke(args.Value, invokeInner);
             }, -1000);
         }
     }

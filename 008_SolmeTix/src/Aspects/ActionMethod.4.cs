@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using SolmeTix.Utils;
+using SolmeTix.Actions;
 using SolmeTix.Actions.CustomActions;
 
 namespace SolmeTix.Aspects

@@ -1,8 +1,6 @@
-using SolmeTix.Proxy.ComponentModel;
 
 using SolmeTix.Proxy.Generators;
 
-using P = SolmeTix.Proxy.Generators.CodeGeneratorPriority;
 
 namespace SolmeTix.Aspects
 {

@@ -3,20 +3,6 @@ using System.Collections.Generic;
 
 namespace SolmeTix.Commands
 {
-	internal interface IUndoRedoStack
-	{
-		void PushUndo(ICommand command);
-		ICommand PeekUndo();
-		ICommand PopUndo();
-		void PushRedo(ICommand command);
-		ICommand PeekRedo();
-		ICommand PopRedo();
-		bool UndoIsEmpty { get; }
-		bool RedoIsEmpty { get; }
-		IEnumerable<ICommand> UndoStack { get; }
-		IEnumerable<ICommand> RedoStack { get; }
-	}
-
 	internal abstract class NestingLevelWithUndoRedoStack: NestingLevel, IUndoRedoStack
 	{
 		#region Implementation of IUndoRedoStack

@@ -9,7 +9,7 @@ namespace SolmeTix.Entities
     /// Routes each entity type to a session on the first data store that can hold it, and shares
     /// one session per store name across types.
     /// </summary>
-    public class CrossDataStoreSession : ICrossDataStoreSession
+    public class CrossDataStoreSession : ICrossDataStoreSession, ITransactionable
     {
         private readonly IPersistentModel _pm;
         private readonly Dictionary<Type, ISession> _sessionsByType = new Dictionary<Type, ISession>();

@@ -63,7 +63,7 @@ namespace SolmeTix.Entities
         /// Session wrapper that calls SubmitChanges after Attach and Detach. Refresh only reloads
         /// and submits nothing.
         /// </summary>
-        class Session : ISession
+        class Session : ISession, ITransactionable
         {
             private ISession _innerSession;
 

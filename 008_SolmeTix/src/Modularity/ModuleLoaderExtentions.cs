@@ -12,7 +12,7 @@ namespace SolmeTix.Modularity
 			// Both arguments are checked here, before any call reaches the loader.
 			Guard.Null(() => moduleName);
 
-			moduleLoader.LoadModules(moduleName);
+			moduleLoader.LoadModules(new[] { moduleName });
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace SolmeTix.Settings
     {
         private static ISettings Instance
         {
-            get { return Service<ISettings>.GetInstance(); }
+            get { return Type<ISettings>.GetInstance(); }
         }
 
         public static string GetParameterValue(string parameterName)

@@ -1,6 +1,5 @@
 using System;
 using SolmeTix.Actions;
-using SolmeTix.Extentions;
 using SolmeTix.Utils;
 using SolmeTix.Validation;
 using System.ComponentModel;

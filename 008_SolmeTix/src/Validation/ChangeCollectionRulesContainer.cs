@@ -1,3 +1,4 @@
+using SolmeTix.Actions;
 using SolmeTix.Actions.Collections;
 using SolmeTix.Utils;
 using System;

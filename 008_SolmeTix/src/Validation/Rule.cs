@@ -64,7 +64,7 @@ namespace SolmeTix.Validation
         IValidationResult IValidatable.Validate(object actionArgs)
         {
             // An untyped argument is converted to T before the enabled check and DoValidate.
-            return this.Validate(actionArgs.Cast<T>());
+            return this.Validate(System.SystemUtils.Cast<T>(actionArgs));
         }
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using SolmeTix.PropertyMetadata;
 
 namespace SolmeTix.Validation
 {

@@ -8,7 +8,7 @@ namespace SolmeTix.Utils
     /// Adapts a builder or factory object to IBuildPart, taking ordering data from the wrapped
     /// instance when it provides it.
     /// </summary>
-    public abstract class BaseBuildPart : IBuildPart
+    public abstract class BaseBuildPart : IBuildPart, IWrapper
     {
         public BaseBuildPart(object instance)
         {

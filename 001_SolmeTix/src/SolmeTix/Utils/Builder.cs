@@ -28,7 +28,7 @@ namespace SolmeTix.Utils
       Guard.Null(() => resultType);
       // Open generic result types are rejected because parts are matched against closed type
       // arguments.
-      Guard.If(() => resultType.ContainsGenericParameters, () => resultType);
+      Guard.If(resultType.ContainsGenericParameters, () => resultType);
 
       List<Type> resultTypes = new List<Type>();
       if (!resultType.IsInterface)

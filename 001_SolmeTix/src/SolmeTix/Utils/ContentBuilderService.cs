@@ -9,7 +9,7 @@ namespace SolmeTix.Utils
 		{
 			get
 			{
-				return Service<IContentBuilderService>.GetInstance();
+				return Type<IContentBuilderService>.GetInstance();
 			}
 		}		
 

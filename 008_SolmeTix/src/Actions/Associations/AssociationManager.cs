@@ -121,7 +121,7 @@ namespace SolmeTix.Actions.Associations
         /// </summary>
         private PropertyInfo GetAssociationProperty(PropertyInfo property)
         {
-            var myProperties = property.ExtractAttributes<AssociationAttribute>(AttributeImplementation.SelfAndOverrides);
+            var myProperties = property.ExtractAttributes<AssociationAttribute>(AttributeImplementation.SelfAttributes | AttributeImplementation.BaseAbstract);
             if (myProperties.Count() == 0)
                 return null;
 
@@ -137,7 +137,7 @@ namespace SolmeTix.Actions.Associations
                 // stops if parent property owner is null
                 while (currentProperty != null)
                 {
-                    myProperties = property.ExtractAttributes<AssociationAttribute>(AttributeImplementation.Self);
+                    myProperties = property.ExtractAttributes<AssociationAttribute>(AttributeImplementation.SelfAttributes);
                     if (myProperties.Count() == 1)
                     {
                         foundedProperty = myProperties.ElementAt(0);

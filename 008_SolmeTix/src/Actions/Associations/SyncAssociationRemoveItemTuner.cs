@@ -28,7 +28,7 @@ namespace SolmeTix.Actions.Associations
             var property = addAction.Property;
             if (!CanDecorate(property)) return;
             var interceptor = CreateInterceptor(property, actionManager);
-            action.AddInterceptor(interceptor, order: 1000);
+            action.AddInterceptor(interceptor, priority: 1000);
         }
 
         ActionInterceptor<ChangeCollectionActionArgs<ENTITY, ITEM>, bool> CreateInterceptor(PropertyInfo property, IActionManager actionManager)

@@ -10,7 +10,7 @@ namespace SolmeTix.Actions.Collections
 	/// calls back into the explicit IAggregatedList/IAggregatedCollection members to change the
 	/// list.
 	/// </summary>
-	public class AggregatedBag<ITEM> : IAggregatedList<ITEM>, INotifyCollectionChangedEx
+	public class AggregatedBag<ITEM> : IAggregatedList<ITEM>, IAggregatableCollection<ITEM>, INotifyCollectionChangedEx
 	{
 		public object Owner { get; private set; }
 		protected IList<ITEM> innerList;

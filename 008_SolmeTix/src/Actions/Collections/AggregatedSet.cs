@@ -1,7 +1,8 @@
+using System.Collections.Specialized;
+
 namespace SolmeTix.Actions.Collections {
     using System.Collections;
     using System.Collections.Generic;
-    using System.Collections.Specialized;
     using SolmeTix.Actions.Collections;
 using System;
 
@@ -9,7 +10,7 @@ using System;
     /// A set whose Add and Remove go through the owner's modifier, while AddItem and RemoveItem
     /// change the inner collection directly.
     /// </summary>
-    public class AggregatedSet<ITEM> : IAggregatedCollection<ITEM> {
+    public class AggregatedSet<ITEM> : IAggregatedCollection<ITEM>, IAggregatableCollection<ITEM>, INotifyCollectionChangedEx, INotifyCollectionChanged {
         protected ICollection<ITEM> innerCollection;
 
         protected IAggregatedCollectionModifier<ITEM> CollectionModifier { get; private set; }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using SolmeTix.Collections;
 using SolmeTix.Actions.Collections;
 
 namespace SolmeTix.Actions.Collections

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using SolmeTix.Exceptions;
 using SolmeTix.Utils;
 using SolmeTix.Events;
 

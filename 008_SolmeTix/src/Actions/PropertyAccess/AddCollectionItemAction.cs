@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using SolmeTix.Utils;
 
-namespace SolmeTix.Actions.PropertyAccess
+namespace SolmeTix.Actions.Collections
 {
    internal class AddCollectionItemAction<TYPE, ITEM> : ChangeCollectionAction<TYPE, ITEM>, IAddCollectionItemAction<TYPE, ITEM>
    {

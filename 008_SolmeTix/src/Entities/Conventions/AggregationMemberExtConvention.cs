@@ -1,9 +1,7 @@
 using System.Linq;
 using System.Reflection;
-using SolmeTix.Entities.Annotations.Conventions;
 using SolmeTix.Entities.Mappings;
 using SolmeTix.Utils;
-using SolmeTix.Annotations.Associative;
 namespace SolmeTix.Entities.Conventions
 {
 	/// <summary>

@@ -3,10 +3,8 @@ namespace SolmeTix.Entities.InMemory
     using System.ComponentModel.Composition;
     using SolmeTix.Conventions;
     using SolmeTix.Entities;
-    using SolmeTix.Entities.EntityMappings;
     using SolmeTix.Entities.Mappings;
     using SolmeTix.Metadata;
-    using SolmeTix.Tuning;
     using SolmeTix.Utils;
     using SolmeTix.Entities.Conventions;
 

@@ -10,7 +10,7 @@ namespace SolmeTix.Entities.InMemory
 	/// Buffers added and removed entities per type and writes them to the data store's repositories
 	/// only when no transaction is open.
 	/// </summary>
-	internal class Session : ISession
+	internal class Session : ISession, ITransactionable
 	{
 		public Session(InMemoryDataStoreImpl dataStore)
 		{

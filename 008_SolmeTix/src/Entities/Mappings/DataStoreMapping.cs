@@ -1,6 +1,5 @@
 using System;
 using SolmeTix.Actions;
-using SolmeTix.Collections;
 using SolmeTix.Entities;
 using SolmeTix.Metadata;
 using SolmeTix.Utils;

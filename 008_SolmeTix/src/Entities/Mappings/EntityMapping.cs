@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using SolmeTix.Utils;
 using SolmeTix.Metadata;
 
@@ -23,7 +24,7 @@ namespace SolmeTix.Entities.Mappings
 
         private string GetEntityName(Type entityType)
         {
-            return ContractNameServices.GetTypeIdentity(entityType);
+            return AttributedModelServices.GetTypeIdentity(entityType);
         }
 
         public string EntityName { get; private set; }

@@ -1,5 +1,4 @@
 using SolmeTix.Entities;
-using SolmeTix.Constructors;
 using SolmeTix.Utils;
 using SolmeTix.Entities.InMemory;
 

@@ -4,7 +4,6 @@ using SolmeTix.Metadata;
 using System.Linq.Expressions;
 using SolmeTix.Conventions;
 using SolmeTix.Validation;
-using SolmeTix.Entities.Metadata;
 using SolmeTix.Entities.Conventions;
 
 namespace SolmeTix.Entities.Mappings

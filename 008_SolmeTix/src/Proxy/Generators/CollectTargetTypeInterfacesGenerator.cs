@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using SolmeTix.Proxy.Configuration;
 using SolmeTix.Proxy.Helpers;
-using SolmeTix.Proxy.Runtime;
 
 namespace SolmeTix.Proxy.Generators
 {

@@ -4,14 +4,10 @@ using System.Reflection;
 using System.Reflection.Emit;
 using SolmeTix.Aspects;
 using SolmeTix.Proxy.Generators;
-using SolmeTix.Complection;
 using SolmeTix.Proxy.Configuration;
-using SolmeTix.Meta;
 using SolmeTix.Utils;
 using SolmeTix.Container;
-using SolmeTix.Parsing;
 using SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators.ItemPropertyGenerators;
-using SolmeTix.Stuff.Extentions;
 
 namespace SolmeTix.Proxy.Generators
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using SolmeTix.Meta;
 using SolmeTix.Proxy.Configuration;
 using SolmeTix.Proxy.Helpers;
 namespace SolmeTix.Proxy.Generators

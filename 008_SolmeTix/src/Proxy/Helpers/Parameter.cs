@@ -4,9 +4,7 @@ using System.Reflection.Emit;
 
 using SolmeTix.Utils;
 
-using SolmeTix.Proxy.ComponentModel;
 
-using P = SolmeTix.Proxy.Generators.CodeGeneratorPriority;
 
 namespace SolmeTix.Proxy.Helpers
 {

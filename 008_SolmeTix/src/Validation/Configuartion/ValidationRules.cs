@@ -1,4 +1,3 @@
-using SolmeTix.Validation.Rules;
 using SolmeTix.Utils;
 
 namespace SolmeTix.Validation.Configuartion

@@ -1,16 +1,9 @@
 using System.Reflection;
 using SolmeTix.Aspects;
-using SolmeTix.Generation;
-using SolmeTix.Interceptors;
-using SolmeTix.Meta.Solmetix;
 using SolmeTix.Proxy.Configuration;
 using SolmeTix.Conventions;
-using SolmeTix.Parsing;
-using SolmeTix.Configuration;
 using SolmeTix.Utils;
-using SolmeTix.Meta;
 using SolmeTix.Proxy;
-using SolmeTix.Mapping;
 
 namespace SolmeTix.Proxy.Configuration.Conventions
 {

@@ -1,8 +1,6 @@
 using System.Reflection;
 using System.Reflection.Emit;
-using SolmeTix.Proxy.Generators.PluginSystem.ContractProviders;
 using SolmeTix.Proxy.Helpers;
-using SolmeTix.Proxy.PluginSystem;
 
 namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
 {

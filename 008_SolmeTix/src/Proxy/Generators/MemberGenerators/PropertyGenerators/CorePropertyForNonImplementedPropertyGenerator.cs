@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
-using SolmeTix.Proxy.Extensions;
-using SolmeTix.Proxy.Generators.Extensions;
-using SolmeTix.Proxy.Generators.MemberGenerators.Base;
 using SolmeTix.Proxy.Helpers;
 using SolmeTix.Utils;
 #endregion

@@ -10,7 +10,6 @@ using SolmeTix.Proxy.Helpers;
 
 using GeneratorBase = SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators.BasePropertyGenerator;
 using GenerationStage = SolmeTix.Proxy.Generators.GenerationStage;
-using P = SolmeTix.Proxy.Generators.CodeGeneratorPriority;
 using SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators;
 
 namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators

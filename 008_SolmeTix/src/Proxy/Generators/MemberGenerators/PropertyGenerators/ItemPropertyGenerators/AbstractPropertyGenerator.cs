@@ -6,7 +6,6 @@ using System.Reflection;
 using SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators;
 using SolmeTix.Proxy.Helpers;
 using System.Reflection.Emit;
-using SolmeTix.Interceptors;
 
 namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators.ItemPropertyGenerators
 {

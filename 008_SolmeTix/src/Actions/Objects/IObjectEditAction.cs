@@ -1,0 +1,6 @@
+namespace SolmeTix.Actions.Objects
+{
+    public interface IObjectEditAction<TYPE> : IAction
+    {
+    }
+}
