@@ -231,5 +231,10 @@ namespace SolmeTix.Container
 		{
 			get { return _origin.Name; }
 		}
+
+		public override int MetadataToken
+		{
+			get { return _origin.MetadataToken; }
+		}
 	}
 }
