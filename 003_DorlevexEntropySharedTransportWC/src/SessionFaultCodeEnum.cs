@@ -7,6 +7,10 @@ namespace Dorlevex.Entropy.Shared.Transport.WCF
     SessionIsAlreadyOpened = 2,
     SessionIsClosed = 3,
     CertificateRevoked = 4,
-    IsLocked = 5
+    IsLocked = 5,
+    Uncategorized = 6,
+    VersionMismatch = 7,
+    CannotOpenAdditionalSession = 8,
+    NotFound = 9
   }
 }

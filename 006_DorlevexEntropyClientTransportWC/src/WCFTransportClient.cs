@@ -62,7 +62,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
                     catch (FaultException<SessionFault> ex)
                     {
                         // Any other session fault propagates to the outer handlers.
-                        if (ex.Detail != null && ex.Detail.FaultCode == SessionFaultCodeEnum.SessionClosed)
+                        if (ex.Detail != null && ex.Detail.FaultCode == SessionFaultCodeEnum.SessionIsClosed)
                         {
                             exception = ex;
                             count--;
