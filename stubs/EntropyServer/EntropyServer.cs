@@ -31,20 +31,24 @@ namespace Dorlevex.Entropy.Stubs
         {
             _folder = folder;
             Address = $"http://127.0.0.1:{port}/CoreService";
+            WsAddress = $"http://127.0.0.1:{port}/ws/CoreService";
             HttpAddress = $"http://127.0.0.1:{httpPort}/";
         }
 
-        /// <summary>basicHttpBinding here, wsHttpBinding (security None) at Address + "/ws".</summary>
+        /// <summary>ICoreService over basicHttpBinding.</summary>
         public string Address { get; }
+
+        /// <summary>ICoreService over wsHttpBinding, security None.</summary>
+        public string WsAddress { get; }
 
         /// <summary>Base address of the binary\ files.</summary>
         public string HttpAddress { get; }
 
         public void Start()
         {
-            _host = new ServiceHost(this, new Uri(Address));
-            _host.AddServiceEndpoint(typeof(ICoreService), new BasicHttpBinding(), "");
-            _host.AddServiceEndpoint(typeof(ICoreService), new WSHttpBinding(SecurityMode.None), "ws");
+            _host = new ServiceHost(this);
+            _host.AddServiceEndpoint(typeof(ICoreService), new BasicHttpBinding(), Address);
+            _host.AddServiceEndpoint(typeof(ICoreService), new WSHttpBinding(SecurityMode.None), WsAddress);
             _host.Open();
             _listener = new HttpListener();
             _listener.Prefixes.Add(HttpAddress);

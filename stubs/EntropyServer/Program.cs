@@ -11,7 +11,7 @@ namespace Dorlevex.Entropy.Stubs
         {
             var server = new EntropyServer(args[0], int.Parse(args[1]), int.Parse(args[2]));
             server.Start();
-            Console.WriteLine("ICoreService: {0} (basicHttp), {0}/ws (wsHttp, security None); files: {1}", server.Address, server.HttpAddress);
+            Console.WriteLine("ICoreService: {0} (basicHttpBinding), {1} (wsHttpBinding, security None); files: {2}", server.Address, server.WsAddress, server.HttpAddress);
             Thread.Sleep(Timeout.Infinite);
         }
     }
