@@ -50,10 +50,11 @@ namespace SolmeTix.Commands
                 // keeps a level from being popped twice after the rollback has already removed it.
                 if (curLevelNum == CurrentNestingLevel)
                     PopLevel();
-            }
 
-            // Removes the rolled-back transaction level itself.
-            PopLevel();
+                // Removes the rolled-back transaction level itself, also when an undo threw.
+                if (curLevel.InTransaction)
+                    PopLevel();
+            }
         }
 
         public bool InTransaction {

@@ -129,11 +129,11 @@ namespace SolmeTix.Commands
 		{
 			if (command == null)
 				return;
-			UndoRedoStack.PushUndo(command);
 			// A new command clears the redo stack. A redo replay keeps it, so the remaining redos
 			// are still available.
 			if (!isRedoAction)
 				ClearRedoStack();
+			UndoRedoStack.PushUndo(command);
 		}
 
 		private void ClearRedoStack()

@@ -29,7 +29,10 @@ namespace SolmeTix.Validation
             exceptionType = exceptionType ?? typeof(ArgumentException);
             // The type needs a constructor taking one string; otherwise the factory yields null or
             // throws.
-            this.exceptionFactory = () => Activator.CreateInstance(exceptionType, errorText) as Exception;
+            // ArgumentNullException and ArgumentOutOfRangeException take paramName first.
+            this.exceptionFactory = () => (exceptionType == typeof(ArgumentNullException) || exceptionType == typeof(ArgumentOutOfRangeException)
+                ? Activator.CreateInstance(exceptionType, null, errorText)
+                : Activator.CreateInstance(exceptionType, errorText)) as Exception;
         }
 
         public Exception Exception

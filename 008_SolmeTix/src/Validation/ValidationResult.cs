@@ -78,11 +78,11 @@ namespace SolmeTix.Validation
                 case ErrorLevel.Notification: return ValidationResult.Notification(errorMessage);
                 case ErrorLevel.Warning: return ValidationResult.Warning(errorMessage);
 
-                // The Exception level and any unrecognised level both produce an ArgumentException
-                // error.
+                // The Exception level and any unrecognised level both produce an error of
+                // exceptionType (ArgumentException when it is null).
                 case ErrorLevel.Exception:
                 default:
-                    return ValidationResult.Exception<ArgumentException>(errorMessage);
+                    return ValidationResult.Exception(errorMessage, exceptionType);
 
             }
         }
