@@ -97,12 +97,10 @@ namespace SolmeTix.Entities
                 {
                     if (_isRemove)
                     {
-                        // Undo goes through the static Repository<ENTITY> rather than the stored
-                        // _repository.
-                        Repository<ENTITY>.Add(_entity);
+                        _repository.Add(_entity);
                     } else
                     {
-                        Repository<ENTITY>.Remove(_entity);    
+                        _repository.Remove(_entity);
                     }
                     CanUndo = false;
                 }

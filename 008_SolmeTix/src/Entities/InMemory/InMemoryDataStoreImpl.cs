@@ -116,7 +116,12 @@ namespace SolmeTix.Entities.InMemory
 
         public IKeyGenerator GetGenerator(Type entityType)
         {
-            // Cached per type, including null results, so unmapped or manually keyed types are
+            // One generator per hierarchy: derived types share their root's generator and key mode.
+            var root = _mapping.GetEntities(entityType).Select(x => x.RootEntity().EntityType).FirstOrDefault();
+            if (root != null)
+                entityType = root;
+
+            // Cached per root type, including null results, so unmapped or manually keyed types are
             // resolved only once.
             return _generators.FindOrAdd(entityType, () =>
             {

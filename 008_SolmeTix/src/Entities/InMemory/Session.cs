@@ -98,21 +98,18 @@ namespace SolmeTix.Entities.InMemory
 			var changeInfo = _changes.FindOrAdd(entityType, () => new Pair<HashSet<object>, HashSet<object>>(new HashSet<object>(), new HashSet<object>()));
 			var added = changeInfo.Item1;
 			var removed = changeInfo.Item2;
-			// do not add the same entity twice
-			if (repo.Contains(entity) || added.Contains(entity))
-			{
-				return false;
-			}
 			// if the entity have been removed repeatedly added
 			if (removed.Remove(entity))
 			{
 				return true;
 			}
-			else
+			// do not add the same entity twice
+			if (repo.Contains(entity) || added.Contains(entity))
 			{
-				added.Add(entity);
-				return true;
+				return false;
 			}
+			added.Add(entity);
+			return true;
 		}
 
 		public bool RemoveEntity(Type entityType, object entity)
@@ -121,21 +118,18 @@ namespace SolmeTix.Entities.InMemory
 			var changeInfo = _changes.FindOrAdd(entityType, () => new Pair<HashSet<object>, HashSet<object>>(new HashSet<object>(), new HashSet<object>()));
 			var added = changeInfo.Item1;
 			var removed = changeInfo.Item2;
-			// do not remove already deleted or deleting entity
-			if (!repo.Contains(entity) || removed.Contains(entity))
-			{
-				return false;
-			}
 			// Removing an entity that was only pending addition just cancels that addition.
 			if (added.Remove(entity))
 			{
 				return true;
 			}
-			else
+			// do not remove already deleted or deleting entity
+			if (!repo.Contains(entity) || removed.Contains(entity))
 			{
-				removed.Add(entity);
-				return true;
+				return false;
 			}
+			removed.Add(entity);
+			return true;
 		}
 
 		#endregion
