@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using SolmeTix;
 using SolmeTix.Proxy;
 using SolmeTix.Proxy.Configuration;
 using Xunit;
@@ -23,6 +24,21 @@ namespace Tests.SolmeTix.Proxies
 
     public sealed class SealedPerson { }
 
+    public interface IBag { string this[string key] { get; set; } [Calculated] long Total { get; } [Calculated] double Ratio { get; } }
+
+    public interface ICounter { int Count { get; set; } }
+
+    public abstract class Counter : ICounter
+    {
+        protected Counter() { }
+        protected Counter(IDictionary<string, object> values) { Start = (int)values["Start"]; }
+        public int Start;
+        public abstract int Count { get; set; }
+        public virtual int Next(int by) { return Start + by; }
+    }
+
+    public abstract class Wide { public virtual void Four(int a, int b, int c, int d) { } }
+
     [Collection(SolmeTixCollection.Name)]
     public class ProxyTests
     {
@@ -43,11 +59,30 @@ namespace Tests.SolmeTix.Proxies
         }
 
         [Fact]
-        public void RefusesSealedBase()
+        public void ImplementsIndexersAndCalculatedProperties()
+        {
+            var b = Type<IBag>.Create.New();
+            Assert.Equal(0L, b.Total);
+            Assert.Equal(0.0, b.Ratio);
+            Assert.Throws<NotImplementedException>(() => b["k"]);
+        }
+
+        [Fact]
+        public void ForwardsToBaseMembersAndCopiesConstructors()
+        {
+            var c = Type<Counter>.Create.New(new Dictionary<string, object> { { "Start", 2 }, { "Count", 5 } });
+            Assert.Equal(2, c.Start);
+            Assert.Equal(5, c.Count);
+            Assert.Equal(5, c.Next(3));
+        }
+
+        [Fact]
+        public void RefusesSealedBaseAndWideMethods()
         {
             var gen = Type<IProxyGenerator>.GetInstance();
             var e = Assert.ThrowsAny<Exception>(() => gen.GetProxyType(new ProxyConfiguration(typeof(SealedPerson), null)));
             Assert.Contains("Implementation type must be inheritable.", e.ToString());
+            Assert.Throws<NotSupportedException>(() => gen.GetProxyType(new ProxyConfiguration(typeof(Wide), null)));
         }
     }
 }

@@ -54,7 +54,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
                                         case 0: il.Emit(OpCodes.Ldarg_1); break;
                                         case 1: il.Emit(OpCodes.Ldarg_2); break;
                                         case 2: il.Emit(OpCodes.Ldarg_3); break;
-                                        default: il.Emit(OpCodes.Ldarg_S, i + 1); break;
+                                        default: il.Emit(OpCodes.Ldarg_S, (byte)(i + 1)); break;
                                     }
                                 }
 

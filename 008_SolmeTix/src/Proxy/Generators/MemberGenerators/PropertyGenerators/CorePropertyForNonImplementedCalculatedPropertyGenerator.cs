@@ -60,16 +60,14 @@ using System.Collections.Generic;
                     .OfType(property.PropertyType)
                     .WithGetterBody(il => {
                         // The getter returns the type's default: null for references, interfaces
-                        // and Nullable<T>, and a zero int for other value types.
+                        // and Nullable<T>, and a zeroed local for other value types.
                         if (property.PropertyType.IsClass || 
                             property.PropertyType.IsInterface || 
                             property.PropertyType.Is(typeof(System.Nullable<>))) {
                             il.Emit(OpCodes.Ldnull);
                         }
                         else if (property.PropertyType.IsValueType) {
-                            // Ldc_I4_0 pushes an Int32 zero, which matches only int-sized value
-                            // types.
-                            il.Emit(OpCodes.Ldc_I4_0);
+                            il.Emit(OpCodes.Ldloc, il.DeclareLocal(property.PropertyType));
                         }
                         il.Emit(OpCodes.Ret);
                     })

@@ -61,7 +61,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators
 
             ctorIL.Emit(OpCodes.Ldarg_1);
             ctorIL.Emit(OpCodes.Ldstr, property.Name);
-            ctorIL.Emit(OpCodes.Ldloca_S, 1);
+            ctorIL.Emit(OpCodes.Ldloca_S, (byte)1);
             ctorIL.Emit(OpCodes.Callvirt, ProxyGenerationInfo.DictionaryTryGet);
             ctorIL.Emit(OpCodes.Brfalse_S, dictCountIsZero);
 

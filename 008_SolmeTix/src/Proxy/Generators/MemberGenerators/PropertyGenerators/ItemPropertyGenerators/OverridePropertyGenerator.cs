@@ -215,7 +215,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators.ItemProp
 									il.Emit(OpCodes.Ldarg_3);
 									break;
 								default:
-									il.Emit(OpCodes.Ldarg_S, i + 1);
+									il.Emit(OpCodes.Ldarg_S, (byte)(i + 1));
 									break;
 							}
 						}
