@@ -1,0 +1,116 @@
+using System;
+using System.ComponentModel;
+using SolmeTix;
+using SolmeTix.Aspects;
+using SolmeTix.Proxy;
+using SolmeTix.Proxy.Configuration;
+using Xunit;
+
+namespace Tests.SolmeTix.Proxies
+{
+    public interface IWidget { string Title { get; set; } }
+    public abstract class WidgetBase { public virtual string Kind() { return "base"; } }
+
+    [Entity] public interface IOrder { int Qty { get; set; } }
+
+    public interface IAspected { string Name { get; set; } }
+    public interface IPaired { }
+
+    public interface IOwnerOf { object OwnerOf(); }
+    public class OwnerAspect<T> : Aspect<T>, IOwnerOf
+    {
+        public OwnerAspect(T owner) : base(owner) { }
+        public object OwnerOf() { return Owner; }
+    }
+
+    public interface ICounted { int Bump(); }
+    public class CountAspect<T> : SimpleAspect<T>, ICounted
+    {
+        int _n;
+        public int Bump() { return ++_n; }
+    }
+
+    public interface IShared { int Shared(); }
+    public class SharedAspect<T> : SimpleStaticAspect<T>, IShared
+    {
+        int _n;
+        public int Shared() { return ++_n; }
+    }
+
+    public interface ICaller { object Caller(); }
+    public class CallerAspect<T> : StaticAspect<T>, ICaller
+    {
+        public object Caller() { return Owner; }
+    }
+
+    public class PairAspect<T, U> : Aspect<T>, ICaller
+    {
+        public PairAspect(T owner) : base(owner) { }
+        public object Caller() { return null; }
+    }
+
+    public class WidgetProxy : FluentProxy<IWidget>
+    {
+        protected override void Apply(IProxyTypeBuilder b) { b.BaseType<WidgetBase>().AddAspect(typeof(OwnerAspect<>)); }
+    }
+
+    public class AspectedProxy : FluentProxy<IAspected>
+    {
+        protected override void Apply(IProxyTypeBuilder b)
+        {
+            b.AddAspect(typeof(OwnerAspect<>)).AddAspect(typeof(CountAspect<>)).AddAspect(typeof(SharedAspect<>)).AddAspect(typeof(CallerAspect<>));
+        }
+    }
+
+    public class PairedProxy : FluentProxy<IPaired>
+    {
+        protected override void Apply(IProxyTypeBuilder b) { b.AddAspect(typeof(PairAspect<,>)); }
+    }
+
+    [Collection(SolmeTixCollection.Name)]
+    public class AspectTests
+    {
+        [Fact]
+        public void FluentProxyChoosesBaseTypeAndAddsAspect()
+        {
+            var w = Type<IWidget>.Create.New(x => x.Title = "t");
+            Assert.Equal("t", w.Title);
+            Assert.Equal("base", ((WidgetBase)(object)w).Kind());
+            Assert.Same(w, ((IOwnerOf)w).OwnerOf());
+        }
+
+        [Fact]
+        public void EntityProxiesNotifyAndEveryProxyIsIProxy()
+        {
+            var o = Type<IOrder>.Create.New();
+            Assert.IsAssignableFrom<INotifyPropertyChanged>(o);
+            Assert.IsAssignableFrom<INotifyPropertyChanging>(o);
+            Assert.Equal(typeof(IOrder), ((IProxy)o).GetBaseType());
+            var w = Type<IWidget>.Create.New();
+            Assert.False(w is INotifyPropertyChanged);
+            Assert.Equal(typeof(IWidget), ((IProxy)w).GetBaseType());
+        }
+
+        [Fact]
+        public void AspectsMixTheirInterfacesIntoTheProxy()
+        {
+            var a = Type<IAspected>.Create.New();
+            var b = Type<IAspected>.Create.New();
+            Assert.Same(a, ((IOwnerOf)a).OwnerOf());
+            Assert.Equal(1, ((ICounted)a).Bump());
+            Assert.Equal(1, ((ICounted)b).Bump());
+            Assert.Equal(1, ((IShared)a).Shared());
+            Assert.Equal(2, ((IShared)b).Shared());
+            Assert.Same(b, ((ICaller)b).Caller());
+        }
+
+        [Fact]
+        public void RefusesAspectWithTwoOpenTypeParameters()
+        {
+            var gen = Type<IProxyGenerator>.GetInstance();
+            // ProxyConfigParam.AddAspect closes the aspect over the proxied type, so MakeGenericType
+            // refuses it before AspectEmitter's "Too many generic arguments" check is reached.
+            Assert.Throws<ArgumentException>(() => gen.GetProxyType(new ProxyConfiguration(typeof(IPaired), null)));
+        }
+    }
+}
