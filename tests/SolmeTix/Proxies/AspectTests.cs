@@ -1,6 +1,9 @@
 using System;
 using System.ComponentModel;
+using System.Collections.Generic;
 using SolmeTix;
+using SolmeTix.Actions;
+using SolmeTix.Actions.PropertyAccess;
 using SolmeTix.Aspects;
 using SolmeTix.Proxy;
 using SolmeTix.Proxy.Configuration;
@@ -12,6 +15,18 @@ namespace Tests.SolmeTix.Proxies
     public abstract class WidgetBase { public virtual string Kind() { return "base"; } }
 
     [Entity] public interface IOrder { int Qty { get; set; } }
+
+    [Entity] public interface ILine { int Qty { get; set; } }
+
+    /// <summary>Exported through IActionTuner; the tuner wrapper hands it the proxy's Qty action seen as ILine.</summary>
+    public class LineQtyTuner : SetPropertyActionTuner<ILine, int>
+    {
+        public static readonly List<string> Seen = new List<string>();
+        protected override void Tune(ISetPropertyAction<ILine, int> action, IActionManager actionManager)
+        {
+            action.AddInterceptor((a, inner) => { Seen.Add("set " + a.Value); return inner(a); }, 0);
+        }
+    }
 
     public interface IAspected { string Name { get; set; } }
     public interface IPaired { }
@@ -102,6 +117,16 @@ namespace Tests.SolmeTix.Proxies
             Assert.Equal(1, ((IShared)a).Shared());
             Assert.Equal(2, ((IShared)b).Shared());
             Assert.Same(b, ((ICaller)b).Caller());
+        }
+
+        [Fact]
+        public void PropertySetGoesThroughActionsAndNotifies()
+        {
+            var l = Type<ILine>.Create.New();
+            ((INotifyPropertyChanged)l).PropertyChanged += (s, e) => LineQtyTuner.Seen.Add("changed " + e.PropertyName);
+            l.Qty = 5;
+            Assert.Equal(5, l.Qty);
+            Assert.Equal(new[] { "set 5", "changed Qty" }, LineQtyTuner.Seen);
         }
 
         [Fact]
