@@ -32,7 +32,7 @@ namespace Tests
             foreach (var assembly in Assemblies)
                 File.Copy(assembly.Location, Path.Combine(folder, Path.GetFileName(assembly.Location)), true);
 
-            new CommonBootstrapper(folder).Run();
+            new Tests.SolmeTix.Core.CoreBootstrapper(folder).Run();
             return folder;
         });
 

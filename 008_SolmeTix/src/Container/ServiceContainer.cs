@@ -87,15 +87,14 @@ namespace SolmeTix.Container
 		#region IServiceContainer
 
 		/// <summary>
-		/// The key is normalised but never used: type registrations always export under the type's
-		/// contract name.
+		/// A non-empty key replaces the type's contract name, as for factories and instances.
 		/// </summary>
 		public void RegisterType(Type serviceType, Type implType, string key, bool isSingletone)
 		{
 			if(String.IsNullOrEmpty(key))
 				key = null;
 
-			var contractName = AttributedModelServices.GetContractName(serviceType);
+			var contractName = key ?? AttributedModelServices.GetContractName(serviceType);
 
 			// Wraps the implementation so MEF sees Export and PartCreationPolicy attributes on it.
 			// Shared gives one instance per container, NonShared a new one per resolve.
@@ -181,14 +180,15 @@ namespace SolmeTix.Container
 				return null;
 			}
 
-			// Delegate services are exported as ExportedDelegate and must be turned into the
-			// requested delegate type.
-			if(serviceType.Is(typeof(Delegate)))
+			// Delegate services exported by MEF come as ExportedDelegate and must be turned into the
+			// requested delegate type; a registered delegate instance is returned as it is.
+			var value = export.Value;
+			if(value is ExportedDelegate)
 			{
-				return ((ExportedDelegate)export.Value).CreateDelegate(serviceType);
+				return ((ExportedDelegate)value).CreateDelegate(serviceType);
 			}
 
-			return export.Value;
+			return value;
 		}
 
 		/// <summary>
