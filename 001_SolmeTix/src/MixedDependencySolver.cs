@@ -11,15 +11,14 @@ internal class MixedDependencySolver : IDependencySolver
 {
     public IEnumerable<T> Solve<T>(IEnumerable<T> items, Func<T, string> getItemName)
     {
-        // ToDictionary throws on two items with the same name, so names must be unique across the
-        // input.
-        var map = items.ToDictionary(x => getItemName(x));
+        // Items sharing a name (e.g. two of one type) are kept together under that name.
+        var map = items.ToLookup(x => getItemName(x));
 
         var solver = new Solver();
 
         // Keys are added in ordinal name order, so items with no constraints between them come out
         // in a stable order.
-        map.Keys.OrderBy(x => x).ForEach(x => solver.AddItem(x));
+        map.Select(x => x.Key).OrderBy(x => x).ForEach(x => solver.AddItem(x));
 
         foreach (var item in items)
         {
@@ -97,8 +96,7 @@ internal class MixedDependencySolver : IDependencySolver
                 }
             }
 
-            // Throws KeyNotFoundException if a dependency names an item that is not in the input.
-            return solver.Solve().Select(x => map[x]).ToArray();
+            return solver.Solve().SelectMany(x => map[x]).ToArray();
         }
     }
 

@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace SolmeTix.Events
 {
 	public class Event : EventBase
 	{
+		private static readonly ConditionalWeakTable<object, List<Delegate>> _wrappers =
+			new ConditionalWeakTable<object, List<Delegate>>();
+
 		public SubscriptionToken Subscribe(Action action)
 		{
 			return Subscribe(action, ThreadOption.PublisherThread);
@@ -35,8 +40,12 @@ namespace SolmeTix.Events
 			Action<EmptyArgs> castAction = x => action();
 			Predicate<EmptyArgs> castFilter = x => filter();
 
-			// Both the action and the filter share the same keep-alive choice, so a weak
-			// subscription can lose either one.
+			// The wrappers are kept alive as long as the subscriber's target, so a weak
+			// subscription is lost only with its target.
+			if ( !keepSubscriberReferenceAlive && action.Target != null )
+				lock ( _wrappers )
+					_wrappers.GetOrCreateValue( action.Target ).Add( castAction );
+
 			IDelegateReference actionReference =
 				new DelegateReference( castAction, keepSubscriberReferenceAlive );
 			IDelegateReference filterReference =
