@@ -124,20 +124,19 @@ namespace SolmeTix.Conventions
 
 			public IEnumerator<IConvention> GetEnumerator()
 			{
-				// The read lock is held across the whole enumeration, including while callers run
-				// each convention.
+				// A copy is taken under the read lock, so the conventions run without it and may
+				// register others.
+				IConvention[] conventions;
 				_lock.EnterReadLock();
 				try
 				{
-					for (var i = 0; i < _conventions.Count; i++)
-					{
-						yield return _conventions[i];
-					}
+					conventions = _conventions.ToArray();
 				}
 				finally
 				{
 					_lock.ExitReadLock();
 				}
+				return ((IEnumerable<IConvention>)conventions).GetEnumerator();
 			}
 
 			IEnumerator IEnumerable.GetEnumerator()

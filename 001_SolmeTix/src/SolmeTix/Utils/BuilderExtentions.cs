@@ -93,9 +93,6 @@ namespace SolmeTix.Utils
                     yield return (RESULT)r.Build(null, args);
                 }
             }
-            // A default(RESULT) is always added at the end, even after real results, so callers
-            // get one extra item.
-            yield return default(RESULT);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace SolmeTix.Utils
                 //Start build content
                 object arg1, arg2;
                 // The first two args become arg1 and arg2; with more than two, the array passed on
-                // holds everything after the first element.
+                // holds everything after the second element.
                 args = ConvertContentBuilderArgs(args, out arg1, out arg2);
                 // Every matching part runs, in dependency order.
                 foreach (IBuildPart b in builders)
@@ -210,10 +210,9 @@ namespace SolmeTix.Utils
                 arg2 = args[0];
                 arg3 = args[1];
 
-                object[] result = new object[args.Length - 1];
-                // Copies from index 1, so args[1] appears both in arg3 and in the rest. For args
-                // (a,b,c) this gives arg2=a, arg3=b, rest=[b,c].
-                Array.Copy(args, 1, result, 0, args.Length - 1);
+                object[] result = new object[args.Length - 2];
+                // The rest starts after arg3. For args (a,b,c) this gives arg2=a, arg3=b, rest=[c].
+                Array.Copy(args, 2, result, 0, args.Length - 2);
                 return result;
             }
         }
@@ -253,10 +252,9 @@ namespace SolmeTix.Utils
                 arg2 = args[1];
                 arg3 = args[2];
 
-                object[] result = new object[args.Length - 1];
-                // As in ConvertContentBuilderArgs, the rest starts at index 1. For (a,b,c,d) this
-                // gives rest=[b,c,d], which also holds b and c.
-                Array.Copy(args, 1, result, 0, args.Length - 1);
+                object[] result = new object[args.Length - 3];
+                // The rest starts after arg3. For (a,b,c,d) this gives rest=[d].
+                Array.Copy(args, 3, result, 0, args.Length - 3);
                 return result;
             }
         }

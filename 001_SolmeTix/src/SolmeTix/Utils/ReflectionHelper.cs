@@ -503,8 +503,10 @@ namespace SolmeTix.Utils
                         default: il.Emit(OpCodes.Ldarg_S, (byte)i); break;
                     }
                 }
-                // A value-type result is not boxed before Ret while the delegate returns object.
                 il.Emit(OpCodes.Newobj, ctor);
+                // The delegate returns object, so a value-type result is boxed.
+                if (type.IsValueType)
+                    il.Emit(OpCodes.Box, type);
 
                 il.Emit(OpCodes.Ret);
 
