@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using SolmeTix;
 using SolmeTix.Actions;
+using SolmeTix.Actions.Collections;
+using SolmeTix.Actions.Associations;
 using SolmeTix.Actions.PropertyAccess;
 using SolmeTix.Aspects;
 using Xunit;
@@ -12,6 +16,24 @@ namespace Tests.SolmeTix.Actions
         static readonly Property<Order, int> QtyProperty = new Property<Order, int>(o => o.qty, (o, v) => o.qty = v, "Qty");
         int qty;
         public int Qty { get { return QtyProperty.GetValue(this); } set { QtyProperty.SetValue(this, value); } }
+        static readonly Property<Order, IList<Line>> LinesProperty = new Property<Order, IList<Line>>(o => o.lines, (o, v) => o.lines = v, "Lines");
+        IList<Line> lines;
+        [Association("OrderLines")]
+        public IList<Line> Lines { get { return LinesProperty.GetValue(this); } set { LinesProperty.SetValue(this, value); } }
+        static readonly Property<Order, ICollection<string>> TagsProperty = new Property<Order, ICollection<string>>(o => o.tags, (o, v) => o.tags = v, "Tags");
+        ICollection<string> tags;
+        public ICollection<string> Tags { get { return TagsProperty.GetValue(this); } set { TagsProperty.SetValue(this, value); } }
+        static readonly Property<Order, IList<string>> NotesProperty = new Property<Order, IList<string>>(o => o.notes, (o, v) => o.notes = v, "Notes");
+        IList<string> notes;
+        public IList<string> Notes { get { return NotesProperty.GetValue(this); } set { NotesProperty.SetValue(this, value); } }
+    }
+
+    public class Line
+    {
+        static readonly Property<Line, Order> OrderProperty = new Property<Line, Order>(o => o.order, (o, v) => o.order = v, "Order");
+        Order order;
+        [Association("OrderLines")]
+        public Order Order { get { return OrderProperty.GetValue(this); } set { OrderProperty.SetValue(this, value); } }
     }
 
     [Collection(SolmeTixCollection.Name)]
@@ -43,6 +65,41 @@ namespace Tests.SolmeTix.Actions
                 Assert.Equal(10, o.Qty);
             }
             finally { a.RemoveInterceptor(twice); }
+        }
+    
+        [Fact]
+        public void CollectionsAreAggregatedAndNotifyAndUndo()
+        {
+            var o = new Order();
+            Assert.IsType<AggregatedBag<string>>(o.Notes);
+            Assert.IsType<AggregatedSet<string>>(o.Tags);
+            Assert.IsType<AggregatedOrderedSet<Line>>(o.Lines);
+            var events = new List<string>();
+            ((INotifyCollectionChanged)o.Notes).CollectionChanged += (s, e) => events.Add(e.Action + ":" + e.Index);
+            o.Notes.Add("a");
+            o.Notes.Insert(0, "b");
+            o.Notes.Remove("a");
+            Assert.Equal(new[] { "Add:0", "Add:0", "Remove:1" }, events);
+            Assert.Equal(new[] { "b" }, o.Notes);
+            CommandManager.Undo();
+            Assert.Equal(new[] { "b", "a" }, o.Notes);
+            CommandManager.Undo();
+            Assert.Equal(new[] { "a" }, o.Notes);
+            CommandManager.Redo();
+            Assert.Equal(new[] { "b", "a" }, o.Notes);
+        }
+
+        [Fact]
+        public void AssociationEndsStayInSync()
+        {
+            var o = new Order();
+            var l = new Line();
+            o.Lines.Add(l);
+            Assert.Same(o, l.Order);
+            l.Order = null;
+            Assert.Empty(o.Lines);
+            l.Order = o;
+            Assert.Same(l, o.Lines.Single());
         }
     }
 }
