@@ -36,7 +36,7 @@ namespace SolmeTix.Actions.Collections
         /// Looks up the removal action for T by property name and forwards RemoveItemCore to it
         /// unchanged.
         /// </summary>
-        class RemoveItemActionWrapper<T> : ActionWrapper<T>, IRemoveItemActionWrapper where T : TYPE
+        class RemoveItemActionWrapper<T> : ActionWrapper<T>, IRemoveItemActionWrapper
         {
             public RemoveItemActionWrapper(IActionManager actionManager, string propertyName)
                 : base(actionManager.GetAction<IRemoveCollectionItemAction<T, ITEM>>(propertyName))

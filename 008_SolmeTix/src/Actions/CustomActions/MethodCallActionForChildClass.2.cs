@@ -16,7 +16,7 @@ namespace SolmeTix.Actions.CustomActions
         }
 
         /// <summary>
-        /// The type arguments are the outer class's four, followed by the concrete instance type
+        /// The type arguments are the outer class's four, followed by the type declaring the method
         /// for the wrapper's own T.
         /// </summary>
         protected override Type GetWrapperType(Type instanceType)
@@ -25,11 +25,11 @@ namespace SolmeTix.Actions.CustomActions
         }
 
         /// <summary>
-        /// Adapts the untyped argument tuple to the typed triple action registered for the derived
+        /// Adapts the untyped argument tuple to the typed triple action registered for the declaring
         /// type T under the same name.
         /// </summary>
         protected class MethodCallActionWrapper<T> : 
-                ActionWrapper where T : TYPE
+                ActionWrapper
         {
             private IMethodCallAction<T, ARG1, ARG2, RESULT> Action
             {

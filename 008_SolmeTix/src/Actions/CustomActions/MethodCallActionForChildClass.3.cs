@@ -13,17 +13,16 @@ namespace SolmeTix.Actions.CustomActions {
 		public MethodCallActionForChildClass (String name) : base (name) {}
 
 		protected override Type GetWrapperType (Type instanceType) {
-			// A closed generic wrapper is built at run time for the concrete instance type, so the
-			// action for that subtype T can be looked up.
+			// A closed generic wrapper is built at run time for the type declaring the method, so the
+			// action for that type T can be looked up.
 			return typeof(MethodCallActionForChildClass<,,>.MethodCallActionWrapper<>).MakeGenericType (typeof(TYPE), typeof(ARG), typeof(RESULT), instanceType);
 		}
 
 		#region Wrapper
-		protected class MethodCallActionWrapper<T> : ActionWrapper
-			where T : TYPE {
+		protected class MethodCallActionWrapper<T> : ActionWrapper {
 
 			/// <summary>
-			/// Casts the stored action to the variant for the subtype, so pair arguments must be
+			/// Casts the stored action to the variant for the declaring type, so pair arguments must be
 			/// rebuilt as Pair&lt;T, ARG&gt;.
 			/// </summary>
 			private IMethodCallAction<T, ARG, RESULT> Action { get { return (IMethodCallAction<T, ARG, RESULT>)_action; } }

@@ -12,16 +12,16 @@ namespace SolmeTix.Actions.CustomActions
 
         protected override Type GetWrapperType(Type instanceType)
         {
-            // The wrapper is closed over the outer type arguments plus the runtime instance type,
-            // so the concrete action registered for that subtype is found by name.
+            // The wrapper is closed over the outer type arguments plus the type declaring the method,
+            // so the action registered for that type is found by name.
             return typeof(MethodCallActionWrapper<>).MakeGenericType(typeof(TYPE), typeof(ARG1), typeof(ARG2), typeof(ARG3), typeof(RESULT), instanceType);
         }
 
         /// <summary>
-        /// Adapts an action declared for the runtime subtype T to the signature of this TYPE-level
+        /// Adapts an action declared for the declaring type T to the signature of this TYPE-level
         /// action by recasting each argument.
         /// </summary>
-        protected class MethodCallActionWrapper<T> : ActionWrapper where T : TYPE
+        protected class MethodCallActionWrapper<T> : ActionWrapper
         {
             private IMethodCallAction<T, ARG1, ARG2, ARG3, RESULT> Action
             {

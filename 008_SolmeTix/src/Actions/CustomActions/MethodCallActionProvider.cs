@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.ComponentModel.Composition;
 using SolmeTix.Actions;
@@ -81,7 +82,7 @@ namespace SolmeTix.Actions.CustomActions
 
             var abstractMethodInfo = objectType.GetMethod(methodName,
                                              BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance,
-                                             null, paramTypes, null);
+                                             null, paramTypes.Take(paramTypes.Length - 1).ToArray(), null);
             return abstractMethodInfo.IsAbstract;
         }
 
@@ -89,7 +90,7 @@ namespace SolmeTix.Actions.CustomActions
         {
             var methodInfo = objectType.GetMethod(methodName,
                                              BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance,
-                                             null, paramTypes, null);
+                                             null, paramTypes.Take(paramTypes.Length - 1).ToArray(), null);
             if (methodInfo != null) return true;
 
             // If no exact match is found, any interface method with the same name is accepted,

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using SolmeTix;
+using SolmeTix.Actions;
+using SolmeTix.Actions.Associations;
+using SolmeTix.Actions.CustomActions;
+using SolmeTix.Actions.PropertyAccess;
+using SolmeTix.Aspects;
+using SolmeTix.Utils;
+using Xunit;
+
+namespace Tests.SolmeTix.Actions
+{
+    public interface IShape
+    {
+        int Size { get; set; }
+    }
+
+    /// <summary>
+    /// Method actions are made as the proxies make them: one aspect per method over a delegate
+    /// to the method that does the work.
+    /// </summary>
+    public class Shape : IShape
+    {
+        static readonly Property<Shape, int> SizeProperty = new Property<Shape, int>(o => o.size, (o, v) => o.size = v, "Size");
+        int size = 2;
+        public int Size { get { return SizeProperty.GetValue(this); } set { SizeProperty.SetValue(this, value); } }
+        public readonly List<string> Calls = new List<string>();
+
+        static D Of<D>(string name) where D : class { return (D)(object)Delegate.CreateDelegate(typeof(D), typeof(Shape).GetMethod(name)); }
+        public static readonly FuncMethod<Shape, string> Name = new FuncMethod<Shape, string>(Of<Func<Shape, string>>("ToString"), "ToString");
+        public static readonly FuncMethod<Shape, int, int> Scale1 = new FuncMethod<Shape, int, int>(Of<Func<Shape, int, int>>("Scale"), null);
+        public static readonly FuncMethod<Shape, int, int, int> Sum2 = new FuncMethod<Shape, int, int, int>(Of<Func<Shape, int, int, int>>("Sum"), null);
+        public static readonly FuncMethod<Shape, int, int, int, int> Sum3 = new FuncMethod<Shape, int, int, int, int>(Of<Func<Shape, int, int, int, int>>("Add3"), null);
+        public static readonly ActionMethod<Shape> Touch0 = new ActionMethod<Shape>(Of<Action<Shape>>("Touch"), null);
+        public static readonly ActionMethod<Shape, string> Log1 = new ActionMethod<Shape, string>(Of<Action<Shape, string>>("Log"), null);
+        public static readonly ActionMethod<Shape, string, int> Log2 = new ActionMethod<Shape, string, int>(Of<Action<Shape, string, int>>("Note2"), null);
+        public static readonly ActionMethod<Shape, string, int, int> Log3 = new ActionMethod<Shape, string, int, int>(Of<Action<Shape, string, int, int>>("Note3"), null);
+
+        public override string ToString() { return "shape"; }
+        public int Scale(int k) { return size * k; }
+        public int Sum(int a, int b) { return a + b; }
+        public int Add3(int a, int b, int c) { return a + b + c; }
+        public void Touch() { Calls.Add("touch"); }
+        public void Log(string s) { Calls.Add(s); }
+        public void Note2(string s, int a) { Calls.Add(s + a); }
+        public void Note3(string s, int a, int b) { Calls.Add(s + a + b); }
+    }
+
+    public class Square : Shape { }
+
+    /// <summary>
+    /// Per-instance interceptors act on types the application names; this one names Shape only.
+    /// </summary>
+    [Export(typeof(ISupportObjectActionsResolver))]
+    public class ShapeActionsResolver : ISupportObjectActionsResolver
+    {
+        public bool IsSupportObjectActions(Type type) { return type == typeof(Shape); }
+    }
+
+    public class ShapeNameInterceptor : ToStringInterceptor<Shape>
+    {
+        protected override string Intercept(Shape instance) { return "[" + Invoke() + "]"; }
+    }
+
+    [Collection(SolmeTixCollection.Name)]
+    public class MethodActionTests
+    {
+        [Fact]
+        public void MethodAspectsOfEveryArityRunThroughActions()
+        {
+            var s = new Shape();
+            Assert.Equal("[shape]", Shape.Name.Invoke(s));
+            Assert.Equal(6, Shape.Scale1.Invoke(s, 3));
+            Assert.Equal(3, Shape.Sum2.Invoke(s, 1, 2));
+            Assert.Equal(6, Shape.Sum3.Invoke(s, 1, 2, 3));
+            Shape.Touch0.Invoke(s);
+            Shape.Log1.Invoke(s, "a");
+            Shape.Log2.Invoke(s, "b", 1);
+            Shape.Log3.Invoke(s, "c", 1, 2);
+            Assert.Equal(new[] { "touch", "a", "b1", "c12" }, s.Calls);
+            Assert.Same(ActionManager.GetAction<IMethodCallAction<Shape, int, int>>("Scale"), TypeActions<Shape>.MethodCall((Shape x, int k) => x.Scale(k)));
+        }
+
+        [Fact]
+        public void ObjectActionsWrapOneInstanceOnly()
+        {
+            Shape s = new Shape(), other = new Shape();
+            var size = ObjectActions.For(s).Property(x => x.Size);
+            size.WrapGetter(inner => inner() + 1, "p1");
+            size.WrapSetter((v, inner) => inner(v * 10), "p2");
+            ObjectActions.For(s).MethodCall((Shape x, int k) => x.Scale(k)).Wrap((k, inner) => inner(k) + 100, "m1");
+            s.Size = 3;
+            other.Size = 3;
+            Assert.Equal(31, s.Size);
+            Assert.Equal(3, other.Size);
+            Assert.Equal(160, Shape.Scale1.Invoke(s, 2));
+            Assert.Equal(6, Shape.Scale1.Invoke(other, 2));
+            size.RemoveGetInterceptor("p1");
+            size.RemoveGetInterceptor("unknown");
+            Assert.Equal(30, s.Size);
+        }
+
+        [Fact]
+        public void ActionsForBaseOrChildTypeRunTheDeclaringTypesAction()
+        {
+            var sq = new Square();
+            Assert.True(ActionManager.GetAction<ISetPropertyAction<IShape, int>>("Size").Execute(new SetPropertyActionArgs<IShape, int>(sq, 4)));
+            Assert.Equal(4, ActionManager.GetAction<IGetPropertyAction<IShape, int>>("Size").Execute(sq));
+            Assert.Equal(8, ActionManager.GetAction<IMethodCallAction<Square, int, int>>("Scale").Execute(new Pair<Square, int>(sq, 2)));
+            Assert.Equal(6, ActionManager.GetAction<IMethodCallAction<Square, int, int, int, int>>("Add3").Execute(new Quad<Square, int, int, int>(sq, 1, 2, 3)));
+        }
+    }
+}
