@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using SolmeTix;
 using SolmeTix.Actions;
-using SolmeTix.Actions.Associations;
+using SolmeTix.Actions.Collections;
 using SolmeTix.Actions.CustomActions;
 using SolmeTix.Actions.PropertyAccess;
 using SolmeTix.Aspects;
@@ -27,6 +27,9 @@ namespace Tests.SolmeTix.Actions
         static readonly Property<Shape, int> SizeProperty = new Property<Shape, int>(o => o.size, (o, v) => o.size = v, "Size");
         int size = 2;
         public int Size { get { return SizeProperty.GetValue(this); } set { SizeProperty.SetValue(this, value); } }
+        static readonly Property<Shape, IList<string>> MarksProperty = new Property<Shape, IList<string>>(o => o.marks, (o, v) => o.marks = v, "Marks");
+        IList<string> marks;
+        public IList<string> Marks { get { return MarksProperty.GetValue(this); } set { MarksProperty.SetValue(this, value); } }
         public readonly List<string> Calls = new List<string>();
 
         static D Of<D>(string name) where D : class { return (D)(object)Delegate.CreateDelegate(typeof(D), typeof(Shape).GetMethod(name)); }
@@ -110,6 +113,10 @@ namespace Tests.SolmeTix.Actions
             Assert.True(ActionManager.GetAction<ISetPropertyAction<IShape, int>>("Size").Execute(new SetPropertyActionArgs<IShape, int>(sq, 4)));
             Assert.Equal(4, ActionManager.GetAction<IGetPropertyAction<IShape, int>>("Size").Execute(sq));
             Assert.Equal(8, ActionManager.GetAction<IMethodCallAction<Square, int, int>>("Scale").Execute(new Pair<Square, int>(sq, 2)));
+            Assert.Equal(3, ActionManager.GetAction<IMethodCallAction<Square, int, int, int>>("Sum").Execute(new Triple<Square, int, int>(sq, 1, 2)));
+            sq.Marks.Add("m");
+            Assert.True(ActionManager.GetAction<IRemoveCollectionItemAction<Square, string>>("Marks").Execute(new ChangeCollectionActionArgs<Square, string>((IAggregatedCollection<string>)sq.Marks, -1, "m")));
+            Assert.Empty(sq.Marks);
             Assert.Equal(6, ActionManager.GetAction<IMethodCallAction<Square, int, int, int, int>>("Add3").Execute(new Quad<Square, int, int, int>(sq, 1, 2, 3)));
         }
     }
