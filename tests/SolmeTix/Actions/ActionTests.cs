@@ -103,3 +103,43 @@ namespace Tests.SolmeTix.Actions
         }
     }
 }
+
+namespace Tests.SolmeTix.Actions
+{
+    public class Hub
+    {
+        [Association("HubSpokes")] public IList<SpokeBase> Spokes { get; set; }
+        [Association("Lost")] public Hub Lost { get; set; }
+        [Association("Twice")] public Spoke Twice { get; set; }
+    }
+
+    public abstract class SpokeRoot { [Association("HubSpokes")] public abstract Hub Hub { get; set; } }
+    public abstract class SpokeBase : SpokeRoot { [Association("HubSpokes")] public abstract override Hub Hub { get; set; } }
+
+    public class Spoke : SpokeBase
+    {
+        public override Hub Hub { get; set; }
+        [Association("Twice")] public Hub A { get; set; }
+        [Association("Twice")] public Hub B { get; set; }
+    }
+
+    [Collection(SolmeTixCollection.Name)]
+    public class AssociationTests
+    {
+        [Fact]
+        public void EndRedeclaredOnAbstractChainFindsItsOppositeEnd()
+        {
+            var manager = ServiceLocator.Current.GetInstance<IAssociationManager>();
+            Assert.Equal(typeof(Hub).GetProperty("Spokes"), manager.GetAssociatedProperty(typeof(Spoke).GetProperty("Hub")));
+        }
+
+        [Theory]
+        [InlineData("Lost", "Association 'Lost' not found. Inspected type is 'Tests.SolmeTix.Actions.Hub'")]
+        [InlineData("Twice", "Dublicate association 'Twice' exception. Inspected type is 'Tests.SolmeTix.Actions.Spoke'")]
+        public void MissingOrDuplicateEndIsRefused(string property, string message)
+        {
+            var manager = ServiceLocator.Current.GetInstance<IAssociationManager>();
+            Assert.Equal(message, Assert.Throws<Exception>(() => manager.GetAssociatedProperty(typeof(Hub).GetProperty(property))).Message);
+        }
+    }
+}

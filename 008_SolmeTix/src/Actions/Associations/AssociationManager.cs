@@ -137,7 +137,7 @@ namespace SolmeTix.Actions.Associations
                 // stops if parent property owner is null
                 while (currentProperty != null)
                 {
-                    myProperties = property.ExtractAttributes<AssociationAttribute>(AttributeImplementation.SelfAttributes);
+                    myProperties = currentProperty.ExtractAttributes<AssociationAttribute>(AttributeImplementation.SelfAttributes);
                     if (myProperties.Count() == 1)
                     {
                         foundedProperty = myProperties.ElementAt(0);
