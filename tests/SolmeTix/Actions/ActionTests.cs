@@ -54,17 +54,22 @@ namespace Tests.SolmeTix.Actions
             var o = new Order();
             var a = ActionManager.GetAction<ISetPropertyAction<Order, int>>("Qty");
             ActionInterceptor<SetPropertyActionArgs<Order, int>, bool> twice = (x, inner) => inner(new SetPropertyActionArgs<Order, int>(x.Owner, x.Value * 2));
+            ActionInterceptor<SetPropertyActionArgs<Order, int>, bool> plus = (x, inner) => inner(new SetPropertyActionArgs<Order, int>(x.Owner, x.Value + 1));
             a.AddInterceptor(twice, 1);
+            a.AddInterceptor(plus, 5);
             try
             {
-                o.Qty = 5;
-                Assert.Equal(10, o.Qty);
-                CommandManager.Undo();
-                Assert.Equal(0, o.Qty);
-                CommandManager.Redo();
-                Assert.Equal(10, o.Qty);
+                Assert.True(a.Execute(new SetPropertyActionArgs<Order, int>(o, 5)));
+                Assert.Equal(12, o.Qty);
+                Assert.False(a.Execute(new SetPropertyActionArgs<Order, int>(o, 12)));
+                Assert.Throws<ArgumentNullException>(() => a.AddInterceptor(null, 0));
             }
-            finally { a.RemoveInterceptor(twice); }
+            finally { a.RemoveInterceptor(twice); a.RemoveInterceptor(plus); }
+            o.Qty = 3;
+            CommandManager.Undo();
+            Assert.Equal(12, o.Qty);
+            CommandManager.Redo();
+            Assert.Equal(3, o.Qty);
         }
     
         [Fact]
