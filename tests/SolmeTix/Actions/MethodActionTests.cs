@@ -16,6 +16,7 @@ namespace Tests.SolmeTix.Actions
     public interface IShape
     {
         int Size { get; set; }
+        IList<string> Marks { get; set; }
     }
 
     /// <summary>
@@ -68,6 +69,25 @@ namespace Tests.SolmeTix.Actions
         protected override string Intercept(Shape instance) { return "[" + Invoke() + "]"; }
     }
 
+    /// <summary>
+    /// Exported tuners aimed at IShape members; they reach Shape's actions through TunerWrapper.
+    /// </summary>
+    public class ShapeSizeTuner : SetPropertyActionTuner<IShape, int>
+    {
+        protected override void Tune(ISetPropertyAction<IShape, int> action, IActionManager actionManager)
+        {
+            action.AddInterceptor((x, inner) => inner(new SetPropertyActionArgs<IShape, int>(x.Owner, Math.Abs(x.Value))), 0);
+        }
+    }
+
+    public class ShapeMarksTuner : AddItemActionTuner<IShape, string>
+    {
+        protected override void Tune(IAddCollectionItemAction<IShape, string> action, IActionManager actionManager)
+        {
+            action.AddInterceptor((x, inner) => inner(new ChangeCollectionActionArgs<IShape, string>(x.Collection, x.Index, x.Item.ToUpper())), 0);
+        }
+    }
+
     [Collection(SolmeTixCollection.Name)]
     public class MethodActionTests
     {
@@ -114,10 +134,20 @@ namespace Tests.SolmeTix.Actions
             Assert.Equal(4, ActionManager.GetAction<IGetPropertyAction<IShape, int>>("Size").Execute(sq));
             Assert.Equal(8, ActionManager.GetAction<IMethodCallAction<Square, int, int>>("Scale").Execute(new Pair<Square, int>(sq, 2)));
             Assert.Equal(3, ActionManager.GetAction<IMethodCallAction<Square, int, int, int>>("Sum").Execute(new Triple<Square, int, int>(sq, 1, 2)));
-            sq.Marks.Add("m");
-            Assert.True(ActionManager.GetAction<IRemoveCollectionItemAction<Square, string>>("Marks").Execute(new ChangeCollectionActionArgs<Square, string>((IAggregatedCollection<string>)sq.Marks, -1, "m")));
+            sq.Marks.Add("M");
+            Assert.True(ActionManager.GetAction<IRemoveCollectionItemAction<Square, string>>("Marks").Execute(new ChangeCollectionActionArgs<Square, string>((IAggregatedCollection<string>)sq.Marks, -1, "M")));
             Assert.Empty(sq.Marks);
             Assert.Equal(6, ActionManager.GetAction<IMethodCallAction<Square, int, int, int, int>>("Add3").Execute(new Quad<Square, int, int, int>(sq, 1, 2, 3)));
+        }
+
+        [Fact]
+        public void ExportedTunersForInterfaceReachConcreteActions()
+        {
+            var s = new Square();
+            s.Size = -5;
+            s.Marks.Add("x");
+            Assert.Equal(5, s.Size);
+            Assert.Equal(new[] { "X" }, s.Marks);
         }
     }
 }

@@ -28,15 +28,15 @@ namespace SolmeTix.Actions.Collections
         }
 
         /// <summary>
-        /// Rebuilds the args as I-typed for the outer interceptor, but inner receives the original
-        /// args, so any args the interceptor passes on are ignored.
+        /// Rebuilds the args as I-typed for the outer interceptor, and the args it passes on as
+        /// T-typed for inner.
         /// </summary>
         public void AddInterceptor(ActionInterceptor<ChangeCollectionActionArgs<I, P>, bool> interceptor, int priority)
         {
             _action.AddInterceptor(
                 (args, inner) => interceptor(
                     new ChangeCollectionActionArgs<I, P>(args.Collection, args.Index, args.Item),
-                    x => inner(args)
+                    x => inner(new ChangeCollectionActionArgs<T, P>(x.Collection, x.Index, x.Item))
                     ),
                 priority
             );
