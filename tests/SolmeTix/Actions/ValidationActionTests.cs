@@ -34,7 +34,7 @@ namespace Tests.SolmeTix.Actions
         {
             var container = Type<IServiceContainer>.GetInstance();
             var saved = ServiceLocator.Current.GetInstance<IRuleSetProvider>();
-            container.RegisterInstance<IRuleSetProvider>(new WorkingRuleSetProvider());
+            container.RegisterInstance<IRuleSetProvider>(new RuleSetProvider());
             try
             {
                 var a = new Account();
