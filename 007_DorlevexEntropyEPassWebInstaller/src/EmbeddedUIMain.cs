@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.IO;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.ServiceModel;
 using Dorlevex.Entropy.EPass.WebInstaller.ViewModel.Messages;
@@ -59,6 +60,11 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             // A finished download advances the wizard as if the user had pressed Next, moving from
             // DownloadProgress to Finish.
             Type<DownloadCompletedMessage>.GetInstance().Subscribe(o => NextCommand.Execute(null));
+        }
+
+        private static PropertyInfo GetProperty<TProperty>(Expression<Func<EmbeddedUIMain, TProperty>> propertyExpression)
+        {
+            return Type<EmbeddedUIMain>.GetProperty(propertyExpression);
         }
 
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq.Expressions;
+using System.Reflection;
 using System.Windows.Input;
 using Dorlevex.Entropy.Client.Transport.WCF;
 using Dorlevex.Entropy.EPass.WebInstaller.ViewModel.Messages;
@@ -43,6 +45,12 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             DestinationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Dorlevex", "EPass");
             Controller = new SettingsController(this);
         }
+
+        private static PropertyInfo GetProperty<TProperty>(Expression<Func<Settings, TProperty>> propertyExpression)
+        {
+            return Type<Settings>.GetProperty(propertyExpression);
+        }
+
         public SettingsController Controller
         {
             get { return _controller; }
