@@ -10,7 +10,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
     /// </summary>
     public class ShellLink
     {
-        private const int HasLinkInfo = 0x2, HasName = 0x4, HasWorkingDir = 0x10, HasIconLocation = 0x40;
+        private const int HasLinkInfo = 0x2, HasName = 0x4, HasWorkingDir = 0x10, HasIconLocation = 0x40, IsUnicode = 0x80;
 
         public string Target { get; set; }
         public string WorkingDirectory { get; set; }
@@ -24,7 +24,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
         /// <param name="path">путь к файлу ярлыка</param>
         public void Save(string path)
         {
-            var flags = HasLinkInfo | (string.IsNullOrEmpty(Description) ? 0 : HasName)
+            var flags = HasLinkInfo | IsUnicode | (string.IsNullOrEmpty(Description) ? 0 : HasName)
                 | (string.IsNullOrEmpty(WorkingDirectory) ? 0 : HasWorkingDir) | (string.IsNullOrEmpty(IconPath) ? 0 : HasIconLocation);
             using (var writer = new BinaryWriter(File.Create(path)))
             {

@@ -231,6 +231,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                                     }
                                     stream.Write(buffer, 0, readBytes);
                                 }
+                                response.Close();
                                 stream.Position = 0;
 
                                 string fileHash = BitConverter.ToString(md5.ComputeHash(stream));
