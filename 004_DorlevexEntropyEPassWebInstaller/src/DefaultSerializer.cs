@@ -108,7 +108,8 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
             }
             else
             {
-                result = xmlSerializer.Deserialize(CreateSafeReader(stream));
+                // Only this record's bytes: the XML reader would read on into the next record.
+                result = xmlSerializer.Deserialize(CreateSafeReader(new MemoryStream(stream.ToArray(), (int)stream.Position, (int)(position + actualLength - stream.Position))));
             }
 
             // Skips to the end of the record by its stored length, so records can be read one

@@ -169,7 +169,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                 return;
             }
 
-            string tempFolder = Path.GetTempPath();
+            string tempFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             if (!Directory.Exists(tempFolder))
             {
                 Directory.CreateDirectory(tempFolder);
@@ -366,7 +366,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             }
             if (Directory.Exists(tempFolder))
             {
-                Directory.Delete(tempFolder);
+                Directory.Delete(tempFolder, true);
             }
         }
 

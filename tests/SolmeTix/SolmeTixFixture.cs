@@ -23,6 +23,7 @@ namespace Tests
         {
             typeof(CommonBootstrapper).Assembly,
             typeof(SolmeTixFixture).Assembly,
+            typeof(Dorlevex.Entropy.EPass.WebInstaller.ViewModel.EmbeddedUIMain).Assembly,
         };
 
         private static readonly Lazy<string> _folder = new Lazy<string>(() =>
