@@ -169,7 +169,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                 return;
             }
 
-            string tempFolder = Path.GetTempPath();
+            string tempFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             if (!Directory.Exists(tempFolder))
             {
                 Directory.CreateDirectory(tempFolder);
@@ -231,6 +231,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                                     }
                                     stream.Write(buffer, 0, readBytes);
                                 }
+                                response.Close();
                                 stream.Position = 0;
 
                                 string fileHash = BitConverter.ToString(md5.ComputeHash(stream));
@@ -365,7 +366,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             }
             if (Directory.Exists(tempFolder))
             {
-                Directory.Delete(tempFolder);
+                Directory.Delete(tempFolder, true);
             }
         }
 
