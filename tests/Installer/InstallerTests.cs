@@ -121,16 +121,5 @@ namespace Tests.Installer
                 Assert.Equal(stream.Length, stream.Position);
             }
         }
-
-        [Fact]
-        public void PipelineVariantGetsFileListThroughTransportClient()
-        {
-            var certificate = new ClientCertificateInfo(CertificateHelper.TryLoadCertificate(_fixture.PfxPath, InstallerFixture.Password));
-
-            var files = new WCFHelper(certificate, new ClientProxyParameters()).Communicate<object, string[]>("Dorlevex.Entropy.Shared.Core.Commands.GetFileListCommand", null);
-
-            // Whichever replacement server the endpoint points at serves readme.txt with this text.
-            Assert.Contains("readme.txt:" + UpdateHelper.LoadFile(Path.Combine(_fixture.Served, "readme.txt"), "").Hash, files);
-        }
     }
 }

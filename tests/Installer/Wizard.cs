@@ -1,16 +1,14 @@
 extern alias EntropyServerStub;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
-using System.ServiceModel.Configuration;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Dorlevex.Entropy.EPass.WebInstaller.ViewModel;
 using Dorlevex.Entropy.EPass.WebInstaller.ViewModel.Messages;
+using Tests.Transport;
 using EntropyServer = EntropyServerStub::Dorlevex.Entropy.Stubs.EntropyServer;
 
 namespace Tests.Installer
@@ -41,17 +39,13 @@ namespace Tests.Installer
             Directory.CreateDirectory(Path.Combine(Served, "many"));
             for (var i = 0; i < 40; i++)
                 File.WriteAllText(Path.Combine(Served, "many", i + ".txt"), i.ToString());
-            Server = new EntropyServer(Served, FreePort(), FreePort());
+            Server = new EntropyServer(Served, EntropyServerFixture.FreePort(), EntropyServerFixture.FreePort());
             Server.Start();
 
             // The DLL's folder may be a shadow copy of the output, which holds the built EmbeddedUI.config.
             var assembly = typeof(EmbeddedUIMain).Assembly;
             var config = File.ReadAllText(Path.Combine(Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath), "EmbeddedUI.config"));
             File.WriteAllText(Path.Combine(Path.GetDirectoryName(assembly.Location), "EmbeddedUI.config"), Regex.Replace(config, @"http://127\.0\.0\.1:\d+/ws/CoreService", Server.WsAddress));
-            // The test assembly's own endpoint (WCFTransportClient) only if no other test has pointed it at its server yet.
-            var endpoint = ((ClientSection)ConfigurationManager.GetSection("system.serviceModel/client")).Endpoints[0];
-            if (endpoint.Address.Port == 1)
-                endpoint.Address = new Uri(Server.Address);
 
             PfxPath = Path.Combine(Temp, "client.pfx");
             File.WriteAllBytes(PfxPath, TestCertificates.Issued.Export(X509ContentType.Pfx, Password));
@@ -63,15 +57,6 @@ namespace Tests.Installer
         public string NewPath()
         {
             return Path.Combine(Temp, Guid.NewGuid().ToString("N"));
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()
@@ -117,10 +102,10 @@ namespace Tests.Installer
 
         public Wizard(string folder, string certificate)
         {
-            // Earlier tests' wizards hold weak subscriptions to DownloadCompletedMessage: let them go.
-            _current = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
+            // Earlier tests' wizards still step on DownloadCompletedMessage while they live: their
+            // Next does nothing from now on.
+            if (_current != null)
+                typeof(EmbeddedUIMain).GetProperty("NextCommand").SetValue(_current.Main, new RelayCommand(o => { }));
             Folder = folder;
             Certificate = certificate;
             _current = this;

@@ -8,16 +8,10 @@ using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Configuration;
 using Dorlevex.Entropy.Client.Transport.WCF;
+using Dorlevex.Entropy.EPass.WebInstaller.Model;
 using Dorlevex.Entropy.Shared.Transport.WCF;
 using Dorlevex.Utils;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
 using DefaultSerializer = EntropyServerStub::Dorlevex.Entropy.EPass.WebInstaller.Model.DefaultSerializer;
 using EntropyServer = EntropyServerStub::Dorlevex.Entropy.Stubs.EntropyServer;
@@ -47,8 +41,7 @@ namespace Tests.Transport
             ((ClientSection)ConfigurationManager.GetSection("system.serviceModel/client")).Endpoints[0].Address = new Uri(Server.Address);
 
             PfxPath = Path.Combine(_temp, "client.pfx");
-            var certificate = X509Helper.MakeCertificate(MakeAuthority(), new X509CertificateParameters("Client"));
-            File.WriteAllBytes(PfxPath, certificate.Export(X509ContentType.Pfx, PfxPassword));
+            File.WriteAllBytes(PfxPath, TestCertificates.Issued.Export(X509ContentType.Pfx, PfxPassword));
         }
 
         public ClientCertificateInfo LoadCertificate()
@@ -57,36 +50,13 @@ namespace Tests.Transport
                 return new ClientCertificateInfo(new Pkcs12Store(stream, PfxPassword.ToCharArray()));
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        private static X509Certificate2 MakeAuthority()
-        {
-            var generator = new RsaKeyPairGenerator();
-            generator.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
-            var keys = generator.GenerateKeyPair();
-            var name = new X509Name("CN=Test CA");
-            var certificateGenerator = new X509V3CertificateGenerator();
-            certificateGenerator.SetSerialNumber(BigInteger.One);
-            certificateGenerator.SetIssuerDN(name);
-            certificateGenerator.SetSubjectDN(name);
-            certificateGenerator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-            certificateGenerator.SetNotAfter(DateTime.UtcNow.AddDays(1));
-            certificateGenerator.SetPublicKey(keys.Public);
-            var entry = new X509CertificateEntry(certificateGenerator.Generate(new Asn1SignatureFactory("SHA256WithRSA", keys.Private)));
-            var store = new Pkcs12Store();
-            store.SetKeyEntry("ca", new AsymmetricKeyEntry(keys.Private), new[] { entry });
-            using (var ms = new MemoryStream())
-            {
-                store.Save(ms, PfxPassword.ToCharArray(), new SecureRandom());
-                return new X509Certificate2(ms.ToArray(), PfxPassword, X509KeyStorageFlags.Exportable);
-            }
         }
 
         public void Dispose()
@@ -155,6 +125,16 @@ namespace Tests.Transport
 
             transport.Close();
             Assert.Equal(CommunicationState.Closed, transport.State);
+        }
+
+        [Fact]
+        public void InstallerPipelineVariantGetsFileListThroughTransportClient()
+        {
+            var certificate = new ClientCertificateInfo(CertificateHelper.TryLoadCertificate(_fixture.PfxPath, EntropyServerFixture.PfxPassword));
+
+            var files = new WCFHelper(certificate, new ClientProxyParameters()).Communicate<object, string[]>(GetFileList, null);
+
+            Assert.Equal(new[] { _fixture.Server.HttpAddress, "readme.txt:" + UpdateHelper.LoadFile(Path.Combine(_fixture.Folder, "readme.txt"), "").Hash }, files);
         }
 
         [Fact]

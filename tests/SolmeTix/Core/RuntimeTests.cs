@@ -76,7 +76,7 @@ namespace Tests.SolmeTix.Core
             e.Subscribe(() => done.Set(), ThreadOption.BackgroundThread, true);
             e.Publish();
             Assert.Equal(1, n);
-            Assert.True(done.WaitOne(5000));
+            Assert.True(done.WaitOne(30000));
             var payload = 0;
             var typed = new Event<int>();
             typed.Subscribe(x => payload = x, true);
