@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SolmeTix;
 using SolmeTix.Actions;
 using SolmeTix.Actions.PropertyAccess;
@@ -11,7 +12,7 @@ namespace Tests.SolmeTix.Actions
     public class Account
     {
         static readonly Property<Account, int> BalanceProperty = new Property<Account, int>(o => o.balance, (o, v) => o.balance = v, "Balance");
-        int balance;
+        internal int balance;
         public int Balance { get { return BalanceProperty.GetValue(this); } set { BalanceProperty.SetValue(this, value); } }
     }
 
@@ -46,6 +47,9 @@ namespace Tests.SolmeTix.Actions
                 Assert.Throws<InvalidOperationException>(() => a.Balance = 13);
                 a.Balance = 5;
                 Assert.Equal(5, a.Balance);
+                Assert.True(a.Validate().IsValid);
+                a.balance = -1;
+                Assert.Equal(new[] { "Balance" }, a.Validate().PropertyValidationResults.Select(r => r.PropertyName));
             }
             finally { container.RegisterInstance(saved); }
         }
