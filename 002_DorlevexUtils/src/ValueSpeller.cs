@@ -29,7 +29,7 @@ namespace Dorlevex.Utils
         ///<returns> Сумма в денежном выражении. </returns>
         public static StringBuilder SpelledOut(double value, Currency currency, StringBuilder result)
         {
-            double целая = Math.Floor(value);
+            double целая = Math.Floor(Math.Round(value*100)/100);
 
             uint дробная = ((uint) Math.Round(value*100) - (uint) (целая*100));
 

@@ -14,6 +14,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
+using Org.BouncyCastle.X509.Extension;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace Dorlevex.Utils
@@ -129,9 +130,9 @@ namespace Dorlevex.Utils
         {
             var result = new X509CertificateParameters(String.Empty);
             var extensions = cert.GetNonCriticalExtensionOids();
-            if (extensions.Contains("0.0"))
-                result.AdditianalParameters =
-                    cert.GetExtensionValue(new DerObjectIdentifier("0.0")).GetOctets();
+            if (extensions != null && extensions.Contains("0.0"))
+                result.AdditianalParameters = ((Asn1OctetString)X509ExtensionUtilities.FromExtensionValue(
+                    cert.GetExtensionValue(new DerObjectIdentifier("0.0")))).GetOctets();
 
             result.IssuedTo =
                 cert.SubjectDN.GetValueList(new DerObjectIdentifier(X509Name.CN.Id)).Cast<string>().FirstOrDefault();

@@ -38,9 +38,10 @@ namespace Tests
         }
 
         [Fact]
-        public void DoubleSumIsSpelledInCapitals()
+        public void DoubleSumIsSpelledWithKopecksRoundedFirst()
         {
             Assert.Equal("ОДИН РУБЛЬ 29 КОПЕЕК", Currency.Rouble.SpelledOut(1.29, CapitalLetterStrategy.AllLetter));
+            Assert.Equal("два рубля 00 копеек", Currency.Rouble.SpelledOut(1.999));
         }
 
         [Theory]

@@ -27,6 +27,18 @@ namespace Tests
         }
 
         [Fact]
+        public void GetParametersReadsBackWhatMakeCertificateWasGiven()
+        {
+            var plain = X509Helper.GetParameters(TestCertificates.Issued);
+            Assert.Equal("Ivan", plain.IssuedTo);
+            Assert.Null(plain.AdditianalParameters);
+
+            var extra = new byte[] { 0x30, 0x03, 0x02, 0x01, 0x07 };
+            var cert = X509Helper.MakeCertificate(TestCertificates.Ca, new X509CertificateParameters("Petr") { AdditianalParameters = extra });
+            Assert.Equal(extra, X509Helper.GetParameters(cert).AdditianalParameters);
+        }
+
+        [Fact]
         public void MakeCertificateRefusesNullArguments()
         {
             Assert.Throws<ArgumentNullException>(() => X509Helper.MakeCertificate(null, new X509CertificateParameters("x")));
