@@ -211,7 +211,7 @@ namespace SolmeTix.Container
 
 			if (serviceType.Is(typeof(Delegate)))
 			{
-				return exports.Select((export) => ((ExportedDelegate)export.Value).CreateDelegate(serviceType));
+				return exports.Select((export) => export.Value is ExportedDelegate ? ((ExportedDelegate)export.Value).CreateDelegate(serviceType) : export.Value);
 			}
 
 			return exports.Select((export) => export.Value);

@@ -80,6 +80,8 @@ namespace Tests.SolmeTix.Core
             Assert.Equal(2, Type<ICorePlugin>.GetAllInstances().Count());
             ICoreGreeting greeting;
             Assert.True(ServiceLocator.Current.TryGetInstance(out greeting));
+            ICorePlugin plugin;
+            Assert.False(ServiceLocator.Current.TryGetInstance(out plugin));
         }
 
         [Fact]
@@ -97,6 +99,7 @@ namespace Tests.SolmeTix.Core
             var child = Type<IServiceContainer>.GetInstance().CreateChildContainer();
             child.RegisterInstance<Func<int>>(() => 7);
             Assert.Equal(7, child.GetInstance<Func<int>>()());
+            Assert.Equal(7, ((Func<int>)child.GetAllInstances(typeof(Func<int>)).Single())());
         }
     }
 

@@ -54,7 +54,7 @@ namespace System
             try
             {
                 service = (T) serviceLocator.GetInstance(typeof (T), key);
-                return true;
+                return service != null;
             }
             catch
             {
