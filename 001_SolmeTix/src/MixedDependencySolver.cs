@@ -75,7 +75,7 @@ internal class MixedDependencySolver : IDependencySolver
                         int prevPriority = prioritized[i].Item2;
                         for (i = prev; (i < prioritized.Count) && (prevPriority == prioritized[i].Item2); i++)
                         {
-                            for (int j = 0; j <= prevIndex; j++)
+                            for (int j = 0; j < prev; j++)
                             {
                                 // When either side has priority 0, the link is skipped if the
                                 // reverse dependency already exists, so explicit ordering wins
@@ -125,13 +125,14 @@ internal class MixedDependencySolver : IDependencySolver
         }
 
         /// <summary>
-        /// Walks the dependency chain recursively, so a cycle already in the matrix would recurse
-        /// without end.
+        /// Walks the dependency chain recursively, each name once, so a cycle already in the matrix
+        /// is left for Solve to refuse.
         /// </summary>
-        public bool ConatinsDependency(string dependentItem, string item)
+        public bool ConatinsDependency(string dependentItem, string item, HashSet<string> visited = null)
         {
             var dependencies = dependencyMatrix.FindOrDefault(item);
-            if (dependencies == null)
+            visited = visited ?? new HashSet<string>();
+            if (dependencies == null || !visited.Add(item))
             {
                 return false;
             }
@@ -146,7 +147,7 @@ internal class MixedDependencySolver : IDependencySolver
 
             foreach (var dependency in dependencies)
             {
-                if (ConatinsDependency(dependentItem, dependency))
+                if (ConatinsDependency(dependentItem, dependency, visited))
                 {
                     return true;
                 }

@@ -18,7 +18,13 @@ namespace Tests.SolmeTix.Core
     [Module("Core.C2", OnDemand = true), ModuleDependency("Core.C1")] public class CoreC2 : IModule { public void Initialize() { CoreModules.Log.Add("C2"); } }
     [Module("Core.U", OnDemand = true), ModuleDependency("Core.Missing")] public class CoreU : IModule { public void Initialize() { CoreModules.Log.Add("U"); } }
 
-    public class CoreCounter { public int Count; public void Increment() { Count++; } }
+    public class CoreCounter
+    {
+        public static int StaticCount;
+        public int Count;
+        public void Increment() { Count++; }
+        public static void IncrementStatic() { StaticCount++; }
+    }
 
     public class CoreItem : IDependencyOrdered
     {
@@ -29,6 +35,11 @@ namespace Tests.SolmeTix.Core
     }
     public class CorePlain { }
     public class CorePrio : IPriorityOrdered { public int Priority { get; set; } }
+    public class CorePrioItem : CoreItem, IPriorityOrdered
+    {
+        public CorePrioItem(int priority, string name, params string[] after) : base(name, after) { Priority = priority; }
+        public int Priority { get; set; }
+    }
 
     [Collection(SolmeTixCollection.Name)]
     public class RuntimeTests
@@ -88,13 +99,16 @@ namespace Tests.SolmeTix.Core
         public void WeakSubscriberIsCalledAfterGcWhileItsTargetLives()
         {
             var counter = new CoreCounter();
+            var statics = CoreCounter.StaticCount;
             var e = new Event();
             e.Subscribe(counter.Increment);
+            e.Subscribe(CoreCounter.IncrementStatic);
             GC.Collect();
             GC.WaitForPendingFinalizers();
             GC.Collect();
             e.Publish();
             Assert.Equal(1, counter.Count);
+            Assert.Equal(statics + 1, CoreCounter.StaticCount);
         }
 
         [Fact]
@@ -114,6 +128,8 @@ namespace Tests.SolmeTix.Core
             Assert.Equal(new[] { "y", "x", "z" }, items.SolveDependencies(i => i.Name).Select(i => i.Name));
             var prio = new[] { new CorePrio { Priority = 5 }, new CorePrio { Priority = -1 } };
             Assert.Equal(new[] { -1, 5 }, prio.SolveDependencies().Select(p => p.Priority));
+            var groups = new[] { new CorePrioItem(0, "a"), new CorePrioItem(0, "b"), new CorePrioItem(5, "c") };
+            Assert.Equal("c", groups.SolveDependencies(i => i.Name).Last().Name);
         }
 
         [Fact]
@@ -136,6 +152,14 @@ namespace Tests.SolmeTix.Core
             var items = new[] { new CoreItem("x", "nothing") };
             var ex = Assert.Throws<Exception>(() => items.SolveDependencies(i => i.Name).ToArray());
             Assert.Equal("Обнаружена зависимость от несуществующего объекта.", ex.Message);
+        }
+
+        [Fact]
+        public void CycleAmongPrioritizedItemsThrows()
+        {
+            var items = new[] { new CorePrioItem(0, "a"), new CorePrioItem(0, "b", "m", "c"), new CorePrioItem(0, "c", "b"), new CorePrioItem(5, "m") };
+            var ex = Assert.Throws<Exception>(() => items.SolveDependencies(i => i.Name).ToArray());
+            Assert.Equal("Обнаружена циклическая зависимость.", ex.Message);
         }
     }
 }

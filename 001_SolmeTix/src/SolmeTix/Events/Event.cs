@@ -40,11 +40,11 @@ namespace SolmeTix.Events
 			Action<EmptyArgs> castAction = x => action();
 			Predicate<EmptyArgs> castFilter = x => filter();
 
-			// The wrappers are kept alive as long as the subscriber's target, so a weak
-			// subscription is lost only with its target.
-			if ( !keepSubscriberReferenceAlive && action.Target != null )
+			// The wrappers are kept alive as long as the subscriber's target (this event for a
+			// static method), so a weak subscription is lost only with its target.
+			if ( !keepSubscriberReferenceAlive )
 				lock ( _wrappers )
-					_wrappers.GetOrCreateValue( action.Target ).Add( castAction );
+					_wrappers.GetOrCreateValue( action.Target ?? this ).Add( castAction );
 
 			IDelegateReference actionReference =
 				new DelegateReference( castAction, keepSubscriberReferenceAlive );
