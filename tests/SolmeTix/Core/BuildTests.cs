@@ -12,6 +12,7 @@ using Xunit;
 namespace Tests.SolmeTix.Core
 {
     public class CoreCfg { public readonly List<string> Log = new List<string>(); }
+    public class CoreWideCfg : CoreCfg { }
     public class CoreReg { public readonly List<string> Log = new List<string>(); }
     public class CoreCfgConvention : Convention<CoreCfg> { public override void Apply(CoreCfg config) { config.Log.Add("conv"); } }
     public class CoreFluent : IFluentConfiguration
@@ -69,9 +70,11 @@ namespace Tests.SolmeTix.Core
         [Fact]
         public void ConventionsRunByPriority()
         {
-            var cfg = new CoreCfg();
-            Type<IConventionService>.GetInstance().ApllyTo(cfg);
-            Assert.Equal(new[] { "fluent", "conv" }, cfg.Log);
+            foreach (var cfg in new[] { new CoreCfg(), new CoreWideCfg() })
+            {
+                Type<IConventionService>.GetInstance().ApllyTo(cfg);
+                Assert.Equal(new[] { "fluent", "conv" }, cfg.Log);
+            }
         }
 
         [Fact]

@@ -100,7 +100,7 @@ namespace SolmeTix.Conventions
 				// for every list; their Apply decides.
 				var paramType = convention.GetType().GetGenericArgument(typeof(Convention<>));
 				if (paramType != null 
-					&& !paramType.Is(ParamType))
+					&& !ParamType.Is(paramType))
 				{
 					return;
 				}

@@ -24,7 +24,7 @@ namespace SolmeTix.Utils
 		}
 
 		/// <summary>
-		/// Each call resolves IContentBuilderService again through Service&lt;T&gt;.
+		/// Each call resolves IContentBuilderService again through Type&lt;T&gt;.
 		/// </summary>
 		public static void Build( string context, object node, params object[] args )
 		{
