@@ -72,9 +72,8 @@ namespace SolmeTix.Entities
         public IRepository<ENTITY> Repository<ENTITY>(string dataStoreName)
         {
             var dataStore = _pm.GetDataStore(dataStoreName);
-            // Sessions opened by store name are not joined to an open transaction here, unlike
-            // those reached through GetSession.
             var session = _sessions.FindOrAdd(dataStoreName, () => dataStore.OpenSession());
+            AttachToTransaction(session);
             return new TransactionalRepository<ENTITY>(session.Repository<ENTITY>());
         }
 
@@ -92,8 +91,8 @@ namespace SolmeTix.Entities
         }
 
         /// <summary>
-        /// Nesting depth is counted here. Inner sessions are only begun lazily, when first used
-        /// inside a transaction.
+        /// Nesting depth is counted here. Each begin begins every open inner session; one opened
+        /// later is begun when first used inside a transaction.
         /// </summary>
         private int _trnNestingLevel;
         private HashSet<ITransactionable> _sessionsInTrn = new HashSet<ITransactionable>();
@@ -119,6 +118,8 @@ namespace SolmeTix.Entities
         void ITransactionable.BeginTransaction()
         {
             _trnNestingLevel++;
+            _sessionsInTrn.ForEach(session => session.BeginTransaction());
+            ForEachSession(AttachToTransaction);
         }
 
         void ITransactionable.CommitTransaction()

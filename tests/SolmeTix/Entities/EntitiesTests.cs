@@ -223,6 +223,21 @@ namespace Tests.SolmeTix.Entities
         }
 
         [Fact]
+        public void RepositoryTakenBeforeOrByStoreNameJoinsTransaction()
+        {
+            var session = (ICrossDataStoreSession)PersistentModel.OpenSession();
+            var customers = session.Repository<Customer>();
+            using (session.BeginTransaction())
+            {
+                customers.Add(new Customer());
+                session.Repository<Tag>(EntitiesMapper.Other).Add(new Tag());
+                session.SubmitChanges();
+            }
+            Assert.Equal(0, customers.Items.Count());
+            Assert.Equal(0, session.Repository<Tag>(EntitiesMapper.Other).Items.Count());
+        }
+
+        [Fact]
         public void UnitOfWorkSubmitsNestedWorkAndUndoes()
         {
             var a = new Customer { Name = "a" };
