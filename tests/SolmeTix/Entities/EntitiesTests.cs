@@ -238,6 +238,30 @@ namespace Tests.SolmeTix.Entities
         }
 
         [Fact]
+        public void InnerTransactionEndsOnlyItsOwnWork()
+        {
+            foreach (var session in new[] { PersistentModel.OpenSession(), PersistentModel.GetDataStore(EntitiesMapper.Mem).OpenSession() })
+            {
+                var count = Repository<Customer>.Count;
+                session.Repository<Customer>().Add(new Customer { Name = "Before" });
+                using (var outer = session.BeginTransaction())
+                {
+                    session.Repository<Customer>().Add(new Customer { Name = "Outer" });
+                    using (session.BeginTransaction())
+                        session.Repository<Customer>().Add(new Customer { Name = "Inner" });
+                    using (var inner = session.BeginTransaction())
+                    {
+                        session.Repository<Customer>().Add(new Customer { Name = "Kept" });
+                        inner.Commit();
+                    }
+                    Assert.Equal(count, Repository<Customer>.Count);
+                    outer.Commit();
+                }
+            }
+            Assert.Equal(new[] { "Before", "Before", "Kept", "Kept", "Outer", "Outer" }, Repository<Customer>.Items.Select(x => x.Name).OrderBy(x => x));
+        }
+
+        [Fact]
         public void UnitOfWorkSubmitsNestedWorkAndUndoes()
         {
             var a = new Customer { Name = "a" };

@@ -147,6 +147,7 @@ namespace SolmeTix.Entities.InMemory
 		void ITransactionable.BeginTransaction()
 		{
 			_transactionLevel++;
+			_savedChanges.Push(_changes.ToDictionary(x => x.Key, x => new Pair<HashSet<object>, HashSet<object>>(new HashSet<object>(Added(x)), new HashSet<object>(Removed(x)))));
 		}
 
 		void ITransactionable.CommitTransaction()
@@ -157,6 +158,7 @@ namespace SolmeTix.Entities.InMemory
 			}
 
 			_transactionLevel--;
+			_savedChanges.Pop();
 
 			// Nested commits only decrement the level; SubmitChanges returns early until the level
 			// reaches zero.
@@ -172,14 +174,18 @@ namespace SolmeTix.Entities.InMemory
 
 			_transactionLevel--;
 
-			// Discards every pending change, including those buffered before the outermost
-			// transaction began.
+			// Restores the changes pending when this transaction began.
 			_changes.Clear();
+			foreach (var pair in _savedChanges.Pop())
+			{
+				_changes.Add(pair.Key, pair.Value);
+			}
 		}
 
 		#endregion
 
 		int _transactionLevel;
+		readonly Stack<Dictionary<Type, Pair<HashSet<object>, HashSet<object>>>> _savedChanges = new Stack<Dictionary<Type, Pair<HashSet<object>, HashSet<object>>>>();
 
 		/// <summary>
 		/// Shared by all sessions: one provider per type turns a runtime Type into a call to the
