@@ -88,6 +88,36 @@ namespace Tests.SolmeTix.Actions
         }
     }
 
+    public interface IRuler { int Measure(int k); }
+    public abstract class RulerBase : IRuler { public abstract int Measure(int k); }
+
+    public class Ruler : RulerBase
+    {
+        public static readonly FuncMethod<Ruler, int, int> Measure1 = new FuncMethod<Ruler, int, int>((Func<Ruler, int, int>)Delegate.CreateDelegate(typeof(Func<Ruler, int, int>), typeof(Ruler).GetMethod("Measure")), null);
+        public override int Measure(int k) { return k * 10; }
+    }
+
+    public interface IGauge { int Level { get; set; } }
+
+    public class Gauge : IGauge
+    {
+        static readonly Property<Gauge, int> LevelProperty = new Property<Gauge, int>(o => o.level, (o, v) => o.level = v, "Level");
+        int level;
+        public int Level { get { return LevelProperty.GetValue(this); } set { LevelProperty.SetValue(this, value); } }
+        public Gauge Source;
+    }
+
+    /// <summary>
+    /// Reads a gauge's level from its source gauge, if it has one.
+    /// </summary>
+    public class GaugeSourceTuner : GetPropertyActionTuner<IGauge, int>
+    {
+        protected override void Tune(IGetPropertyAction<IGauge, int> action, IActionManager actionManager)
+        {
+            action.AddInterceptor((x, inner) => inner(((Gauge)x).Source ?? x), 0);
+        }
+    }
+
     [Collection(SolmeTixCollection.Name)]
     public class MethodActionTests
     {
@@ -148,6 +178,22 @@ namespace Tests.SolmeTix.Actions
             s.Marks.Add("x");
             Assert.Equal(5, s.Size);
             Assert.Equal(new[] { "X" }, s.Marks);
+        }
+
+        [Fact]
+        public void ExportedGetTunerPassesAnotherOwnerOn()
+        {
+            var source = new Gauge { Level = 4 };
+            Assert.Equal(4, new Gauge { Source = source }.Level);
+        }
+
+        [Fact]
+        public void MethodActionsForInterfaceOrBaseClassDispatchOnRuntimeType()
+        {
+            var r = new Ruler();
+            Assert.NotNull(Ruler.Measure1);
+            Assert.Equal(30, ActionManager.GetAction<IMethodCallAction<IRuler, int, int>>("Measure").Execute(new Pair<IRuler, int>(r, 3)));
+            Assert.Equal(40, ActionManager.GetAction<IMethodCallAction<RulerBase, int, int>>("Measure").Execute(new Pair<RulerBase, int>(r, 4)));
         }
     }
 }

@@ -6,7 +6,7 @@ namespace SolmeTix.Actions.CustomActions
 {
     /// <summary>
     /// Provider for methods taking two arguments and returning a result; the base class picks
-    /// between the built action and child-class forwarding.
+    /// between the built action, child-class forwarding and base-class dispatch.
     /// </summary>
     internal class MethodCallActionProvider<TYPE, ARG1, ARG2, RESULT> : MethodCallActionProvider<TYPE>
     {
@@ -23,12 +23,9 @@ namespace SolmeTix.Actions.CustomActions
             get { return typeof(MethodCallActionForChildClass<,,,>); }
         }
 
-        /// <summary>
-        /// Parent and child definitions both name the child-class action type.
-        /// </summary>
         protected override System.Type ParentActionDef
         {
-            get { return typeof(MethodCallActionForChildClass<,,,>); }
+            get { return typeof(MethodCallActionForBaseClass<,,,>); }
         }
 
         protected override System.Type ExpectedType

@@ -26,8 +26,7 @@ namespace SolmeTix.Actions.CustomActions
 
         protected override Type ParentActionDef
         {
-            // Returns the same generic definition as ChildActionDef.
-            get { return typeof(MethodCallActionForChildClass<,,>); }
+            get { return typeof(MethodCallActionForBaseClass<,,>); }
         }
 
         protected override Type ExpectedType

@@ -19,10 +19,6 @@ namespace SolmeTix.Actions.CustomActions
 			_func = func;
 		}
 
-		/// <summary>
-		/// Child and parent definitions are the same type, so derived and base classes both get the
-		/// forwarding action.
-		/// </summary>
 		protected override Type ChildActionDef
 		{
 			get { return typeof(MethodCallActionForChildClass<,>); }
@@ -30,7 +26,7 @@ namespace SolmeTix.Actions.CustomActions
 
 		protected override Type ParentActionDef
 		{
-			get { return typeof(MethodCallActionForChildClass<,>); }
+			get { return typeof(MethodCallActionForBaseClass<,>); }
 		}
 
 		protected override Type ExpectedType

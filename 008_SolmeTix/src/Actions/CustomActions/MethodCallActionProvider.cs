@@ -137,7 +137,7 @@ namespace SolmeTix.Actions.CustomActions
 
         protected override Type ParentActionDef
         {
-            get { return typeof(MethodCallActionForChildClass<, , , , >); }
+            get { return typeof(MethodCallActionForBaseClass<, , , , >); }
         }
     }
 }
