@@ -59,11 +59,10 @@ using System.Collections.Generic;
                     .Virtual()
                     .OfType(property.PropertyType)
                     .WithGetterBody(il => {
-                        // The getter returns the type's default: null for references, interfaces
-                        // and Nullable<T>, and a zeroed local for other value types.
+                        // The getter returns the type's default: null for references and
+                        // interfaces, and a zeroed local for value types, Nullable<T> included.
                         if (property.PropertyType.IsClass || 
-                            property.PropertyType.IsInterface || 
-                            property.PropertyType.Is(typeof(System.Nullable<>))) {
+                            property.PropertyType.IsInterface) {
                             il.Emit(OpCodes.Ldnull);
                         }
                         else if (property.PropertyType.IsValueType) {
