@@ -7,7 +7,8 @@ namespace SolmeTix.Proxy.Generators
     class ItemPropertyStartGenerator : BaseGenerator<MemberInfo, ProxyGenerationInfo>
     {
         /// <summary>
-        /// Only indexers whose name the base type does not already declare are handled here.
+        /// Only indexers whose name the base type does not already declare, or declares abstract,
+        /// are handled here; an abstract one comes through the base type's own indexer.
         /// </summary>
         public override bool CanBuild(MemberInfo memberInfo, ProxyGenerationInfo info)
         {
@@ -17,7 +18,8 @@ namespace SolmeTix.Proxy.Generators
             if (property.GetIndexParameters().Length == 0)
                 return false;
             // A name lookup on a type with overloaded indexers can throw AmbiguousMatchException.
-            if (info.BaseType.GetProperty(property.Name, AllInstanceMembers) != null)
+            var baseProperty = info.BaseType.GetProperty(property.Name, AllInstanceMembers);
+            if (baseProperty != null && (property.DeclaringType.IsInterface || !baseProperty.GetAccessors(true)[0].IsAbstract))
                 return false;
             return true;
         }
