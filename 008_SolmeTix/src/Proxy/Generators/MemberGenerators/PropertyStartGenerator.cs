@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Reflection;
 using SolmeTix.Utils;
 
@@ -7,15 +8,15 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators
     internal class PropertyStartGenerator : BaseGenerator<MemberInfo, ProxyGenerationInfo>
     {
         /// <summary>
-        /// Only non-indexed interface properties; indexers and class members are handled elsewhere.
+        /// Only non-indexed interface properties, and abstract class properties that no interface
+        /// declares; indexers and other class members are handled elsewhere.
         /// </summary>
         public override bool CanBuild(MemberInfo memberInfo, ProxyGenerationInfo info)
         {
-            if (!memberInfo.DeclaringType.IsInterface)
-                return false;
-
             var propertyInfo = memberInfo as PropertyInfo;
             if (propertyInfo == null)
+                return false;
+            if (!memberInfo.DeclaringType.IsInterface && (!propertyInfo.GetAccessors(true)[0].IsAbstract || info.Interfaces.Any(x => x.GetProperty(propertyInfo.Name) != null)))
                 return false;
             if (propertyInfo.GetIndexParameters().Length > 0)
                 return false;
