@@ -69,10 +69,10 @@ namespace SolmeTix.Proxy
             var aspectField = GenerateAspectField(typeBuilder, aspectType);
             var aspectProperty = GenerateAspectProperty(typeBuilder, aspectField);
 
-            // Interfaces the generated type already implements are left out, so the aspect only
-            // adds new members.
+            // Interfaces the base type already implements are left out, so the aspect only adds
+            // new members; one that a proxied interface merely declares is implemented here.
             var interfaces = (from i in aspectType.GetInterfaces()
-                              where !generationType.Is(i)
+                              where !typeBuilder.BaseType.Is(i)
                               select i).ToArray();
 
             foreach (var interfaceType in interfaces)
