@@ -18,6 +18,8 @@ namespace Tests.SolmeTix.Proxies
 
     [Entity] public interface ILine { int Qty { get; set; } }
 
+    [Entity] public interface IContact : INotifyPropertyChanged { string Mail { get; set; } }
+
     /// <summary>Exported through IActionTuner; the tuner wrapper hands it the proxy's Qty action seen as ILine.</summary>
     public class LineQtyTuner : SetPropertyActionTuner<ILine, int>
     {
@@ -127,6 +129,16 @@ namespace Tests.SolmeTix.Proxies
             l.Qty = 5;
             Assert.Equal(5, l.Qty);
             Assert.Equal(new[] { "set 5", "changed Qty" }, LineQtyTuner.Seen);
+        }
+
+        [Fact]
+        public void EntityInterfaceDeclaringNotificationIsNotified()
+        {
+            var c = Type<IContact>.Create.New();
+            string changed = null;
+            c.PropertyChanged += (s, e) => changed = e.PropertyName;
+            c.Mail = "m";
+            Assert.Equal("Mail", changed);
         }
 
         [Fact]

@@ -24,7 +24,12 @@ namespace Tests.SolmeTix.Proxies
 
     public sealed class SealedPerson { }
 
-    public interface IBag { string this[string key] { get; set; } [Calculated] long Total { get; } [Calculated] double Ratio { get; } }
+    public interface IBag { string this[string key] { get; set; } [Calculated] long Total { get; } [Calculated] double Ratio { get; } [Calculated] int? Maybe { get; } }
+
+    public interface ISheet { string this[int i] { get; set; } }
+    public abstract class Sheet : ISheet { public abstract string this[int i] { get; set; } }
+
+    [Entity] public abstract class Client { public abstract string Name { get; set; } }
 
     public interface ICounter { int Count { get; set; } }
 
@@ -56,6 +61,7 @@ namespace Tests.SolmeTix.Proxies
 
             var s = Type<Shape>.Create.New(x => x.Sides = 4);
             Assert.Equal("sides 4", s.Describe());
+            Assert.Equal("c", Type<Client>.Create.New(x => x.Name = "c").Name);
         }
 
         [Fact]
@@ -64,7 +70,9 @@ namespace Tests.SolmeTix.Proxies
             var b = Type<IBag>.Create.New();
             Assert.Equal(0L, b.Total);
             Assert.Equal(0.0, b.Ratio);
+            Assert.Null(b.Maybe);
             Assert.Throws<NotImplementedException>(() => b["k"]);
+            Assert.Throws<NotImplementedException>(() => Type<Sheet>.Create.New()[0]);
         }
 
         [Fact]
