@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using SolmeTix.Actions.Collections;
+using SolmeTix.Actions.CustomActions;
 using SolmeTix.Actions.PropertyAccess;
 using SolmeTix.Utils;
 
@@ -17,6 +18,7 @@ namespace SolmeTix.Actions
 		private static IEnumerable<IActionTuner> _setPropertyTuners;
 		private static IEnumerable<IActionTuner> _getPropertyTuners;
 		private static IEnumerable<IActionTuner> _changeCollectionTuners;
+		private static IEnumerable<IActionTuner> _methodCallTuners;
 
 		public static IEnumerable<IActionTuner> SetPropertyTuners
 		{
@@ -62,6 +64,21 @@ namespace SolmeTix.Actions
 						.ToArray();
 				}
 				return _changeCollectionTuners;
+			}
+		}
+
+		public static IEnumerable<IActionTuner> MethodCallTuners
+		{
+			get
+			{
+				if (_methodCallTuners == null)
+				{
+					_methodCallTuners = Type<CompositionContainer>.GetInstance()
+						.GetExportedValues<IActionTuner>()
+						.Where(x => x.GetType().Is(typeof(ActionTuner<>).MakeGenericType(typeof(ICustomAction<,>))))
+						.ToArray();
+				}
+				return _methodCallTuners;
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 
 using SolmeTix.Actions.Collections;
+using SolmeTix.Actions.CustomActions;
 using SolmeTix.Actions.PropertyAccess;
 
 namespace SolmeTix.Actions
@@ -16,6 +17,10 @@ namespace SolmeTix.Actions
             config.RegisterActionTuner(typeof(SetPropertyActionTunerWrapper<,>));
             config.RegisterActionTuner(typeof(GetPropertyActionTunerWrapper<,>));
             config.RegisterActionTuner(typeof(ChangeCollectionActionTunerWrapper<,>));
+            config.RegisterActionTuner(typeof(MethodCallActionTunerWrapper<,>));
+            config.RegisterActionTuner(typeof(MethodCallActionTunerWrapper<,,>));
+            config.RegisterActionTuner(typeof(MethodCallActionTunerWrapper<,,,>));
+            config.RegisterActionTuner(typeof(MethodCallActionTunerWrapper<,,,,>));
         }
     }
 }

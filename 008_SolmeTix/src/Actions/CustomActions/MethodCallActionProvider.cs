@@ -25,8 +25,9 @@ namespace SolmeTix.Actions.CustomActions
             this.method = method;
             this.name = name;
             // Signature types are stored with the return type last, and void becomes bool. For
-            // example, int Foo(string, DateTime) gives [string, DateTime, int].
-            var methodParameters = method.GetParameters();
+            // example, int Foo(string, DateTime) gives [string, DateTime, int]. A static helper, as a
+            // proxy hands over, takes the instance first; that parameter is left out.
+            var methodParameters = method.GetParameters().Skip(method.IsStatic ? 1 : 0).ToArray();
             parameters = new Type[methodParameters.Length + 1];
             for (int i = 0; i < methodParameters.Length; i++)
                 parameters[i] = methodParameters[i].ParameterType;
@@ -54,14 +55,15 @@ namespace SolmeTix.Actions.CustomActions
                 if (args[i] != parameters[i - 1])
                     return false;
 
-            return IsValidMethodName(method.Name, parameters, args[0]);
+            return IsValidMethodName(name, parameters, args[0]);
         }
 
         protected override Type GetExtraActionType(Type[] args)
         {
-            // Interfaces always get ParentActionDef. Concrete types always get ChildActionDef.
-            // Abstract types get ParentActionDef only when the method itself is abstract there.
-            if (IsBaseMethod(method.Name, parameters, args[0]))
+            // Interfaces and base types of TYPE always get ParentActionDef. Other concrete types get
+            // ChildActionDef, other abstract types ParentActionDef only when the method itself is
+            // abstract there.
+            if (typeof(TYPE).Is(args[0]) || IsBaseMethod(name, parameters, args[0]))
                 return ParentActionDef.MakeGenericType(args);
             else
                 return ChildActionDef.MakeGenericType(args);
@@ -70,7 +72,7 @@ namespace SolmeTix.Actions.CustomActions
         protected override IAction BuildExtraAction(Type actionType)
         {
             // Every generated action type must have a constructor that takes only the method name.
-            return (IAction)Activator.CreateInstance(actionType, new object[] { method.Name });
+            return (IAction)Activator.CreateInstance(actionType, new object[] { name });
         }
 
         private static bool IsBaseMethod(string methodName, Type[] paramTypes, Type objectType)
