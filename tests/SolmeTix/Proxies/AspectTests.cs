@@ -3,10 +3,12 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using SolmeTix;
 using SolmeTix.Actions;
+using SolmeTix.Actions.CustomActions;
 using SolmeTix.Actions.PropertyAccess;
 using SolmeTix.Aspects;
 using SolmeTix.Proxy;
 using SolmeTix.Proxy.Configuration;
+using SolmeTix.Utils;
 using Xunit;
 
 namespace Tests.SolmeTix.Proxies
@@ -28,6 +30,20 @@ namespace Tests.SolmeTix.Proxies
         {
             action.AddInterceptor((a, inner) => { Seen.Add("set " + a.Value); return inner(a); }, 0);
         }
+    }
+
+    public interface IMeter { int Twice(int k); }
+    public abstract class MeterBase : IMeter { public virtual int Twice(int k) { return 2 * k; } }
+
+    /// <summary>Exported interceptors for the proxied class and its interface; both see the proxy's calls.</summary>
+    public class MeterInterceptor : MethodCallInterceptor<IMeter, int, int>
+    {
+        protected override int Intercept(IMeter instance, int k) { return Invoke(k + 1); }
+    }
+
+    public class MeterBaseInterceptor : MethodCallInterceptor<MeterBase, int, int>
+    {
+        protected override int Intercept(MeterBase instance, int k) { return Invoke() * 10; }
     }
 
     public interface IAspected { string Name { get; set; } }
@@ -129,6 +145,15 @@ namespace Tests.SolmeTix.Proxies
             l.Qty = 5;
             Assert.Equal(5, l.Qty);
             Assert.Equal(new[] { "set 5", "changed Qty" }, LineQtyTuner.Seen);
+        }
+
+        [Fact]
+        public void MethodCallGoesThroughActions()
+        {
+            var m = Type<MeterBase>.Create.New();
+            Assert.Equal(80, m.Twice(3));
+            Assert.Equal(100, ActionManager.GetAction<IMethodCallAction<IMeter, int, int>>("Twice").Execute(new Pair<IMeter, int>(m, 4)));
+            Assert.Equal(120, ActionManager.GetAction<IMethodCallAction<MeterBase, int, int>>("Twice").Execute(new Pair<MeterBase, int>(m, 5)));
         }
 
         [Fact]
