@@ -83,7 +83,9 @@ namespace Tests.Installer
             var link = File.ReadAllBytes(Path.Combine(_fixture.Desktop, "E-Pass.lnk"));
             Assert.Equal(new Guid("00021401-0000-0000-C000-000000000046"), new Guid(link.Skip(4).Take(16).ToArray()));
             var localBasePath = 76 + BitConverter.ToInt32(link, 76 + 16);
-            Assert.Equal(Path.Combine(wizard.Folder, "EPass.exe") + "\0", Encoding.Default.GetString(link, localBasePath, Path.Combine(wizard.Folder, "EPass.exe").Length + 1));
+            var target = Path.Combine(wizard.Folder, "EPass.exe");
+            Assert.Equal(target + "\0", Encoding.Default.GetString(link, localBasePath, target.Length + 1));
+            Assert.True(File.Exists(target));
         }
 
         [Fact]

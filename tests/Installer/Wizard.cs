@@ -28,7 +28,7 @@ namespace Tests.Installer
         {
             Served = Path.Combine(Temp, "served");
             var random = new Random(1);
-            foreach (var file in new[] { "binary/EPass.exe", "binary/a.dll", "binary/b.dll", "data/big.bin" })
+            foreach (var file in new[] { "EPass.exe", "binary/a.dll", "binary/b.dll", "data/big.bin" })
             {
                 var bytes = new byte[20000];
                 random.NextBytes(bytes);
