@@ -366,7 +366,6 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             }
             if (Directory.Exists(tempFolder))
             {
-                Directory.Delete(tempFolder, true);
             }
         }
 
@@ -377,11 +376,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
 
         private void WorkerOnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Error != null)
-            {
-                Type<ShowErrorMessage>.GetInstance().Publish(e.Error.Message);
-            }
-            Type<DownloadCompletedMessage>.GetInstance().Publish(null);
+            Type<DownloadCompletedMessage>.GetInstance().Publish(e.Error == null ? null : e.Error.Message);
         }
 
         private bool CancelDownloadFilesCommandCanExecute(object o)

@@ -58,8 +58,8 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             Settings = new Settings();
 
             // A finished download advances the wizard as if the user had pressed Next, moving from
-            // DownloadProgress to Finish.
-            Type<DownloadCompletedMessage>.GetInstance().Subscribe(o => NextCommand.Execute(null));
+            // DownloadProgress to Finish; a failed one passes its error along.
+            Type<DownloadCompletedMessage>.GetInstance().Subscribe(o => NextCommand.Execute(o));
         }
 
         private static PropertyInfo GetProperty<TProperty>(Expression<Func<EmbeddedUIMain, TProperty>> propertyExpression)
@@ -278,7 +278,10 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                     // This forces WPF to query CanExecute again, so the Next button state
                     // refreshes after the page change.
                     CommandManager.InvalidateRequerySuggested();
-                    Type<ShowFinishMessage>.GetInstance().Publish(null);
+                    if (obj != null)
+                        EndWithException((string)obj);
+                    else
+                        Type<ShowFinishMessage>.GetInstance().Publish(null);
                     break;
 
                 case Pages.Finish:

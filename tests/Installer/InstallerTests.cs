@@ -89,6 +89,24 @@ namespace Tests.Installer
         }
 
         [Fact]
+        public void FailedDownloadFinishesWithItsErrorInstallsNothingAndLeavesNoShortcut()
+        {
+            File.Delete(Path.Combine(_fixture.Desktop, "E-Pass.lnk"));
+            var wizard = new Wizard(_fixture.NewPath(), _fixture.PfxPath);
+            wizard.OnShown = files => files.Files["missing.txt"] = "00";
+            wizard.Next(3);
+
+            Assert.True(wizard.Finished.WaitOne(TimeSpan.FromSeconds(60)));
+            wizard.Next(1);
+
+            Assert.Equal(new[] { "folder", "certificate", "progress", "Файл missing.txt не найден." }, wizard.Pages);
+            Assert.Empty(wizard.Messages);
+            Assert.False(Directory.Exists(wizard.Folder));
+            Assert.True(wizard.Closed);
+            Assert.False(File.Exists(Path.Combine(_fixture.Desktop, "E-Pass.lnk")));
+        }
+
+        [Fact]
         public void CancelDuringDownloadStopsItAndCloses()
         {
             var wizard = new Wizard(_fixture.NewPath(), _fixture.PfxPath);

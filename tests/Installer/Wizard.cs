@@ -80,7 +80,7 @@ namespace Tests.Installer
         public string Folder, Certificate, Password = InstallerFixture.Password, ProxyPort;
         public bool Answer = true, Closed;
         public int Progress;
-        public Action<DownloadFiles> OnProgress = files => { };
+        public Action<DownloadFiles> OnProgress = files => { }, OnShown = files => { };
 
         static Wizard()
         {
@@ -135,6 +135,7 @@ namespace Tests.Installer
             if (page == "progress")
             {
                 var files = (DownloadFiles)payload;
+                OnShown(files);
                 files.PropertyChanged += (sender, e) =>
                 {
                     Progress = Math.Max(Progress, files.CurrentProgress);

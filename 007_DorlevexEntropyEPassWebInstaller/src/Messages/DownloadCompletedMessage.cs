@@ -4,7 +4,7 @@ using SolmeTix.Events;
 namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel.Messages
 {
     /// <summary>
-    /// Published when the download ends; the main view model treats it as Next.
+    /// Published when the download ends, with the error text if it failed; the main view model treats it as Next.
     /// </summary>
     [Export]
     internal class DownloadCompletedMessage : Event<object>
