@@ -335,9 +335,11 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                     }
                     fromFileInfo.MoveTo(toFileInfo.FullName);
                 }
+                Directory.Delete(tempFolder, true);
             }
             catch (Exception)
             {
+                CancelDownloadFiles(tempFolder, downloadedFiles.Values);
                 throw;
             }
         }
@@ -366,6 +368,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             }
             if (Directory.Exists(tempFolder))
             {
+                Directory.Delete(tempFolder, true);
             }
         }
 

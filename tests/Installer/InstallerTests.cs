@@ -64,9 +64,16 @@ namespace Tests.Installer
             Assert.Null(wizard.Main.Settings.Certificate);
         }
 
+        /// <summary>The download's temp folders (the served files include many\).</summary>
+        private static string[] TempDownloads()
+        {
+            return Directory.GetDirectories(Path.GetTempPath()).Where(d => Directory.Exists(Path.Combine(d, "many"))).ToArray();
+        }
+
         [Fact]
         public void DownloadsEveryFileToFinishAndLeavesDesktopShortcutToEPass()
         {
+            var temp = TempDownloads();
             var wizard = new Wizard(Directory.CreateDirectory(_fixture.NewPath()).FullName, _fixture.PfxPath);
             wizard.Next(3);
 
@@ -74,6 +81,7 @@ namespace Tests.Installer
             Assert.True(SpinWait.SpinUntil(() => wizard.Progress == 100, 5000));
             Assert.Equal(new[] { "folder", "certificate", "progress", "finish" }, wizard.Pages);
             Assert.Equal(new[] { "Внимание." }, wizard.Messages);
+            Assert.Equal(temp, TempDownloads());
             foreach (var file in Directory.GetFiles(_fixture.Served, "*", SearchOption.AllDirectories))
                 Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(wizard.Folder + file.Substring(_fixture.Served.Length)));
 
@@ -91,6 +99,7 @@ namespace Tests.Installer
         [Fact]
         public void FailedDownloadFinishesWithItsErrorInstallsNothingAndLeavesNoShortcut()
         {
+            var temp = TempDownloads();
             File.Delete(Path.Combine(_fixture.Desktop, "E-Pass.lnk"));
             var wizard = new Wizard(_fixture.NewPath(), _fixture.PfxPath);
             wizard.OnShown = files => files.Files["missing.txt"] = "00";
@@ -104,6 +113,7 @@ namespace Tests.Installer
             Assert.False(Directory.Exists(wizard.Folder));
             Assert.True(wizard.Closed);
             Assert.False(File.Exists(Path.Combine(_fixture.Desktop, "E-Pass.lnk")));
+            Assert.Equal(temp, TempDownloads());
         }
 
         [Fact]
