@@ -22,6 +22,7 @@ namespace InstallerHost
             var shown = new AutoResetEvent(false);
             var closed = new ManualResetEvent(false);
             var downloading = false;
+            var failed = false;
             Type<ShowSelectFolderMessage>.GetInstance().Subscribe(o =>
             {
                 ((Settings)o).DestinationFolder = args[0];
@@ -64,6 +65,7 @@ namespace InstallerHost
             Type<ShowFinishMessage>.GetInstance().Subscribe(message =>
             {
                 Console.WriteLine(message ?? "Установка завершена.");
+                failed = message != null;
                 shown.Set();
             }, true);
 
@@ -76,7 +78,8 @@ namespace InstallerHost
                 if (!closed.WaitOne(0) && !shown.WaitOne(downloading ? Timeout.Infinite : 0))
                     return 1;
             }
-            return 0;
+            // The finish text is the error of an install that failed.
+            return failed ? 1 : 0;
         }
     }
 }
