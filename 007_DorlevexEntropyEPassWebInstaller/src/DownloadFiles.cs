@@ -335,9 +335,11 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                     }
                     fromFileInfo.MoveTo(toFileInfo.FullName);
                 }
+                Directory.Delete(tempFolder, true);
             }
             catch (Exception)
             {
+                CancelDownloadFiles(tempFolder, downloadedFiles.Values);
                 throw;
             }
         }
@@ -377,11 +379,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
 
         private void WorkerOnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Error != null)
-            {
-                Type<ShowErrorMessage>.GetInstance().Publish(e.Error.Message);
-            }
-            Type<DownloadCompletedMessage>.GetInstance().Publish(null);
+            Type<DownloadCompletedMessage>.GetInstance().Publish(e.Error == null ? null : e.Error.Message);
         }
 
         private bool CancelDownloadFilesCommandCanExecute(object o)
