@@ -26,7 +26,8 @@ namespace SolmeTix.Utils
 
     /// <summary>
     /// Same checks as the two-argument part, but exactly three arguments are required. Any mismatch
-    /// gives false instead of throwing, and null arguments reach CanBuild as null.
+    /// gives false instead of throwing, and null arguments reach CanBuild as null when the argument type
+    /// admits null; otherwise they give false.
     /// </summary>
     bool IBuildPartOld.CanBuild( object obj, params object[] args )
     {
@@ -45,9 +46,9 @@ namespace SolmeTix.Utils
         return false;
       }
 
-      if ( (args[0] != null && !(args[0] is ARG1)) 
-        || (args[1] != null && !(args[1] is ARG2))
-        || (args[2] != null && !(args[2] is ARG3)) )
+      if ( ((args[0] == null) ? (default(ARG1) != null) : !(args[0] is ARG1)) 
+        || ((args[1] == null) ? (default(ARG2) != null) : !(args[1] is ARG2))
+        || ((args[2] == null) ? (default(ARG3) != null) : !(args[2] is ARG3)) )
       {
         return false;
       }

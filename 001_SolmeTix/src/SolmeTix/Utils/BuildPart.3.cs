@@ -37,7 +37,7 @@ namespace SolmeTix.Utils
 
         /// <summary>
         /// Adapts untyped calls. The call needs exactly one argument and a non-null object of type
-        /// ITEM; a null argument is passed through.
+        /// ITEM; a null argument is passed through when ARG admits null, and gives false otherwise.
         /// </summary>
         bool IBuildPartOld.CanBuild(object obj, params object[] args)
         {
@@ -56,7 +56,7 @@ namespace SolmeTix.Utils
                 return false;
             }
 
-            if (args[0] != null && !(args[0] is ARG))
+            if ((args[0] == null) ? (default(ARG) != null) : !(args[0] is ARG))
             {
                 return false;
             }

@@ -27,7 +27,7 @@ namespace SolmeTix.Utils
     /// <summary>
     /// Any mismatch gives false instead of throwing: wrong argument count, null or wrongly typed
     /// item, or a non-null argument of the wrong type. Null arguments pass and reach CanBuild as
-    /// null.
+    /// null when the argument type admits null; otherwise they give false.
     /// </summary>
     bool IBuildPartOld.CanBuild( object obj, params object[] args )
     {
@@ -46,8 +46,8 @@ namespace SolmeTix.Utils
         return false;
       }
 
-      if ( ((args[0] != null) && !(args[0] is ARG1)) 
-        || ((args[1] != null) && !(args[1] is ARG2)) )
+      if ( ((args[0] == null) ? (default(ARG1) != null) : !(args[0] is ARG1)) 
+        || ((args[1] == null) ? (default(ARG2) != null) : !(args[1] is ARG2)) )
       {
         return false;
       }
