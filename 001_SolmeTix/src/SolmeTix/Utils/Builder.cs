@@ -16,6 +16,7 @@ namespace SolmeTix.Utils
 
     private List<BuilderPartDef> _parts = new List<BuilderPartDef>();
     private ConcurrentDictionary<object, IEnumerable<IBuildPartOld>> _resolvedChains = new ConcurrentDictionary<object, IEnumerable<IBuildPartOld>>();
+    private ConcurrentDictionary<object, List<BuilderPartDef>> _resolvedChainDefs = new ConcurrentDictionary<object, List<BuilderPartDef>>();
 
     #region IBuilder Members
 
@@ -90,11 +91,18 @@ namespace SolmeTix.Utils
             break;
         }
         IEnumerable<IBuildPartOld> resolvedChainCachedWithNulls;
-        // A cached chain is returned before the used-part set is updated, so parts in it can
-        // appear again for later types in the same request.
-        if (_resolvedChains.TryGetValue(catKey, out resolvedChainCachedWithNulls))
+        List<BuilderPartDef> cachedDefs;
+        // A cached chain is used only when none of its parts are already used, and its parts are
+        // then marked as used for later types in the same request.
+        if (_resolvedChainDefs.TryGetValue(catKey, out cachedDefs) && !cachedDefs.Any(alreadyUsedDefs.Contains)
+          && _resolvedChains.TryGetValue(catKey, out resolvedChainCachedWithNulls))
+        {
+          alreadyUsedDefs.UnionWith(cachedDefs);
           return resolvedChainCachedWithNulls;
+        }
       }
+      List<BuilderPartDef> matchedDefs = new List<BuilderPartDef>();
+      bool skippedUsedDef = alreadyUsedDefs.Overlaps(_parts);
       foreach (BuilderPartDef partDef in _parts)
       {
         if (alreadyUsedDefs.Contains(partDef))
@@ -105,14 +113,18 @@ namespace SolmeTix.Utils
         if (partInstance != null)
         {
           list.Add(partInstance);
+          matchedDefs.Add(partDef);
           alreadyUsedDefs.Add(partDef);
         }
       }
       // The cache holds this lazy query; it reads the list again on every enumeration, and
       // Priority is read again each time.
       IOrderedEnumerable<IBuildPartOld> resolvedChain = list.OrderBy(x => x.Priority);
-      if (!categoryKeyIsNull)
+      if (!categoryKeyIsNull && !skippedUsedDef)
+      {
+        _resolvedChainDefs[catKey] = matchedDefs;
         _resolvedChains.TryAdd(catKey, resolvedChain);
+      }
       return resolvedChain;
     }
 
@@ -125,6 +137,7 @@ namespace SolmeTix.Utils
       _parts.Add(new BuilderPartTypeDef(definition, partType, buildPartType));
       // Adding a part can change any chain, so every cached chain is dropped.
       _resolvedChains.Clear();
+      _resolvedChainDefs.Clear();
     }
 
     public void AddPart(IBuildPartOld part)
@@ -135,6 +148,7 @@ namespace SolmeTix.Utils
       Type definition = ResolveDefinition(part.GetType(), out buildPartType);
       _parts.Add(new BuilderPartInstanceDef(definition, part, buildPartType));
       _resolvedChains.Clear();
+      _resolvedChainDefs.Clear();
     }
 
     #endregion
