@@ -24,8 +24,8 @@ namespace SolmeTix.Utils
     }
 
     /// <summary>
-    /// An older-style factory that accepts only a null obj and exactly two arguments, each null or
-    /// of its type.
+    /// An older-style factory that accepts only a null obj and exactly two arguments, each of its
+    /// type, or null where the type admits null.
     /// </summary>
     public abstract class FactoryOld<RESULT, ARG1, ARG2> : IBuildPartOld
     {
@@ -38,8 +38,8 @@ namespace SolmeTix.Utils
         {
             if (args.Length != 2) return false;
             if (obj != null) return false;
-            if (args[0] != null && !(args[0] is ARG1)) return false;
-            if (args[1] != null && !(args[1] is ARG2)) return false;
+            if (args[0] == null ? default(ARG1) != null : !(args[0] is ARG1)) return false;
+            if (args[1] == null ? default(ARG2) != null : !(args[1] is ARG2)) return false;
             return CanBuild((ARG1)args[0], (ARG2)args[1]);
         }
 
@@ -50,8 +50,8 @@ namespace SolmeTix.Utils
     }
 
     /// <summary>
-    /// An older-style factory that accepts only a null obj and exactly three arguments, each null
-    /// or of its type.
+    /// An older-style factory that accepts only a null obj and exactly three arguments, each of its
+    /// type, or null where the type admits null.
     /// </summary>
     public abstract class FactoryOld<RESULT, ARG1, ARG2, ARG3> : IBuildPartOld
     {
@@ -64,9 +64,9 @@ namespace SolmeTix.Utils
         {
             if (args.Length != 3) return false;
             if (obj != null) return false;
-            if (args[0] != null && !(args[0] is ARG1)) return false;
-            if (args[1] != null && !(args[1] is ARG2)) return false;
-            if (args[2] != null && !(args[2] is ARG3)) return false;
+            if (args[0] == null ? default(ARG1) != null : !(args[0] is ARG1)) return false;
+            if (args[1] == null ? default(ARG2) != null : !(args[1] is ARG2)) return false;
+            if (args[2] == null ? default(ARG3) != null : !(args[2] is ARG3)) return false;
             return CanBuild((ARG1)args[0], (ARG2)args[1], (ARG3)args[2]);
         }
 

@@ -7,8 +7,8 @@ namespace SolmeTix.Utils
     }
 
     /// <summary>
-    /// An older-style factory that accepts only a null obj and exactly one argument, which is null
-    /// or an ARG.
+    /// An older-style factory that accepts only a null obj and exactly one argument, which is an ARG,
+    /// or null where ARG admits null.
     /// </summary>
     public abstract class FactoryOld<RESULT, ARG> : IBuildPartOld
     {
@@ -21,9 +21,8 @@ namespace SolmeTix.Utils
         {
             if (args.Length != 1) return false;
             if (obj != null) return false;
-            if (args[0] != null && !(args[0] is ARG)) return false;
-            // A null args[0] reaches CanBuild as default(ARG), so for a value-type ARG the
-            // unboxing throws.
+            // A null args[0] is refused for a value-type ARG, which can't be unboxed from null.
+            if (args[0] == null ? default(ARG) != null : !(args[0] is ARG)) return false;
             return CanBuild((ARG)args[0]);
         }
 
