@@ -306,7 +306,8 @@ namespace System
             var result = type.GetInterfaces().ToList();
 
             // Derived interfaces sort before their bases, so IList<int> precedes ICollection<int>,
-            // which precedes IEnumerable<int>. Unrelated interfaces fall back to ordering by name.
+            // which precedes IEnumerable<int>. Unrelated interfaces are ordered by how many interfaces
+            // they inherit, most first, then by name.
             result.Sort((x, y) =>
             {
                 if (x == y)
@@ -324,7 +325,8 @@ namespace System
                     return 1;
                 }
 
-                return x.ToString().CompareTo(y.ToString());
+                int byDepth = y.GetInterfaces().Length.CompareTo(x.GetInterfaces().Length);
+                return byDepth != 0 ? byDepth : x.ToString().CompareTo(y.ToString());
             });
 
             return result.ToArray();
