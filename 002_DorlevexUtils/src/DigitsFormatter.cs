@@ -76,7 +76,11 @@ namespace Dorlevex.Utils
                 result.Append('-');
 
             d = Math.Abs(d);
-            if (d > _upperLimit)
+            if (double.IsInfinity(d))
+            {
+                result.Append(d.ToString());
+            }
+            else if (d > _upperLimit)
             {
                 uint n = 0;
                 while (d >= 10)
@@ -133,7 +137,7 @@ namespace Dorlevex.Utils
 
             var str = d.ToString();
 
-            if (str.Length < digitCount)
+            if (str.Length < digitCount || d == 0 || double.IsInfinity(d))
             {
                 return str;
             }
