@@ -55,9 +55,9 @@ namespace Dorlevex.Utils
             var settings = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regKey, true);
             if (settings == null)
                 settings = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regKey);
-            settings.SetValue("Host", Host, RegistryValueKind.String);
-            settings.SetValue("FromAddress", FromAddress, RegistryValueKind.String);
-            settings.SetValue("Login", Login, RegistryValueKind.String);
+            settings.SetValue("Host", Host ?? string.Empty, RegistryValueKind.String);
+            settings.SetValue("FromAddress", FromAddress ?? string.Empty, RegistryValueKind.String);
+            settings.SetValue("Login", Login ?? string.Empty, RegistryValueKind.String);
             settings.SetValue("Port", Port.ToString(), RegistryValueKind.String);
             settings.SetValue("UseSsl", UseSsl.ToString(), RegistryValueKind.String);
         }
