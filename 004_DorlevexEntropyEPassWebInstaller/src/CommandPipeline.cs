@@ -77,6 +77,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
                     // The loop is parked on the semaphore; releasing it lets the loop resume.
                     case PipelineState.Waiting:
                         _semaphore.Release();
+                        _state = PipelineState.Working;
                         break;
                     case PipelineState.Closing:
                         throw new Exception("Pipeline is closing.");
@@ -172,6 +173,16 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
                     command.WaitHandle.Set();
                 }
             }
+            lock (_commands)
+            {
+                foreach (var pending in _commands)
+                {
+                    pending.Exception = new Exception("Pipeline is closing.");
+                    pending.WaitHandle.Set();
+                }
+                _commands.Clear();
+            }
+
             _semaphore.Dispose();
             _semaphore = null;
 
