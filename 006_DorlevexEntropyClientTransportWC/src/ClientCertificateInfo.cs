@@ -26,8 +26,8 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
         public X509Certificate ServerCertificate { get; set; }
 
         /// <summary>
-        /// Takes the first certificate and the first RSA CRT private key found across all aliases,
-        /// which may come from different aliases. Throws naming whichever of the two is missing.
+        /// Takes the first RSA CRT private key found and the certificate stored under the same alias,
+        /// falling back to the first certificate found. Throws naming whichever of the two is missing.
         /// </summary>
         public ClientCertificateInfo(Pkcs12Store pkcs12Store)
         {
@@ -49,6 +49,10 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
                     var entry = pkcs12Store.GetKey(key);
                     if (entry != null)
                     RsaPrivateKey = entry.Key as RsaPrivateCrtKeyParameters;
+
+                    var keyCertificate = RsaPrivateKey != null ? pkcs12Store.GetCertificate(key) : null;
+                    if (keyCertificate != null)
+                        Certificate = keyCertificate.Certificate;
                 }
 
                 // Stops early once both are found, so later aliases are never inspected.
