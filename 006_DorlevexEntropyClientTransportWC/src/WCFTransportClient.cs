@@ -350,9 +350,19 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
         {
             if (_clientChannel != null)
             {
-                // Close can throw on a faulted channel, in which case Dispose and the reset are
-                // skipped.
-                _clientChannel.Close();
+                // Close can throw on a faulted channel, in which case the channel is aborted.
+                try
+                {
+                    _clientChannel.Close();
+                }
+                catch (CommunicationException)
+                {
+                    _clientChannel.Abort();
+                }
+                catch (TimeoutException)
+                {
+                    _clientChannel.Abort();
+                }
                 _clientChannel.Dispose();
                 _clientChannel = null;
             }
