@@ -88,7 +88,10 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                 deps.Add(source, dependentList);
             }
 
-            dependentList.Add(dependent);
+            if (!dependentList.Contains(dependent))
+            {
+                dependentList.Add(dependent);
+            }
         }
         #region VerifyPropertyName
 
