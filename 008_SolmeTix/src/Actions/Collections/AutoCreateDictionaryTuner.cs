@@ -61,7 +61,12 @@ namespace SolmeTix.Actions.Collections
          private PROPERTY DecorateGetPropertyAction(TYPE instance, Func<TYPE, PROPERTY> inner)
          {
             PROPERTY value = inner(instance);
-            if (value != null)
+            if (value != null || !typeof(PROPERTY).IsAssignableFrom(typeof(Dictionary<KEY, VALUE>)))
+               return value;
+            // Without a set action a new dictionary could not be stored, so the value is returned
+            // as it is, as AutoCreateCollectionTuner does.
+            var setAction = SetPropertyAction;
+            if (setAction == null)
                return value;
 
             // The cast through object only succeeds if PROPERTY can hold a Dictionary<KEY, VALUE>,
@@ -69,7 +74,7 @@ namespace SolmeTix.Actions.Collections
             value = (PROPERTY)(object)new Dictionary<KEY, VALUE>();
             // SetValueCore stores the new dictionary, so later reads return the same instance
             // instead of creating another one.
-            SetPropertyAction.SetValueCore(instance, value);
+            setAction.SetValueCore(instance, value);
             return value;
          }
 
