@@ -44,7 +44,7 @@ namespace SolmeTix.Actions
 
                 if (pair != null)
                 {
-                    action = pair.FindOrDefault(key);
+                    action = pair.FindOrDefault(key ?? string.Empty);
                 }
 
                 if (action != null)
