@@ -52,18 +52,16 @@ namespace SolmeTix.Actions
 
             protected override void Recreate() {
                 var interceptors = OrderedInterceptors;
-                // core is captured by reference. Each call assigns the real action to it before
-                // running the chain, so the chain is built once and reused.
-                Action core = null;
-                var execute = new Action(() => core());
-                for (int i = 0; i < interceptors.Length; i++) {
-                    var interceptor = (Action<Action>)interceptors[i].Interceptor;
-                    // Each interceptor wraps the chain built so far, so the last one in the order
-                    // runs outermost.
-                    execute = Mix(execute, interceptor);
-                }
+                // The chain is built around the call's own action every time it runs, so
+                // overlapping calls keep their own action.
                 _invoke = action => {
-                    core = () => action();
+                    var execute = new Action(() => action());
+                    for (int i = 0; i < interceptors.Length; i++) {
+                        var interceptor = (Action<Action>)interceptors[i].Interceptor;
+                        // Each interceptor wraps the chain built so far, so the last one in the order
+                        // runs outermost.
+                        execute = Mix(execute, interceptor);
+                    }
                     execute();
                 };
             }
