@@ -61,20 +61,16 @@ namespace SolmeTix.Actions
 				// Each later interceptor wraps the earlier ones, so the last in the order runs
 				// first and reaches core last.
 				var interceptors = OrderedInterceptors;
-				Func<ARG, RESULT> core = null;
-                // Goes through the captured core variable because the real inner action is only
-                // known per call.
-                Func<ARG, RESULT> execute = x => core(x);
-				for (int i = 0; i < interceptors.Length; i++)
-				{
-                    Func<ARG, Func<ARG, RESULT>, RESULT> interceptor = (Func<ARG, Func<ARG, RESULT>, RESULT>)interceptors[i].Interceptor;
-					execute = Mix(execute, interceptor);
-				}
                 _invoke = (arg, action) =>
                 {
-                    // Assigning the shared core on each call makes concurrent invocations with
-                    // different inner actions interfere.
-                    core = x => action(x);
+                    // The chain is built around the real inner action on each call, because that
+                    // action is only known per call; overlapping calls keep their own.
+                    Func<ARG, RESULT> execute = x => action(x);
+                    for (int i = 0; i < interceptors.Length; i++)
+                    {
+                        Func<ARG, Func<ARG, RESULT>, RESULT> interceptor = (Func<ARG, Func<ARG, RESULT>, RESULT>)interceptors[i].Interceptor;
+                        execute = Mix(execute, interceptor);
+                    }
                     return execute(arg);
                 };
 			}
