@@ -56,7 +56,7 @@ namespace SolmeTix.Actions
 			Func<Func<RESULT>, RESULT> _invoke;
 
 			/// <summary>
-			/// The chain is rebuilt on every add or remove. Items are sorted by ascending priority
+			/// The interceptors are collected on every add or remove and chained on each call. Items are sorted by ascending priority
 			/// and each one wraps the previous, so the last one sorted is outermost. With
 			/// priorities 1 and 5, the one at 5 runs first and calls the one at 1, which calls the
 			/// core.
@@ -64,18 +64,18 @@ namespace SolmeTix.Actions
 			protected override void Recreate()
 			{
 				var items = OrderedInterceptors;
-				Func<RESULT> core = null;
-				Func<RESULT> execute = () => core();
+				var interceptors = new Func<Func<RESULT>, RESULT>[items.Length];
 				for (int i = 0; i < items.Length; i++)
 				{
-					Func<Func<RESULT>, RESULT> interceptor = (Func<Func<RESULT>, RESULT>)items[i].Interceptor;
-					execute = Mix(execute, interceptor);
+					interceptors[i] = (Func<Func<RESULT>, RESULT>)items[i].Interceptor;
 				}
 				_invoke = (Func<RESULT> action) =>
 					{
-						// The captured core is swapped on each call. The chain is shared, so
-						// overlapping calls on different threads can see each other's core.
-						core = () => action();
+						// The chain is built around the given core for each call, so
+						// overlapping calls on different threads keep their own core.
+						Func<RESULT> execute = () => action();
+						for (int i = 0; i < interceptors.Length; i++)
+							execute = Mix(execute, interceptors[i]);
 						return execute();
 					};
 			}
