@@ -146,7 +146,8 @@ namespace SolmeTix.Actions.PropertyAccess
 
         private IActionWrapper GetWrapper(Type ownerType)
         {
-            return wrappers.FindOrAdd(ownerType, () =>
+            lock (wrappers)
+                return wrappers.FindOrAdd(ownerType, () =>
                 {
                     // For a type marked with ProxyAttribute the property is looked up on its base
                     // type, the type that was proxied, rather than on the generated subclass.
