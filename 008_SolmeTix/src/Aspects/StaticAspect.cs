@@ -5,11 +5,10 @@ namespace SolmeTix.Aspects
     public abstract class StaticAspect<T>
     {
         /// <summary>
-        /// ThreadStatic has no effect on an instance field, so the owner is shared by every thread
-        /// that uses this instance.
+        /// The owner is held per thread, so each thread sees only the owner it set.
         /// </summary>
         [ThreadStatic]
-        private T _owner;
+        private static T _owner;
 
         public void BeginInvocation(T owner)
         {
