@@ -119,11 +119,13 @@ namespace SolmeTix.Container
 			// only by that key.
 			var contractName = key ?? AttributedModelServices.GetContractName(serviceType);
 
+			var shared = isSingletone ? new Lazy<object>(() => factory(this)) : null;
+
 			ServiceCatalog.AddPart
 			(
 				contractName,
 				serviceType,
-				new ExportComposablePartDefinition(contractName, serviceType, () => factory(this))
+				new ExportComposablePartDefinition(contractName, serviceType, () => shared != null ? shared.Value : factory(this))
 			);
 		}
 
