@@ -21,6 +21,8 @@ namespace SolmeTix.Entities.InMemory
 		/// </summary>
 		public bool IsDefaultKey(int? key)
 		{
+			if (key > counter)
+				counter = key.Value;
 			return key == null || key == 0;
 		}
 		bool IKeyGenerator.IsDefaultKey(object key)
