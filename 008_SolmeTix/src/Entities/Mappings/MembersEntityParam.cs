@@ -47,7 +47,7 @@ namespace SolmeTix.Entities.Mappings
                         return xHasConverter ? 1 : -1;
                     }
 
-                    return x.Member.Name.CompareTo(y.Member.Name);
+                    return x.MemberName.CompareTo(y.MemberName);
                 });
 
                 return sortedList;
