@@ -34,9 +34,8 @@ namespace SolmeTix.Logging
 
         protected virtual void Dispose(bool disposing)
         {
-            // The writer is disposed with the logger, and that includes Console.Out when the
-            // default constructor was used.
-            if (disposing && writer != null)
+            // The writer is disposed with the logger, except when it is the shared Console.Out.
+            if (disposing && writer != null && !ReferenceEquals(writer, Console.Out))
                 writer.Dispose();
         }
 
