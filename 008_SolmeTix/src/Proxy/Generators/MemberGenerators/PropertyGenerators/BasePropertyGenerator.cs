@@ -34,22 +34,22 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators
 		protected PropertyInfo GetBaseTypePropertyImplementation(PropertyInfo property, IPropertyGenerationInfo info)
 		{
 			var baseType = info.ProxyGenerationInfo.BaseType;
+			PropertyInfo baseTypeProperty = null;
 
 			if (property.DeclaringType.IsInterface)
 			{
-				var interfaceImplementation = baseType.GetProperty(GetInterfaceImplementationName(property), AllInstanceMembers);
-				if (interfaceImplementation != null) return interfaceImplementation;
+				baseTypeProperty = baseType.GetProperty(GetInterfaceImplementationName(property), AllInstanceMembers);
 			}
-			var baseTypeProperty = baseType.GetProperty(property.Name, AllInstanceMembers);
+			if (baseTypeProperty == null) baseTypeProperty = baseType.GetProperty(property.Name, AllInstanceMembers);
 			if (baseTypeProperty == null) return null;
 			if (property.CanRead && !baseTypeProperty.CanRead) return null;
 			if (property.CanWrite && !baseTypeProperty.CanWrite) return null;
 			if (property.PropertyType != baseTypeProperty.PropertyType) return null;
-			// GetGetMethod() and GetSetMethod() return only public accessors, so a non-public
-			// accessor comes back as null and passes this check.
-			var getter = baseTypeProperty.GetGetMethod();
+			// GetGetMethod(true) and GetSetMethod(true) return non-public accessors as well, so a
+			// private accessor is found and rejected by this check.
+			var getter = baseTypeProperty.GetGetMethod(true);
 			if (getter != null && getter.IsPrivate) return null;
-			var setter = baseTypeProperty.GetSetMethod();
+			var setter = baseTypeProperty.GetSetMethod(true);
 			if (setter != null && setter.IsPrivate) return null;
 			return baseTypeProperty;
 		}
