@@ -43,8 +43,11 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators {
                     .Virtual()
                     .OfType(property.PropertyType)
                     .WithGetterBody(il => {
-                        // With no base getter the emitted getter body stays empty.
+                        // With no base getter the emitted getter returns the default value.
                         if (!baseProperty.CanRead) {
+                            var defaultValue = il.DeclareLocal(property.PropertyType);
+                            il.Emit(OpCodes.Ldloc, defaultValue);
+                            il.Emit(OpCodes.Ret);
                             return;
                         }
 
