@@ -62,9 +62,9 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators
             var baseTypeMember = info.ProxyGenerationInfo.BaseType.GetProperty(property.Name, AllInstanceMembers);
             if (baseTypeMember != null)
             {
-                // A write-only property has no getter, so its setter decides. Only public
-                // accessors are returned here.
-                var method = baseTypeMember.GetGetMethod() ?? baseTypeMember.GetSetMethod();
+                // A write-only property has no getter, so its setter decides. Non-public
+                // accessors are returned here as well.
+                var method = baseTypeMember.GetGetMethod(true) ?? baseTypeMember.GetSetMethod(true);
                 // Abstract, or virtual and not sealed, means override; otherwise new hides the
                 // base member. && binds tighter than ||.
                 if (method.IsAbstract || method.IsVirtual && !method.IsFinal)
