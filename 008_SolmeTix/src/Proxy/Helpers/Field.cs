@@ -53,7 +53,7 @@ namespace SolmeTix.Proxy.Helpers {
             ClearVisibility();
             if (removeInternal) {
                 // Set both internal + protected when member is define as internal and becomes protected
-                Attributes = Attributes.Add(FieldAttributes.FamANDAssem);
+                Attributes = Attributes.Add(FieldAttributes.FamORAssem);
             }
             else {
                 Attributes = Attributes.Add(FieldAttributes.Family);
@@ -62,7 +62,8 @@ namespace SolmeTix.Proxy.Helpers {
 
         protected override void SetInternal() {
             // Checks for an earlier protected so that it can be combined with internal.
-            bool removeProtected = Attributes.Contains(FieldAttributes.Family);
+            FieldAttributes access = Attributes & FieldAttributes.FieldAccessMask;
+            bool removeProtected = access == FieldAttributes.Family || access == FieldAttributes.FamORAssem;
             ClearVisibility();
             if (removeProtected) {
                 // both internal + protected is equal to protected internal
