@@ -125,14 +125,9 @@ namespace SolmeTix.Proxy.Helpers
 
         protected void DefineParameters(Action<Parameter, int> build)
         {
-            int index = 0;
-            // Parameter positions start at 1 for instance methods because position 0 is the
-            // implicit this; for static methods they start at 0.
-            if (!Attributes.Contains(MethodAttributes.Static))
-            {
-                //index stays 0 for static methods
-                index++;
-            }
+            // Parameter positions start at 1 for both instance and static methods because
+            // position 0 is the return value.
+            int index = 1;
             Parameters.ForEach(p => build(p, index++));
         }
     }
