@@ -285,7 +285,7 @@ namespace SolmeTix.Proxy.Helpers
                 propertyName,
                 PropertyAttributes.None,
                 PropertyType,
-                CanWrite ? (new[] { PropertyType }).Concat(indexParameters).ToArray() : null);
+                indexParameters);
             
             if (CanRead)
             {
