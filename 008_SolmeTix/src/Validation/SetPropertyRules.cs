@@ -295,7 +295,7 @@ namespace SolmeTix.Validation {
 			protected PropertyInfo Property { get; private set; }
 
 			private string PropertyFullName {
-				get { return "{0}.{1}".FormatWith(Property.PropertyType.FullName, Property.Name); }
+				get { return "{0}.{1}".FormatWith(Property.DeclaringType.FullName, Property.Name); }
 			}
 
 
@@ -317,8 +317,8 @@ namespace SolmeTix.Validation {
 			}
 
 			/// <summary>
-			/// Matches on the plain property name. For interface-typed properties it also accepts
-			/// "PropertyTypeFullName.Name". The owner type must be assignable to T, and the
+			/// Matches on the plain property name. For properties declared on an interface it also accepts
+			/// "DeclaringTypeFullName.Name". The owner type must be assignable to T, and the
 			/// property type must match exactly.
 			/// </summary>
 			protected sealed override bool CanTune(IObjectPropertyAction action) {
@@ -327,7 +327,7 @@ namespace SolmeTix.Validation {
 					return false;
 				}
 				if (Property.Name != action.PropertyName) {
-					if (!Property.PropertyType.IsInterface) {
+					if (!Property.DeclaringType.IsInterface) {
 						return false;
 					}
 					if (PropertyFullName != action.PropertyName) {
