@@ -19,9 +19,11 @@ namespace SolmeTix.Validation
 
         protected override Func<ARGS, IValidationResult> CreateRuleDelegate<ARGS>(MethodInfo method, object instance, IValidationResult error)
         {
-            // The method is bound as is, so its signature must match Func of ARGS and
-            // IValidationResult exactly.
-            return (Func<ARGS, IValidationResult>)Delegate.CreateDelegate(typeof(Func<ARGS, IValidationResult>), instance, method);
+            // The method is bound as is when its signature can bind to Func of ARGS and
+            // IValidationResult; a value-type argument that needs boxing is passed through reflection.
+            if (!typeof(ARGS).IsValueType || method.GetParameters()[0].ParameterType == typeof(ARGS))
+                return (Func<ARGS, IValidationResult>)Delegate.CreateDelegate(typeof(Func<ARGS, IValidationResult>), instance, method);
+            return args => (IValidationResult)method.Invoke(instance, new object[] { args });
         }
 
         #endregion
