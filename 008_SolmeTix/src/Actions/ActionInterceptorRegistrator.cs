@@ -59,23 +59,20 @@ namespace SolmeTix.Actions
 			{
 				var sortedInterceptors = OrderedInterceptors;
 
-				Action<ARG> core = null;
-
-				// core is rebound on every invoke, so the chain calls the real method passed in at
-				// that moment.
-				var execute = new Action<ARG>(x => core(x));
-
-				// Later interceptors in the order wrap earlier ones and run first; an interceptor
-				// that never calls its continuation stops the inner ones and the real call.
-				for (int index = 0; index < sortedInterceptors.Length; index++)
-				{
-					var action = (Action<ARG, Action<ARG>>)sortedInterceptors[index].Interceptor;
-
-					execute = Mix(execute, action);
-				}
-
 				_invoke = new Action<ARG, Action<ARG>>((arg, action) => {
-					core = (x) => action(x);
+					// The chain is built around the real method passed in on every invoke, so
+					// overlapping calls keep their own.
+					var execute = new Action<ARG>(x => action(x));
+
+					// Later interceptors in the order wrap earlier ones and run first; an interceptor
+					// that never calls its continuation stops the inner ones and the real call.
+					for (int index = 0; index < sortedInterceptors.Length; index++)
+					{
+						var interceptor = (Action<ARG, Action<ARG>>)sortedInterceptors[index].Interceptor;
+
+						execute = Mix(execute, interceptor);
+					}
+
 					execute(arg);
 				});
 			}

@@ -92,25 +92,20 @@ namespace SolmeTix.Actions
 			{
 				var sortedInterceptors = OrderedInterceptors;
 
-				// core is captured by reference and assigned on each call, so the chain is built
-				// once and still reaches the current real getter.
-				Func<PROPERTY> core = null;
-
-				var execute = new Func<PROPERTY>(() => core());
-
-				// Each interceptor wraps the chain built so far, so the last in
-				// OrderedInterceptors runs outermost. For A then B the call is B(() => A(core)).
-				for (int index = 0; index < sortedInterceptors.Length; index++)
-				{
-					var action = (Func<Func<PROPERTY>, PROPERTY>)sortedInterceptors[index].Interceptor;
-					execute = Mix(execute, action);
-				}
-
 				_invoke = new Func<Func<PROPERTY>, PROPERTY>((action) =>
 				{
-					// core is shared by all calls, so concurrent or reentrant calls through one
-					// interceptor overwrite each other's getter.
-					core = () => action();
+					// The chain is built around the real getter on each call, so concurrent or
+					// reentrant calls keep their own getter.
+					var execute = new Func<PROPERTY>(() => action());
+
+					// Each interceptor wraps the chain built so far, so the last in
+					// OrderedInterceptors runs outermost. For A then B the call is B(() => A(core)).
+					for (int index = 0; index < sortedInterceptors.Length; index++)
+					{
+						var interceptor = (Func<Func<PROPERTY>, PROPERTY>)sortedInterceptors[index].Interceptor;
+						execute = Mix(execute, interceptor);
+					}
+
 					return execute();
 				});
 			}
@@ -134,19 +129,16 @@ namespace SolmeTix.Actions
 			{
 				var sortedInterceptors = OrderedInterceptors;
 
-				Func<PROPERTY, bool> core = null;
-
-				var execute = new Func<PROPERTY, bool>((x) => core(x));
-
-				for (int index = 0; index < sortedInterceptors.Length; index++)
-				{
-					var action = (Action<PROPERTY, Action<PROPERTY>>)sortedInterceptors[index].Interceptor;
-					execute = Mix(execute, action);
-				}
-
 				_invoke = new Func<PROPERTY, Func<PROPERTY, bool>, bool>((value, action) =>
 				{
-					core = (x) => action(x);
+					var execute = new Func<PROPERTY, bool>((x) => action(x));
+
+					for (int index = 0; index < sortedInterceptors.Length; index++)
+					{
+						var interceptor = (Action<PROPERTY, Action<PROPERTY>>)sortedInterceptors[index].Interceptor;
+						execute = Mix(execute, interceptor);
+					}
+
 					return execute(value);
 				});
 			}
