@@ -39,7 +39,8 @@ namespace SolmeTix.Actions.Collections
 
         protected IActionWrapper GetWrapper(Type ownerType)
         { 
-            return wrappers.FindOrAdd(ownerType, () =>
+            lock (wrappers)
+                return wrappers.FindOrAdd(ownerType, () =>
             {
                 Type type = ownerType;
                 // Proxy types are mapped back to their base type so the property is looked up on

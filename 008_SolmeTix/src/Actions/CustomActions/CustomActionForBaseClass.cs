@@ -161,7 +161,8 @@ namespace SolmeTix.Actions.CustomActions
 				return _singleWrapper;
 			}
 
-			return _wrappers.FindOrAdd(
+			lock (_wrappers)
+				return _wrappers.FindOrAdd(
 				ownerType,
 				() =>
 				{

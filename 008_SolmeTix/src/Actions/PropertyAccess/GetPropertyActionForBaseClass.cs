@@ -42,8 +42,8 @@ namespace SolmeTix.Actions.PropertyAccess
 
         private IActionWrapper GetWrapper(Type ownerType)
         {
-            // The dictionary has no lock, so concurrent first calls for one type may race.
-            return _wrappers.FindOrAdd(ownerType, () =>
+            lock (_wrappers)
+                return _wrappers.FindOrAdd(ownerType, () =>
                  {
                      Type proxyType = ownerType;
 
