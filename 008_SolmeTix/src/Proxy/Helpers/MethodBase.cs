@@ -71,19 +71,19 @@ namespace SolmeTix.Proxy.Helpers
 
         protected override void SetProtected()
         {
-            // Protected on an already internal method becomes protected-and-internal
-            // (FamANDAssem).
+            // Protected on an already internal method becomes protected-or-internal (FamORAssem).
             bool assembly = Attributes.Contains(MethodAttributes.Assembly);
             ClearVisibility();
             if (assembly)
-                Attributes = Attributes.Add(MethodAttributes.FamANDAssem);
+                Attributes = Attributes.Add(MethodAttributes.FamORAssem);
             else
                 Attributes = Attributes.Add(MethodAttributes.Family);
         }
         protected override void SetInternal()
         {
             // Internal on an already protected method becomes protected-or-internal (FamORAssem).
-            bool family = Attributes.Contains(MethodAttributes.Family);
+            MethodAttributes access = Attributes & MethodAttributes.MemberAccessMask;
+            bool family = access == MethodAttributes.Family || access == MethodAttributes.FamORAssem;
             ClearVisibility();
             if (family)
                 Attributes = Attributes.Add(MethodAttributes.FamORAssem);
