@@ -28,7 +28,7 @@ namespace SolmeTix.Validation
 		{
 			get
 			{
-				return "{0}.{1}".FormatWith(Property.PropertyType.FullName, Property.Name);
+				return "{0}.{1}".FormatWith(Property.DeclaringType.FullName, Property.Name);
 			}
 		}
 
@@ -83,10 +83,10 @@ namespace SolmeTix.Validation
 				return false;
 			// An action for a property declared on an interface carries the full name
 			// "InterfaceFullName.Property", which is the form built by PropertyFullName. That form
-			// is accepted only when the property type is an interface.
+			// is accepted only when the property is declared on an interface.
 			if (Property.Name != action.PropertyName)
 			{
-				if (!Property.PropertyType.IsInterface)
+				if (!Property.DeclaringType.IsInterface)
 					return false;
 				if (PropertyFullName != action.PropertyName)
 					return false;
