@@ -16,7 +16,10 @@ namespace SolmeTix.Validation {
 		}
 
 		protected override Func<ARGS, IValidationResult> CreateRuleDelegate<ARGS>(MethodInfo method, object instance, IValidationResult error) {
-			var ruleDelegate = (Func<ARGS, bool>)Delegate.CreateDelegate(typeof(Func<ARGS, bool>), instance, method);
+			// A value-type argument that needs boxing can't be bound, so it is passed through reflection.
+			Func<ARGS, bool> ruleDelegate = x => (bool)method.Invoke(instance, new object[] { x });
+			if (!typeof(ARGS).IsValueType || method.GetParameters()[0].ParameterType == typeof(ARGS))
+				ruleDelegate = (Func<ARGS, bool>)Delegate.CreateDelegate(typeof(Func<ARGS, bool>), instance, method);
 			return args => {
 				// false is mapped to the given error. There is no Skip result, since the rule sees
 				// every argument.

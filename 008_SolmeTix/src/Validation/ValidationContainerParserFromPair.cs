@@ -61,7 +61,10 @@ namespace SolmeTix.Validation {
 
 		class StandartParser<ARGS, T1, T2, M1> : IParser<ARGS> where ARGS : Pair<T1, T2> {
 			public Func<ARGS, IValidationResult> Parse(MethodInfo method, Object instance, IValidationResult error) {
-				var validate = (Func<M1, T2, IValidationResult>)Delegate.CreateDelegate(typeof(Func<M1, T2, IValidationResult>), instance, method);
+				// A value-type Item2 that needs boxing can't be bound, so it is passed through reflection.
+				Func<M1, T2, IValidationResult> validate = (x, y) => (IValidationResult)method.Invoke(instance, new object[] { x, y });
+				if (!typeof(T2).IsValueType || method.GetParameters()[1].ParameterType == typeof(T2))
+					validate = (Func<M1, T2, IValidationResult>)Delegate.CreateDelegate(typeof(Func<M1, T2, IValidationResult>), instance, method);
 				// A null Item1 is passed to the rule when M1 is a reference type. Otherwise a
 				// non-M1 item is skipped.
 				return args => args.Item1 is M1 || (!typeof(M1).IsValueType && ReferenceEquals(args.Item1, null))
@@ -71,7 +74,9 @@ namespace SolmeTix.Validation {
 
 		class BooleanParser<ARGS, T1, T2, M1> : IParser<ARGS> where ARGS : Pair<T1, T2> {
 			public Func<ARGS, IValidationResult> Parse(MethodInfo method, Object instance, IValidationResult error) {
-				var validate = (Func<M1, T2, bool>)Delegate.CreateDelegate(typeof (Func<M1, T2, bool>), instance, method);
+				Func<M1, T2, bool> validate = (x, y) => (bool)method.Invoke(instance, new object[] { x, y });
+				if (!typeof(T2).IsValueType || method.GetParameters()[1].ParameterType == typeof(T2))
+					validate = (Func<M1, T2, bool>)Delegate.CreateDelegate(typeof (Func<M1, T2, bool>), instance, method);
 				// Unlike StandartParser, a null Item1 fails the is test here and is always
 				// skipped.
 				return args => args.Item1 is M1
