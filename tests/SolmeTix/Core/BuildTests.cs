@@ -48,6 +48,12 @@ namespace Tests.SolmeTix.Core
         protected override bool CanBuild(CoreNode item, string arg) { return true; }
         protected override void Build(CoreNode item, string arg) { item.Text = "part:" + arg; }
     }
+    /// <summary>Matches every item type, so it stands in the chain of a class and of its base types.</summary>
+    public class CoreAnyPart<T> : BuildPart<T, int>
+    {
+        protected override bool CanBuild(T item, int arg) { return true; }
+        protected override void Build(T item, int arg) { ((CoreNode)(object)item).Text += typeof(T).Name + ";"; }
+    }
     public class CoreEcho : FactoryOld<string, string>
     {
         protected override bool CanBuild(string arg) { return true; }
@@ -120,6 +126,24 @@ namespace Tests.SolmeTix.Core
             Assert.Equal("part:arg", node.Text);
             Assert.Equal(new[] { "echo:x" }, builder.BuildAll<string>("x"));
             Assert.Throws<ArgumentException>(() => builder.ProcessAll(typeof(CoreNode), "no node", "arg"));
+        }
+
+        [Fact]
+        public void BuilderRunsAPartOnceWhicheverTypeWasAskedFirst()
+        {
+            var builder = Type<IBuilder>.GetInstance();
+            builder.AddPart(typeof(CoreAnyPart<>));
+            builder.ProcessAll<object>(new CoreNode(), 1);
+            var node = new CoreNode();
+            builder.ProcessAll(node, 1);
+            Assert.Equal("CoreNode;", node.Text);
+
+            builder = Type<IBuilder>.GetInstance();
+            builder.AddPart(typeof(CoreAnyPart<>));
+            builder.ProcessAll(new CoreNode(), 1);
+            node = new CoreNode();
+            builder.ProcessAll<object>(node, 1);
+            Assert.Equal("Object;", node.Text);
         }
 
         [Theory]
