@@ -44,6 +44,12 @@ namespace Tests.SolmeTix.Proxies
 
     public abstract class Wide { public virtual void Four(int a, int b, int c, int d) { } }
 
+    public interface ILabelled { string Label { get; set; } }
+    public abstract class Labelled : ILabelled { string ILabelled.Label { get; set; } }
+
+    public interface ISink { string Value { set; } }
+    public abstract class Sink : ISink { public string Got; public virtual string Value { set { Got = value; } } }
+
     [Collection(SolmeTixCollection.Name)]
     public class ProxyTests
     {
@@ -82,6 +88,17 @@ namespace Tests.SolmeTix.Proxies
             Assert.Equal(2, c.Start);
             Assert.Equal(5, c.Count);
             Assert.Equal(5, c.Next(3));
+        }
+
+        [Fact]
+        public void ProxiesBaseWithExplicitOrWriteOnlyProperty()
+        {
+            ILabelled labelled = Type<Labelled>.Create.New();
+            labelled.Label = "x";
+            Assert.Equal("x", labelled.Label);
+            var sink = Type<Sink>.Create.New();
+            ((ISink)sink).Value = "v";
+            Assert.Equal("v", sink.Got);
         }
 
         [Fact]
