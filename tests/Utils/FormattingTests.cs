@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading.Tasks;
 using Dorlevex.Utils;
 using Xunit;
 
@@ -31,6 +32,15 @@ namespace Tests
         public void DigitCountShortensLongNumbers()
         {
             Assert.Equal("1" + Dot + "23×10⁸", new DigitsFormatter().ToDigitCount(123456789, 8));
+        }
+
+        [Fact]
+        public void ZeroAndInfinityAreWrittenAsTheyAre()
+        {
+            var formatter = new DigitsFormatter();
+            var done = Task.Run(() => new[] { formatter.ToDigitCount(0, 1), formatter.ToNormalForm(double.NegativeInfinity), formatter.ToDigitCount(double.PositiveInfinity, 3) });
+            Assert.True(done.Wait(10000));
+            Assert.Equal(new[] { "0", "-" + double.PositiveInfinity, double.PositiveInfinity.ToString() }, done.Result);
         }
 
         [Fact]

@@ -46,6 +46,8 @@ namespace Tests.SolmeTix.Actions
             var a = ActionManager.Current.GetAction<ISetPropertyAction<Order, int>>("Qty");
             Assert.Same(a, ActionManager.GetAction<ISetPropertyAction<Order, int>>("Qty"));
             Assert.Throws<ArgumentException>(() => ActionManager.Current.GetAction(typeof(ISetPropertyAction<,>), "Qty"));
+            Assert.Same(ActionManager.Current.GetAction(typeof(ISetPropertyAction<Order, int>), string.Empty),
+                ActionManager.Current.GetAction(typeof(ISetPropertyAction<Order, int>), null));
         }
 
         [Fact]

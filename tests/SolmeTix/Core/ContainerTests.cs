@@ -73,6 +73,8 @@ namespace Tests.SolmeTix.Core
             Assert.NotSame(child.GetInstance<ICoreGreeting>(), child.GetInstance<ICoreGreeting>());
             child.RegisterFactory<ICoreGreeting>(() => new CoreGreeting { Text = "factory" });
             Assert.Equal("factory", child.GetInstance<ICoreGreeting>().Text);
+            child.RegisterFactory(typeof(ICoreGreeting), c => new CoreGreeting(), null, true);
+            Assert.Same(child.GetInstance<ICoreGreeting>(), child.GetInstance<ICoreGreeting>());
             child.RegisterInstance<ICoreGreeting>(new CoreGreeting { Text = "instance" });
             Assert.Equal("instance", child.GetInstance<ICoreGreeting>().Text);
             Assert.Same(parent, child.Parent);

@@ -202,6 +202,16 @@ namespace Tests.SolmeTix.Entities
             Assert.Equal(7, tag.Id);
             Assert.Equal(0, dog.Id);
             Assert.Same(dog, Repository<Animal>.FindById(0));
+            var first = new Customer();
+            Repository<Customer>.Add(first);
+            Submit();
+            Repository<Customer>.Add(new Customer { Id = first.Id + 1 });
+            Submit();
+            var next = new Customer();
+            Repository<Customer>.Add(next);
+            Submit();
+            Assert.Equal(first.Id + 2, next.Id);
+            Assert.Equal(3, Repository<Customer>.Items.Count());
         }
 
         [Fact]
