@@ -149,6 +149,20 @@ namespace Tests.Transport
                 Assert.Equal("Unable to load private key.", Assert.Throws<Exception>(() => new ClientCertificateInfo(store)).Message);
             }
         }
+
+        [Fact]
+        public void CertificateIsTheOneStoredWithThePrivateKey()
+        {
+            var client = _fixture.LoadCertificate();
+            var ca = new X509CertificateEntry(Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(TestCertificates.Ca));
+            foreach (var aliases in new[] { new[] { "a", "b" }, new[] { "b", "a" } })
+            {
+                var store = new Pkcs12Store();
+                store.SetCertificateEntry(aliases[0], ca);
+                store.SetKeyEntry(aliases[1], new AsymmetricKeyEntry(client.RsaPrivateKey), new[] { new X509CertificateEntry(client.Certificate), ca });
+                Assert.Equal(client.Certificate, new ClientCertificateInfo(store).Certificate);
+            }
+        }
     }
 
     [CollectionDefinition("Process-wide proxy", DisableParallelization = true)]

@@ -25,6 +25,12 @@ namespace Tests.SolmeTix.Actions
         {
             return value < 0 ? ValidationResult.Exception<ArgumentException>("отрицательный остаток") : ValidationResult.Valid;
         }
+
+        [ValidationRule]
+        IValidationResult AtMostAThousand(IComparable value)
+        {
+            return value.CompareTo(1000) > 0 ? ValidationResult.Exception<ArgumentException>("больше тысячи") : ValidationResult.Valid;
+        }
     }
 
     [Collection(SolmeTixCollection.Name)]
@@ -42,6 +48,7 @@ namespace Tests.SolmeTix.Actions
                 var action = ActionManager.GetAction<ISetPropertyAction<Account, int>>("Balance");
                 Assert.Equal("отрицательный остаток", Assert.Throws<ArgumentException>(() => a.Balance = -1).Message);
                 Assert.Equal(0, a.Balance);
+                Assert.Equal("больше тысячи", Assert.Throws<ArgumentException>(() => a.Balance = 1001).Message);
                 action.Validator.AddRule(new DynamicRule<int>(x => x != 13, "13", typeof(InvalidOperationException), ErrorLevel.Exception));
                 Assert.False(action.Validator.Validate(new SetPropertyActionArgs<Account, int>(a, 13), ExceptionAction.Cancel).IsValid);
                 Assert.Throws<InvalidOperationException>(() => a.Balance = 13);
