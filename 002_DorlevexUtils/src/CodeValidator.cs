@@ -38,14 +38,14 @@ namespace Dorlevex.Utils
             }
             else
             {
-                var n111 = ArrayMultiplication(Inn12ControlArray1, inn);
-                var n112 = ArrayMultiplication(Inn12ControlArray2, inn);
+                var controlDigit11 = ArrayMultiplication(Inn12ControlArray1, inn);
+                var controlDigit12 = ArrayMultiplication(Inn12ControlArray2, inn);
 
                 //если остаток отделения (n11 mod 11) больше 9, то контрольное число равно (n11 mod 11) mod 10
-                n111 = n111 % Inn10ControlNumber % DecimalNumberNumericSystem;
-                n112 = n112 % Inn10ControlNumber % DecimalNumberNumericSystem;
+                controlDigit11 = controlDigit11 % Inn10ControlNumber % DecimalNumberNumericSystem;
+                controlDigit12 = controlDigit12 % Inn10ControlNumber % DecimalNumberNumericSystem;
 
-                if (n111 != inn[10] || n112 != inn[11])
+                if (controlDigit11 != inn[10] || controlDigit12 != inn[11])
                 {
                     return new CodeValidationResult(false, "Введённое значение не является допустимым ИНН");
                 }
@@ -108,14 +108,14 @@ namespace Dorlevex.Utils
 
             foreach (var ch in str)
             {
-                var byteCh = ch - (byte)'0';
+                var digit = ch - (byte)'0';
 
-                if (byteCh < ByteCharNumberStart || byteCh > ByteCharNumberEnd)
+                if (digit < ByteCharNumberStart || digit > ByteCharNumberEnd)
                 {
                     array = null;
                     return false;
                 }
-                buf[counter++] = byteCh;
+                buf[counter++] = digit;
             }
 
             array = buf;

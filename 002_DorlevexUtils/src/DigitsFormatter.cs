@@ -93,9 +93,9 @@ namespace Dorlevex.Utils
                 result.Append(_multiplicationChar);
                 result.Append("10");
                 var nStr = n.ToString();
-                foreach (var sbt in nStr)
+                foreach (var digitChar in nStr)
                 {
-                    result.Append(SDigits[sbt -'0']);
+                    result.Append(SDigits[digitChar -'0']);
                 }
             }
             else if (d < _lowerLimit)
@@ -111,9 +111,9 @@ namespace Dorlevex.Utils
                 result.Append("10");
                 result.Append(SMinus);
                 var nStr = n.ToString();
-                foreach (var sbt in nStr)
+                foreach (var digitChar in nStr)
                 {
-                    result.Append(SDigits[sbt - '0']);
+                    result.Append(SDigits[digitChar - '0']);
                 }
             }
             else
@@ -191,9 +191,9 @@ namespace Dorlevex.Utils
             result.Append("10");
             if (nIsNegative)
                 result.Append(SMinus);
-            foreach (var sbt in nStr)
+            foreach (var digitChar in nStr)
             {
-                result.Append(SDigits[sbt - '0']);
+                result.Append(SDigits[digitChar - '0']);
             }
 
             return result.ToString();

@@ -41,10 +41,10 @@ namespace Dorlevex.Utils
             if (val != null)
                 Login = val.ToString();
             val = settings.GetValue("Port");
-            int prt;
+            int port;
             if (val != null)
-                if (int.TryParse(val.ToString(), out prt))
-                    Port = prt;
+                if (int.TryParse(val.ToString(), out port))
+                    Port = port;
             val = settings.GetValue("UseSsl");
             if (val != null)
                 UseSsl = (val.ToString() == true.ToString());

@@ -29,19 +29,19 @@ namespace Dorlevex.Utils
         {
             var random = new SecureRandom(seed);
             var buf = new char[len];
-            var num = new byte[4];
+            var randomBytes = new byte[4];
             for (var i = 0; i < len; i++)
             {
                 for (var j = 0; j < 4; j++)
                 {
                     var rnd = random.Next(entropy.Length);
-                    num[j] = entropy[rnd];
+                    randomBytes[j] = entropy[rnd];
                 }
 
-                var num2 = BitConverter.ToUInt32(num, 0);
-                num2 %= (uint) _charSet.Count;
+                var charIndex = BitConverter.ToUInt32(randomBytes, 0);
+                charIndex %= (uint) _charSet.Count;
 
-                buf[i] = _charSet[(int) num2];
+                buf[i] = _charSet[(int) charIndex];
             }
 
             return new string(buf);
@@ -75,16 +75,16 @@ namespace Dorlevex.Utils
                                      .ToArray();
 
             var shuffleSteps = new int[password.Length];
-            var num = 0;
+            var keyIndex = 0;
 
             for (var i = 0; i < shuffleSteps.Length; i++)
             {
-                if (num == keyBytes.Length)
-                    num = 0;
+                if (keyIndex == keyBytes.Length)
+                    keyIndex = 0;
 
-                shuffleSteps[i] = keyBytes[num]%_charSet.Count;
+                shuffleSteps[i] = keyBytes[keyIndex]%_charSet.Count;
 
-                num++;
+                keyIndex++;
             }
 
             var buf = new char[password.Length];

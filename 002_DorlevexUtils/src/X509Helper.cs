@@ -109,13 +109,13 @@ namespace Dorlevex.Utils
                 new AsymmetricKeyEntry(publicKey),
                 new[] { certEntry });
 
-            const string friendlyName = "password";
+            const string storePassword = "password";
             // password to be used to protect the private key and the certificate store
             using (var ms = new MemoryStream())
             {
-                store.Save(ms, friendlyName.ToCharArray(), new SecureRandom());
+                store.Save(ms, storePassword.ToCharArray(), new SecureRandom());
                 ms.Position = 0;
-                var test = new X509Certificate2(ms.ToArray(), friendlyName, X509KeyStorageFlags.Exportable);
+                var test = new X509Certificate2(ms.ToArray(), storePassword, X509KeyStorageFlags.Exportable);
                 return test;
             }
         }
@@ -248,12 +248,12 @@ namespace Dorlevex.Utils
             using (var ms = new MemoryStream(certRawData))
             {
                 var pkstore = new Pkcs12Store(ms, CommunicationPassword.ToCharArray());
-                var firstCertificate = pkstore.Aliases.Cast<string>().First();
-                var certEntry = pkstore.GetCertificate(firstCertificate);
+                var firstAlias = pkstore.Aliases.Cast<string>().First();
+                var certEntry = pkstore.GetCertificate(firstAlias);
 
-                var keyEntry = pkstore.GetKey(firstCertificate);
+                var keyEntry = pkstore.GetKey(firstAlias);
                 if (keyEntry == null)
-                    keyEntry = pkstore.GetKey(pkstore.Aliases.Cast<string>().First(s => s != firstCertificate));
+                    keyEntry = pkstore.GetKey(pkstore.Aliases.Cast<string>().First(s => s != firstAlias));
 
                 var privateKey = (RsaPrivateCrtKeyParameters)keyEntry.Key;
                 return new KeyValuePair<RsaPrivateCrtKeyParameters, X509Certificate>(privateKey, certEntry.Certificate);
@@ -270,13 +270,13 @@ namespace Dorlevex.Utils
         }
         public static string GetThumbprint(this X509Certificate certificate)
         {
-            var encoder = new Sha1Digest();
+            var digest = new Sha1Digest();
             var buffer = certificate.GetEncoded();
-            encoder.BlockUpdate(buffer, 0, buffer.Length);
+            digest.BlockUpdate(buffer, 0, buffer.Length);
 
-            var HashFinal = new byte[20];
-            encoder.DoFinal(HashFinal, 0);
-            var result = BitConverter.ToString(HashFinal).Replace("-", String.Empty);
+            var hash = new byte[20];
+            digest.DoFinal(hash, 0);
+            var result = BitConverter.ToString(hash).Replace("-", String.Empty);
 
             return result;
         }
