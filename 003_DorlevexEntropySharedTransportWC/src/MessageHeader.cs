@@ -105,27 +105,27 @@ namespace Dorlevex.Entropy.Shared.Transport.WCF
       if (stream == null)
         throw new ArgumentNullException("stream");
 
-      byte[] doWrite = BitConverter.GetBytes(Offset);
+      byte[] bytes = BitConverter.GetBytes(Offset);
 
-      stream.Write(doWrite, 0, doWrite.Length);
+      stream.Write(bytes, 0, bytes.Length);
 
-      doWrite = BitConverter.GetBytes(Version);
-      stream.Write(doWrite, 0, doWrite.Length);
+      bytes = BitConverter.GetBytes(Version);
+      stream.Write(bytes, 0, bytes.Length);
 
       if (Version == 1)
         return;
 
-      doWrite = BitConverter.GetBytes(MessageType);
-      stream.Write(doWrite, 0, doWrite.Length);
+      bytes = BitConverter.GetBytes(MessageType);
+      stream.Write(bytes, 0, bytes.Length);
 
       if (Version == 2)
         return;
 
-      doWrite = BitConverter.GetBytes(DataLength);
-      stream.Write(doWrite, 0, doWrite.Length);
+      bytes = BitConverter.GetBytes(DataLength);
+      stream.Write(bytes, 0, bytes.Length);
 
-      doWrite = BitConverter.GetBytes(AdditionalHeader == null ? 0 : AdditionalHeader.Length);
-      stream.Write(doWrite, 0, doWrite.Length);
+      bytes = BitConverter.GetBytes(AdditionalHeader == null ? 0 : AdditionalHeader.Length);
+      stream.Write(bytes, 0, bytes.Length);
 
       if (AdditionalHeader != null && AdditionalHeader.Length > 0)
         stream.Write(AdditionalHeader, 0, AdditionalHeader.Length);

@@ -155,11 +155,11 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
                     if (_transport.State != CommunicationState.Opened)
                         _transport.Open();
 
-                    var t = DateTime.Now;
+                    var startTime = DateTime.Now;
                     Logger.NoticeFormatted("Begin communicate.");
                     var response = _transport.Communicate(command.Message);
                     // Milliseconds divided by 1000, e.g. 1500 ms logs as 1.5 s.
-                    Logger.NoticeFormatted("End communicate ({0} s).", (DateTime.Now - t).TotalMilliseconds / 1000);
+                    Logger.NoticeFormatted("End communicate ({0} s).", (DateTime.Now - startTime).TotalMilliseconds / 1000);
                     command.Message = response;
                 }
                 catch (Exception ex)

@@ -15,14 +15,14 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
     /// </summary>
     public class WCFHelper
     {
-        private ClientCertificateInfo _certificate2;
+        private ClientCertificateInfo _certificate;
         private CommandPipeline _pipeline;
         private WCFTransportClient _transport;
         private ClientProxyParameters _proxyParameters;
 
         public WCFHelper(ClientCertificateInfo certificate, ClientProxyParameters proxyParameters)
         {
-            _certificate2 = certificate;
+            _certificate = certificate;
             _proxyParameters = proxyParameters;
         }
 
@@ -37,7 +37,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
                 if (_transport == null)
                 {
                     _transport = new WCFTransportClient();
-                    _transport.SetCertificate(_certificate2);
+                    _transport.SetCertificate(_certificate);
                     _transport.SetProxyParameters(_proxyParameters);
                 }
                 return _transport;
@@ -176,7 +176,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.Model
                 var channel = new CustomClientChannel<ICoreService>(binding, configFile);
                 var service = channel.CreateChannel();
                 
-                var clientCert = _certificate2;
+                var clientCert = _certificate;
 
                 var sessionHelper = new SessionHelper(clientCert);
 

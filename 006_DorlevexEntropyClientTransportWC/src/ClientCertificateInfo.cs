@@ -31,13 +31,13 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
         /// </summary>
         public ClientCertificateInfo(Pkcs12Store pkcs12Store)
         {
-            var keys = pkcs12Store.Aliases.Cast<string>().ToList();
+            var aliases = pkcs12Store.Aliases.Cast<string>().ToList();
 
-            foreach (var key in keys)
+            foreach (var alias in aliases)
             {
                 if (Certificate == null)
                 {
-                    var entry = pkcs12Store.GetCertificate(key);
+                    var entry = pkcs12Store.GetCertificate(alias);
                     if (entry != null)
                        Certificate = entry.Certificate;
                 }
@@ -46,11 +46,11 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
                 // continues to later aliases.
                 if (RsaPrivateKey == null)
                 {
-                    var entry = pkcs12Store.GetKey(key);
+                    var entry = pkcs12Store.GetKey(alias);
                     if (entry != null)
                     RsaPrivateKey = entry.Key as RsaPrivateCrtKeyParameters;
 
-                    var keyCertificate = RsaPrivateKey != null ? pkcs12Store.GetCertificate(key) : null;
+                    var keyCertificate = RsaPrivateKey != null ? pkcs12Store.GetCertificate(alias) : null;
                     if (keyCertificate != null)
                         Certificate = keyCertificate.Certificate;
                 }

@@ -121,10 +121,10 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             if (key.Length != 32 + 16 + 1 || key[key.Length - 1] != 0xFF)
                 throw new Exception("Key is corrupted.");
 
-            int keyoffset = 0;
+            int keyPosition = 0;
             var sessionId = new byte[16];
             for (int i = 0; i < sessionId.Length; i++)
-                sessionId[i] = key[keyoffset++];
+                sessionId[i] = key[keyPosition++];
 
             var session = new EntropySession
             {
@@ -134,7 +134,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             };
 
             for (int i = 0; i < session.CipherKey.Length; i++)
-                session.CipherKey[i] = key[keyoffset++];
+                session.CipherKey[i] = key[keyPosition++];
 
             return session;
         }

@@ -87,9 +87,9 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             }
             catch (FaultException<CommunicateFault> ex)
             {
-                var message_ = ex.Detail.RethrowMessage ? ex.Detail.Message : $"Server operation error: {ex.Detail.Message}";
-                Logger.ErrorFormatted(message_);
-                throw new Exception(message_);
+                var errorMessage = ex.Detail.RethrowMessage ? ex.Detail.Message : $"Server operation error: {ex.Detail.Message}";
+                Logger.ErrorFormatted(errorMessage);
+                throw new Exception(errorMessage);
             }
             catch (FaultException<SessionFault> ex)
             {

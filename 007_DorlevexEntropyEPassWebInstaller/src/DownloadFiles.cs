@@ -215,8 +215,8 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                                 {
                                     throw new FileNotFoundException();
                                 }
-                                Stream strm = response.GetResponseStream();
-                                if (strm == null)
+                                Stream responseStream = response.GetResponseStream();
+                                if (responseStream == null)
                                 {
                                     throw new Exception("Unable to get response stream.");
                                 }
@@ -224,7 +224,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                                 stream = new MemoryStream();
                                 while (true)
                                 {
-                                    int readBytes = strm.Read(buffer, 0, 1024 * 100);
+                                    int readBytes = responseStream.Read(buffer, 0, 1024 * 100);
                                     if (readBytes == 0)
                                     {
                                         break;

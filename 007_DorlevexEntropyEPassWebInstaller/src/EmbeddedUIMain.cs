@@ -181,11 +181,11 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                     // only if it existed before the probe.
                     if (Directory.Exists(Settings.DestinationFolder))
                     {
-                        DialogViewModel dialog1 = new DialogViewModel { DialogCaption = "Внимание.", Message = "Указанная папка уже существует, при установке данные в ней будут перезаписаны.\n Вы уверены, что хотите установить программу в указанную папку?", Buttons = DialogViewModel.DialogButtons.OkCancel };
-                        Type<ShowMessageBoxMessage>.GetInstance().Publish(dialog1);                        
+                        DialogViewModel overwriteDialog = new DialogViewModel { DialogCaption = "Внимание.", Message = "Указанная папка уже существует, при установке данные в ней будут перезаписаны.\n Вы уверены, что хотите установить программу в указанную папку?", Buttons = DialogViewModel.DialogButtons.OkCancel };
+                        Type<ShowMessageBoxMessage>.GetInstance().Publish(overwriteDialog);                        
                         // The dialog is expected to have closed by the time Publish returns; if it
                         // was cancelled, the wizard stays on the folder page.
-                        if (!dialog1.DialogResult)
+                        if (!overwriteDialog.DialogResult)
                             break;
                     }
                     _currentPage = Pages.SelectCertificate;
@@ -260,8 +260,8 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
                     catch(CommunicationException ex)
                     {
                         string message = "Ошибка связи с сервером. {0}".FormatWith(Environment.NewLine);
-                        string innerInfo = CollectExceptionMessage(message, ex);
-                        EndWithException(innerInfo);
+                        string errorText = CollectExceptionMessage(message, ex);
+                        EndWithException(errorText);
 
                     }
                     catch (Exception ex)
@@ -337,8 +337,8 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
         private string GetConfigFile()
         {
             // The config file is looked up next to this assembly, not in the working directory.
-            var codebase = Assembly.GetExecutingAssembly().Location;
-            var directory = new FileInfo(codebase).DirectoryName;
+            var assemblyPath = Assembly.GetExecutingAssembly().Location;
+            var directory = new FileInfo(assemblyPath).DirectoryName;
             var file = Path.Combine(directory, "EmbeddedUI.config");
 
             return file;
@@ -348,9 +348,9 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
         /// Joins the message of the exception and every inner exception, one per line. For example,
         /// outer "A" with inner "B" and prefix "X: " gives "X: A", a newline, then "B".
         /// </summary>
-        private string CollectExceptionMessage(string info, Exception ex)
+        private string CollectExceptionMessage(string prefix, Exception ex)
         {
-            var result = "{0}{1}".FormatWith(info, ex.Message);
+            var result = "{0}{1}".FormatWith(prefix, ex.Message);
             while (ex.InnerException != null)
             {
                 ex = ex.InnerException;

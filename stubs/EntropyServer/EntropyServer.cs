@@ -20,8 +20,8 @@ namespace Dorlevex.Entropy.Stubs
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class EntropyServer : ICoreService
     {
-        private const string Commands = "Dorlevex.Entropy.Shared.Core.Commands.";
-        private static readonly RandomNumberGenerator Random = RandomNumberGenerator.Create();
+        private const string CommandNamespace = "Dorlevex.Entropy.Shared.Core.Commands.";
+        private static readonly RandomNumberGenerator Rng = RandomNumberGenerator.Create();
         private readonly ConcurrentDictionary<Guid, byte[]> _sessions = new ConcurrentDictionary<Guid, byte[]>();
         private readonly string _folder;
         private ServiceHost _host;
@@ -77,12 +77,12 @@ namespace Dorlevex.Entropy.Stubs
             Guid id;
             do id = Guid.NewGuid(); while (id.ToByteArray()[0] == 0);
             var key = new byte[32];
-            Random.GetBytes(key);
+            Rng.GetBytes(key);
             _sessions[id] = key;
             var encrypted = X509Helper.Encrypt(id.ToByteArray().Concat(key).Concat(new byte[] { 0xFF }).ToArray(), certificate);
 
             var random = new byte[32];
-            Random.GetBytes(random);
+            Rng.GetBytes(random);
             var header = new MessageHeader(3) { MessageType = 1, AdditionalHeader = new byte[16], DataLength = random.Length + encrypted.Length };
             Buffer.BlockCopy(new[] { 0, random.Length, random.Length, encrypted.Length }, 0, header.AdditionalHeader, 0, 16);
             header.Offset = header.Size;
@@ -132,10 +132,10 @@ namespace Dorlevex.Entropy.Stubs
             updateHelper.LoadUpdateInfo(_folder);
             var files = updateHelper.GetFileList().ToDictionary(f => f.RelativeFilePath.Replace(Path.DirectorySeparatorChar, '\\'), f => f.Hash);
 
-            if (request.CommandID == Commands + "GetFileListCommand")
+            if (request.CommandID == CommandNamespace + "GetFileListCommand")
                 return new DefaultSerializer(typeof(string[])).Serialize(new[] { HttpAddress }.Concat(files.Select(f => f.Key + ":" + f.Value)).ToArray());
 
-            if (request.CommandID == Commands + "DownloadFileCommand")
+            if (request.CommandID == CommandNamespace + "DownloadFileCommand")
             {
                 var name = (string)new DefaultSerializer(typeof(string)).Deserialize(request.Request);
                 if (name == null || !files.ContainsKey(name))
