@@ -31,7 +31,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
         public byte[] CreateSessionRequestMessage()
         {
            
-            var messageHeader = new MessageHeader(3) { MessageType = 1 };
+            var messageHeader = new MessageHeader(3) { MessageType = (ushort)MessageType.OpenSession };
             messageHeader.Offset = messageHeader.Size + 20;
 
             // Формируем ответ на запрос в соответствии с форматом протокола
@@ -62,7 +62,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             {
                 throw new NotSupportedException($"Protocol version {messageHeader.Version} is not suported.");
             }
-            if (messageHeader.MessageType != 1)
+            if (messageHeader.MessageType != (ushort)MessageType.OpenSession)
             {
                 throw new Exception($"Incorrect message identifier.");
             }

@@ -38,7 +38,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
                 using (var messageStream = new MemoryStream())
                 {
                     //Формируем ответ на запрос в соответствии с форматом протокола
-                    var resultHeader = new MessageHeader(3) { MessageType = 2, AdditionalHeader = _session.SessionID.ToByteArray() };
+                    var resultHeader = new MessageHeader(3) { MessageType = (ushort)MessageType.Communicate2, AdditionalHeader = _session.SessionID.ToByteArray() };
                     // The encrypted payload is written after the header space first, because
                     // DataLength is known only after encryption. The header is then written at
                     // position 0.

@@ -83,7 +83,7 @@ namespace Dorlevex.Entropy.Stubs
 
             var random = new byte[32];
             Rng.GetBytes(random);
-            var header = new MessageHeader(3) { MessageType = 1, AdditionalHeader = new byte[16], DataLength = random.Length + encrypted.Length };
+            var header = new MessageHeader(3) { MessageType = (ushort)MessageType.OpenSession, AdditionalHeader = new byte[16], DataLength = random.Length + encrypted.Length };
             Buffer.BlockCopy(new[] { 0, random.Length, random.Length, encrypted.Length }, 0, header.AdditionalHeader, 0, 16);
             header.Offset = header.Size;
             using (var ms = new MemoryStream())
@@ -116,7 +116,7 @@ namespace Dorlevex.Entropy.Stubs
                 ms.WriteByte(0xAF);
                 reply.WriteToStream(ms, false, version);
                 ms.Position = 0;
-                header = new MessageHeader(3) { MessageType = 2, AdditionalHeader = header.AdditionalHeader };
+                header = new MessageHeader(3) { MessageType = (ushort)MessageType.Communicate2, AdditionalHeader = header.AdditionalHeader };
                 header.Offset = header.Size;
                 result.Position = header.Offset;
                 header.DataLength = AesHelper.Encrypt(key, ms, result);

@@ -15,7 +15,7 @@ namespace Tests
         {
             var additional = new byte[16];
             for (int i = 0; i < additional.Length; i++) additional[i] = (byte)(i + 1);
-            var header = new MessageHeader(version) { Offset = 40, MessageType = 2, DataLength = 300, AdditionalHeader = additional };
+            var header = new MessageHeader(version) { Offset = 40, MessageType = (ushort)MessageType.Communicate2, DataLength = 300, AdditionalHeader = additional };
             var ms = new MemoryStream();
             header.WriteTo(ms);
             Assert.Equal(size, ms.Length);
@@ -24,7 +24,7 @@ namespace Tests
             var read = MessageHeader.ReadFrom(ms.ToArray());
             Assert.Equal(version, read.Version);
             Assert.Equal(40, read.Offset);
-            Assert.Equal(version >= 2 ? 2 : 0, read.MessageType);
+            Assert.Equal(version >= 2 ? (ushort)MessageType.Communicate2 : 0, read.MessageType);
             Assert.Equal(version >= 3 ? 300 : 0, read.DataLength);
             Assert.Equal(version >= 3 ? additional : null, read.AdditionalHeader);
         }
