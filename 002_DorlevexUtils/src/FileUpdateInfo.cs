@@ -33,8 +33,7 @@ namespace Dorlevex.Utils
 
         public virtual object Clone()
         {
-            var fui = new FileUpdateInfo() {RelativeFilePath = RelativeFilePath, Version = Version, IsVersionedFile = IsVersionedFile, Hash = Hash};
-            return fui;
+            return new FileUpdateInfo() {RelativeFilePath = RelativeFilePath, Version = Version, IsVersionedFile = IsVersionedFile, Hash = Hash};
         }
 
         public static bool VersionsAreEquals(FileUpdateInfo a, FileUpdateInfo b)

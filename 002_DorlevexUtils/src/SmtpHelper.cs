@@ -46,8 +46,7 @@ namespace Dorlevex.Utils
             if (string.IsNullOrWhiteSpace(email))
                 return false;
             const string pattern = @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
-            var reg = new Regex(pattern, RegexOptions.IgnoreCase);
-            return reg.IsMatch(email);
+            return new Regex(pattern, RegexOptions.IgnoreCase).IsMatch(email);
         }
     }
 }

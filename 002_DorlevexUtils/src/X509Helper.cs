@@ -115,8 +115,7 @@ namespace Dorlevex.Utils
             {
                 store.Save(ms, storePassword.ToCharArray(), new SecureRandom());
                 ms.Position = 0;
-                var test = new X509Certificate2(ms.ToArray(), storePassword, X509KeyStorageFlags.Exportable);
-                return test;
+                return new X509Certificate2(ms.ToArray(), storePassword, X509KeyStorageFlags.Exportable);
             }
         }
 
@@ -196,8 +195,7 @@ namespace Dorlevex.Utils
 
             var certificateStructure = X509CertificateStructure.GetInstance(asn1Obj);
 
-            var certificate = new X509Certificate(certificateStructure);
-            return certificate;
+            return new X509Certificate(certificateStructure);
         }
 
         public static byte[] Encrypt(byte[] buffer, X509Certificate certificate)
@@ -276,9 +274,7 @@ namespace Dorlevex.Utils
 
             var hash = new byte[20];
             digest.DoFinal(hash, 0);
-            var result = BitConverter.ToString(hash).Replace("-", String.Empty);
-
-            return result;
+            return BitConverter.ToString(hash).Replace("-", String.Empty);
         }
     }
 }

@@ -59,8 +59,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.EmbeddedUI
                 case InstallMessage.Error:
                 case InstallMessage.Warning:
                 case InstallMessage.Info:
-                    string message = string.Format("{0}: {1}", messageType, messageRecord);
-                    LogMessage(message);
+                    LogMessage(string.Format("{0}: {1}", messageType, messageRecord));
                     break;
             }
 

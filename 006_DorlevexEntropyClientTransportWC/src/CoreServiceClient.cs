@@ -19,9 +19,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             communicationMessage = Channel.Communicate2(communicationMessage);
 
             session.LastActiveTime = DateTime.Now;
-            message = serializer.DeserializeMessage(communicationMessage);
-
-            return message;
+            return serializer.DeserializeMessage(communicationMessage);
         }
 
         /// <summary>

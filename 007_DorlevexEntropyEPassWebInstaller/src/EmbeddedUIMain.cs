@@ -339,9 +339,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             // The config file is looked up next to this assembly, not in the working directory.
             var assemblyPath = Assembly.GetExecutingAssembly().Location;
             var directory = new FileInfo(assemblyPath).DirectoryName;
-            var file = Path.Combine(directory, "EmbeddedUI.config");
-
-            return file;
+            return Path.Combine(directory, "EmbeddedUI.config");
         }
 
         /// <summary>

@@ -133,8 +133,7 @@ namespace Dorlevex.Entropy.EPass.WebInstaller.ViewModel
             var handler = PropertyChanged;
             if (handler != null)
             {
-                var e = new PropertyChangedEventArgs(propertyName);
-                handler(this, e);
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
