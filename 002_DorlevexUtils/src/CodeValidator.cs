@@ -108,7 +108,7 @@ namespace Dorlevex.Utils
 
             foreach (var ch in str)
             {
-                var digit = ch - (byte)'0';
+                var digit = ch - '0';
 
                 if (digit < ByteCharNumberStart || digit > ByteCharNumberEnd)
                 {
