@@ -31,7 +31,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
         public byte[] CreateSessionRequestMessage()
         {
            
-            var messageHeader = new MessageHeader(3) { MessageType = 1 };
+            var messageHeader = new MessageHeader(3) { MessageType = (ushort)MessageType.OpenSession };
             messageHeader.Offset = messageHeader.Size + 20;
 
             // Формируем ответ на запрос в соответствии с форматом протокола
@@ -62,7 +62,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             {
                 throw new NotSupportedException($"Protocol version {messageHeader.Version} is not suported.");
             }
-            if (messageHeader.MessageType != 1)
+            if (messageHeader.MessageType != (ushort)MessageType.OpenSession)
             {
                 throw new Exception($"Incorrect message identifier.");
             }
@@ -121,10 +121,10 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             if (key.Length != 32 + 16 + 1 || key[key.Length - 1] != 0xFF)
                 throw new Exception("Key is corrupted.");
 
-            int keyoffset = 0;
+            int keyPosition = 0;
             var sessionId = new byte[16];
             for (int i = 0; i < sessionId.Length; i++)
-                sessionId[i] = key[keyoffset++];
+                sessionId[i] = key[keyPosition++];
 
             var session = new EntropySession
             {
@@ -134,7 +134,7 @@ namespace Dorlevex.Entropy.Client.Transport.WCF
             };
 
             for (int i = 0; i < session.CipherKey.Length; i++)
-                session.CipherKey[i] = key[keyoffset++];
+                session.CipherKey[i] = key[keyPosition++];
 
             return session;
         }
