@@ -144,20 +144,20 @@ namespace SolmeTix.Entities
                 {
                     var result = new List<IRepository>();
 
-                    foreach (var inter in entityType.GetInterfaces())
+                    foreach (var interfaceType in entityType.GetInterfaces())
                     {
-                        if (inter.GetCustomAttribute<EntityAttribute>(false) != null && _provider.IsSupportedEntityType(inter))
-                            result.Add((IRepository)Activator.CreateInstance(typeof(RepositoryWrapper<>).MakeGenericType(typeof(ENTITY), inter), _provider));
+                        if (interfaceType.GetCustomAttribute<EntityAttribute>(false) != null && _provider.IsSupportedEntityType(interfaceType))
+                            result.Add((IRepository)Activator.CreateInstance(typeof(RepositoryWrapper<>).MakeGenericType(typeof(ENTITY), interfaceType), _provider));
                     }
 
                     if (entityType.IsInterface)
                         return result;
 
                     // The walk stops at object, or at null for types with no base type.
-                    for (var ent = entityType.BaseType; ent != typeof(object) && ent != null; ent = ent.BaseType)
+                    for (var baseType = entityType.BaseType; baseType != typeof(object) && baseType != null; baseType = baseType.BaseType)
                     {
-                        if (ent.GetCustomAttribute<EntityAttribute>(false) != null && _provider.IsSupportedEntityType(ent))
-                            result.Add((IRepository)Activator.CreateInstance(typeof(RepositoryWrapper<>).MakeGenericType(typeof(ENTITY), ent), _provider));
+                        if (baseType.GetCustomAttribute<EntityAttribute>(false) != null && _provider.IsSupportedEntityType(baseType))
+                            result.Add((IRepository)Activator.CreateInstance(typeof(RepositoryWrapper<>).MakeGenericType(typeof(ENTITY), baseType), _provider));
                     }
 
                     return result;
@@ -212,7 +212,7 @@ namespace SolmeTix.Entities
         }
 
         readonly DataStoreMapping _mapping;
-        LazyProperty<RepositoryProvider> _repositories;
+        LazyProperty<RepositoryProvider> _repositoryProvider;
 
         public SimpleDataStore(DataStoreMapping mapping)
         {
@@ -220,7 +220,7 @@ namespace SolmeTix.Entities
             // use.
             var persistedTypes = new HashSet<Type>(mapping.Entities().Select(x => x.EntityType));
 
-            _repositories = new LazyProperty<RepositoryProvider>(() => new RepositoryProvider(persistedTypes));
+            _repositoryProvider = new LazyProperty<RepositoryProvider>(() => new RepositoryProvider(persistedTypes));
             _mapping = mapping;
         }
 
@@ -248,7 +248,7 @@ namespace SolmeTix.Entities
         {
             // Clear drops the cached repositories rather than emptying each one, so later sessions
             // start with fresh stores.
-            _repositories.Value.Clear();
+            _repositoryProvider.Value.Clear();
         }
 
         public bool CanPersist(string entityName, Type entityType)
@@ -263,7 +263,7 @@ namespace SolmeTix.Entities
 
         public ISession OpenSession()
         {
-            return new Session(_repositories.Value);
+            return new Session(_repositoryProvider.Value);
         }
 
         #endregion

@@ -23,7 +23,7 @@ namespace SolmeTix.Entities.Conventions
 			var manager = Type<IAssociationManager>.GetInstance();
 			if (manager.IsReferenceAssociationEnd(property) || manager.IsCollectionAssociationEnd(property))
 			{
-				var otherMemberName = manager.GetAssociatedProperty(property);
+				var associatedProperty = manager.GetAssociatedProperty(property);
 				var entityType = property.PropertyType;
 				// For a collection end the associated entity is the element type, e.g.
 				// IEnumerable<Order> gives Order.
@@ -36,7 +36,7 @@ namespace SolmeTix.Entities.Conventions
 				if(entityMapping == null)
 					return;
 
-				var otherMapping = entityMapping.GetMember(otherMemberName.Name);
+				var otherMapping = entityMapping.GetMember(associatedProperty.Name);
 				if (otherMapping == null)
 					return;
 

@@ -10,15 +10,15 @@ namespace SolmeTix.Entities.Conventions
 		public override void Apply(DictionaryMemberParam ext)
 		{
 			MemberMapping member = ext.Owner;
-			Type itemType = member.StorageType;
+			Type dictionaryType = member.StorageType;
 			// Only a property declared exactly as IDictionary<,> is treated as a dictionary;
 			// implementing classes are skipped.
-			if (!itemType.IsGenericType)
+			if (!dictionaryType.IsGenericType)
 			{
 				return;
 			}
 
-			var definition = itemType.GetGenericTypeDefinition();
+			var definition = dictionaryType.GetGenericTypeDefinition();
 			if (definition != typeof(IDictionary<,>))
 			{
 				return;
@@ -26,7 +26,7 @@ namespace SolmeTix.Entities.Conventions
 
 			ext.IsDictionary = true;
 
-			Type[] types = itemType.GetGenericArguments(typeof(IDictionary<,>));
+			Type[] types = dictionaryType.GetGenericArguments(typeof(IDictionary<,>));
 
 			var dataStore = member.Entity.DataStore;
 			// If several entities map the CLR type, the first one gives the referenced name; with

@@ -13,8 +13,8 @@ namespace SolmeTix.Entities.Conventions
             EntityMapping map = ext.Owner;
             foreach (var item in map.GetMembers())
             {
-                var field = item.MemberName.ToLower();
-                if (field == "id" || field == "uid")
+                var lowerName = item.MemberName.ToLower();
+                if (lowerName == "id" || lowerName == "uid")
                 {
                     ext.KeyMember = item;
                     ext.KeyGenerationMode = KeyGenerationMode.Auto;

@@ -20,9 +20,9 @@ namespace SolmeTix.Entities.Mappings
         private static bool IsPrimitive(Type type)
         {
             // Nullable types are judged by their underlying type, so int? counts as primitive.
-            Type enMemberType = type.GetGenericArgument(typeof (Nullable<>));
-            if (enMemberType != null)
-                type = enMemberType;
+            Type underlyingType = type.GetGenericArgument(typeof (Nullable<>));
+            if (underlyingType != null)
+                type = underlyingType;
 
             // For arrays the element type is checked, so an array of primitives counts as
             // primitive.
@@ -71,8 +71,8 @@ namespace SolmeTix.Entities.Mappings
             Guard.Null(() => entity);
 
             // Keeps the last dot-separated segment, e.g. "A.B.IOrder" gives "IOrder".
-            var name = entity.EntityName.Split(EntityNameQualifier);
-            string result = name[name.Length - 1];
+            var segments = entity.EntityName.Split(EntityNameQualifier);
+            string result = segments[segments.Length - 1];
 
             // Interface entities lose their first character, so "IOrder" becomes "Order".
             if (entity.EntityType.IsInterface)
@@ -113,11 +113,11 @@ namespace SolmeTix.Entities.Mappings
         {
             Guard.Null(() => entity);
 
-            var exs = entity.GetParameter<MembersEntityParam>();
-            if (exs == null)
+            var membersParam = entity.GetParameter<MembersEntityParam>();
+            if (membersParam == null)
                 yield break;
 
-            foreach (var member in exs.Members)
+            foreach (var member in membersParam.Members)
             {
                 yield return member;
             }
@@ -127,11 +127,11 @@ namespace SolmeTix.Entities.Mappings
         {
             Guard.Null(() => entity);
 
-            MembersEntityParam exs = entity.GetParameter<MembersEntityParam>();
-            if (exs == null)
+            MembersEntityParam membersParam = entity.GetParameter<MembersEntityParam>();
+            if (membersParam == null)
                 yield break;
 
-            foreach (var member in exs.SortedMembers)
+            foreach (var member in membersParam.SortedMembers)
             {
                 yield return member;
             }
@@ -141,11 +141,11 @@ namespace SolmeTix.Entities.Mappings
         {
             Guard.Null(() => entity);
 
-            var ent = entity.GetParameter<InheritanceEntityParam>();
-            if (ent == null)
+            var inheritanceParam = entity.GetParameter<InheritanceEntityParam>();
+            if (inheritanceParam == null)
                 return null;
             
-            if (ent.BaseEntity == null)
+            if (inheritanceParam.BaseEntity == null)
                 return null;
             
             // An entity with no data store cannot resolve its base by name, so it is treated as
@@ -153,7 +153,7 @@ namespace SolmeTix.Entities.Mappings
             if (entity.DataStore == null)
                 return null;
             
-            return entity.DataStore.GetEntity(ent.BaseEntity);
+            return entity.DataStore.GetEntity(inheritanceParam.BaseEntity);
         }
 
         /// <summary>

@@ -274,11 +274,11 @@ namespace SolmeTix.Entities.Mappings
 			{
 				var prop = GetProperty(propertyName);
 
-				var getMethod = prop.GetSetMethod(true);
+				var setMethod = prop.GetSetMethod(true);
 				// A property without any set method turns a write into a silent no-op.
-				if (getMethod == null)
+				if (setMethod == null)
 					return (x, y) => { };
-				return (Action<ENTITY, PROPERTY>)Delegate.CreateDelegate(typeof(Action<ENTITY, PROPERTY>), getMethod);
+				return (Action<ENTITY, PROPERTY>)Delegate.CreateDelegate(typeof(Action<ENTITY, PROPERTY>), setMethod);
 			}
 
 			#endregion Services
