@@ -187,7 +187,7 @@ namespace SolmeTix.Proxy
         private Action<ILGenerator> GenerateMethodBody(PropertyBuilder aspectProperty, MethodInfo method)
         {
             var aspectType = aspectProperty.PropertyType;
-            var aspectParams = method.GetParameters();
+            var methodParams = method.GetParameters();
             return il =>
             {
                 EmitBeforeAspectCall(aspectType, aspectProperty, il);
@@ -200,7 +200,7 @@ namespace SolmeTix.Proxy
                 // Cast so the interface method can be called with callvirt on the aspect.
                 il.Emit(OpCodes.Castclass, method.DeclaringType);
 
-                var methodParamsCount = aspectParams.Length;
+                var methodParamsCount = methodParams.Length;
                 for (int i = 0; i < methodParamsCount; i++)
                 {
                     // Argument 0 is reserved for this, so parameter i is loaded from slot i+1;

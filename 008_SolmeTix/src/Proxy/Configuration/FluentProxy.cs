@@ -76,9 +76,9 @@ namespace SolmeTix.Proxy.Configuration {
 			private readonly int _priority;
 			private readonly IConventionService service;
 
-			public ProxyTypeBuilder(string _context, int _priority, IConventionService service) {
-				this._context = _context;
-				this._priority = _priority;
+			public ProxyTypeBuilder(string context, int priority, IConventionService service) {
+				this._context = context;
+				this._priority = priority;
 				this.service = service;
 			}
 

@@ -30,25 +30,25 @@ namespace SolmeTix.Proxy.Generators
         public override void Build(ProxyConfiguration config, ProxyGenerationInfo info)
         {
             // A HashSet drops interfaces reached through several sources.
-            var list = new HashSet<Type>(config.GeneratedType.GetInterfaces());
+            var interfaces = new HashSet<Type>(config.GeneratedType.GetInterfaces());
             // GetInterfaces on an interface omits the interface itself, so it is added explicitly.
             if(config.GeneratedType.IsInterface)
             {
-                list.Add(config.GeneratedType);
+                interfaces.Add(config.GeneratedType);
             }
-            list.UnionWith(config.BaseType().GetInterfaces());
+            interfaces.UnionWith(config.BaseType().GetInterfaces());
             foreach (var aspect in config.Aspects())
             {
                 // An aspect may be given either as a Type or as an instance; both are reduced to
                 // their interfaces.
                 var asp = aspect as Type;
                 if (asp != null)
-                    list.UnionWith(asp.GetInterfaces());
+                    interfaces.UnionWith(asp.GetInterfaces());
                 else
-                    list.UnionWith(aspect.GetType().GetInterfaces());
+                    interfaces.UnionWith(aspect.GetType().GetInterfaces());
             }
 
-            info.Interfaces = list.ToArray();
+            info.Interfaces = interfaces.ToArray();
         }
     }
 }

@@ -49,9 +49,9 @@ namespace SolmeTix.Proxy.Helpers {
 
         protected override void SetProtected() {
             // Must be read before ClearVisibility wipes it.
-            bool removeInternal = Attributes.Contains(FieldAttributes.Assembly);
+            bool wasInternal = Attributes.Contains(FieldAttributes.Assembly);
             ClearVisibility();
-            if (removeInternal) {
+            if (wasInternal) {
                 // Set both internal + protected when member is define as internal and becomes protected
                 Attributes = Attributes.Add(FieldAttributes.FamORAssem);
             }
@@ -63,9 +63,9 @@ namespace SolmeTix.Proxy.Helpers {
         protected override void SetInternal() {
             // Checks for an earlier protected so that it can be combined with internal.
             FieldAttributes access = Attributes & FieldAttributes.FieldAccessMask;
-            bool removeProtected = access == FieldAttributes.Family || access == FieldAttributes.FamORAssem;
+            bool wasProtected = access == FieldAttributes.Family || access == FieldAttributes.FamORAssem;
             ClearVisibility();
-            if (removeProtected) {
+            if (wasProtected) {
                 // both internal + protected is equal to protected internal
                 Attributes = Attributes.Add(FieldAttributes.FamORAssem);
             }

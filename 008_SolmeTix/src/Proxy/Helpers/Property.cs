@@ -262,10 +262,10 @@ namespace SolmeTix.Proxy.Helpers
 
             // When overriding, readability and writability are copied from the base property,
             // overwriting Readonly or Writeonly; if no base property matches the name, type and
-            // index, getter is null and this throws.
+            // index, baseProperty is null and this throws.
             if (Overrides)
             {
-                var getter = typeBuilder.BaseType.GetProperty(
+                var baseProperty = typeBuilder.BaseType.GetProperty(
                     Name,
                     BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic,
                     null,
@@ -273,8 +273,8 @@ namespace SolmeTix.Proxy.Helpers
                     indexParameters,
                     null);
 
-                CanRead = getter.CanRead;
-                CanWrite = getter.CanWrite;
+                CanRead = baseProperty.CanRead;
+                CanWrite = baseProperty.CanWrite;
             }
 
             var propertyName = Name;

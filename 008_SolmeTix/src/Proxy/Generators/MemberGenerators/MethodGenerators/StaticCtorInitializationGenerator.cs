@@ -27,7 +27,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators {
         }
 
         public override void Build(MethodInfo method, IMethodGenerationInfo info) {
-            var ctor = info.ProxyGenerationInfo.StaticCtor.GetILGenerator();
+            var ctorIL = info.ProxyGenerationInfo.StaticCtor.GetILGenerator();
             var abstractProxyType = info.ProxyGenerationInfo.AbstractProxyType;
 
             var staticMethodToCall = abstractProxyType.GetMethod(GetStaticMethodName(method, info), AllStaticMembers);
@@ -89,12 +89,12 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators {
             // ldstr <virtual method name>
             // new Delegate(...)
             // Stsfld implementation
-            ctor.Emit(OpCodes.Ldnull);
-            ctor.Emit(OpCodes.Ldftn, staticMethodToCall);
-            ctor.Emit(OpCodes.Newobj, funcConstructor);
-            ctor.Emit(OpCodes.Ldstr, method.Name);
-            ctor.Emit(OpCodes.Newobj, delegateConstructor);
-            ctor.Emit(OpCodes.Stsfld, info.StaticMethodFiled);
+            ctorIL.Emit(OpCodes.Ldnull);
+            ctorIL.Emit(OpCodes.Ldftn, staticMethodToCall);
+            ctorIL.Emit(OpCodes.Newobj, funcConstructor);
+            ctorIL.Emit(OpCodes.Ldstr, method.Name);
+            ctorIL.Emit(OpCodes.Newobj, delegateConstructor);
+            ctorIL.Emit(OpCodes.Stsfld, info.StaticMethodFiled);
         }
     }
 }

@@ -36,12 +36,12 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
                 return false;
 
             // The lookup uses parameter types only, so the return type is not compared.
-            var overloadedMethod = info.ProxyGenerationInfo.BaseType.GetMethod(method.Name,AllInstanceMembers, null, (from x in method.GetParameters() select x.ParameterType).ToArray(), null);
-            if (overloadedMethod == null)
+            var baseMethod = info.ProxyGenerationInfo.BaseType.GetMethod(method.Name,AllInstanceMembers, null, (from x in method.GetParameters() select x.ParameterType).ToArray(), null);
+            if (baseMethod == null)
                 return false;
-            if (!overloadedMethod.IsPublic)
+            if (!baseMethod.IsPublic)
                 return false;
-            return overloadedMethod.IsAbstract || (overloadedMethod.IsVirtual && !overloadedMethod.IsFinal);
+            return baseMethod.IsAbstract || (baseMethod.IsVirtual && !baseMethod.IsFinal);
         }
 
         public override void Build(MethodInfo method, IMethodGenerationInfo info)
