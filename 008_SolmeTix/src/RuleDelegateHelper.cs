@@ -39,8 +39,8 @@ namespace SolmeTix
                 Guard.Null(() => error);
                 // The methods must be static, since the delegates bind to no target. A Boolean
                 // method also needs a non-null error to return when it answers false.
-                var is_valid = (Func<Boolean>)Delegate.CreateDelegate(typeof(Func<Boolean>), method, true);
-                return () => is_valid() ? ValidationResult.Valid : error;
+                var isValid = (Func<Boolean>)Delegate.CreateDelegate(typeof(Func<Boolean>), method, true);
+                return () => isValid() ? ValidationResult.Valid : error;
             }
 
             return (Func<IValidationResult>)Delegate.CreateDelegate(typeof(Func<IValidationResult>), method, true);
@@ -53,8 +53,8 @@ namespace SolmeTix
             if (method.ReturnType == typeof(Boolean))
             {
                 Guard.Null(() => error);
-                var is_valid = (Func<ARG, Boolean>)Delegate.CreateDelegate(typeof(Func<ARG, Boolean>), method, true);
-                return arg => is_valid(arg) ? ValidationResult.Valid : error;
+                var isValid = (Func<ARG, Boolean>)Delegate.CreateDelegate(typeof(Func<ARG, Boolean>), method, true);
+                return arg => isValid(arg) ? ValidationResult.Valid : error;
             }
 
             return (Func<ARG, IValidationResult>)Delegate.CreateDelegate(typeof(Func<ARG, IValidationResult>), method, true);
@@ -67,8 +67,8 @@ namespace SolmeTix
             if (method.ReturnType == typeof(Boolean))
             {
                 Guard.Null(() => error);
-                var is_valid = (Func<ARG1, ARG2, Boolean>)Delegate.CreateDelegate(typeof(Func<ARG1, ARG2, bool>), method, true);
-                return (arg1, arg2) => is_valid(arg1, arg2) ? ValidationResult.Valid : error;
+                var isValid = (Func<ARG1, ARG2, Boolean>)Delegate.CreateDelegate(typeof(Func<ARG1, ARG2, bool>), method, true);
+                return (arg1, arg2) => isValid(arg1, arg2) ? ValidationResult.Valid : error;
             }
 
             return (Func<ARG1, ARG2, IValidationResult>)Delegate.CreateDelegate(typeof(Func<ARG1, ARG2, IValidationResult>), method, true);
@@ -102,8 +102,8 @@ namespace SolmeTix
                 var validate = CreateDelegate<T2>(method, error);
 
                 // Null reaches the rule only when T2 can hold null. Otherwise null returns Skip.
-                var try_null_arg = !typeof(T2).IsValueType || typeof(T2).Is(typeof(Nullable<>));
-                if (try_null_arg)
+                var acceptsNull = !typeof(T2).IsValueType || typeof(T2).Is(typeof(Nullable<>));
+                if (acceptsNull)
                 {
                     return arg => arg == null ? validate((T2)(Object)arg) : ((arg is T2) ? validate((T2)(Object)arg) : ValidationResult.Skip);
                 }

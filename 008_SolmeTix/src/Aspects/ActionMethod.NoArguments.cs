@@ -51,8 +51,8 @@ namespace SolmeTix.Aspects
 
 		public void Invoke(TYPE instance)
 		{
-			var method = getMethodCallAction();
-			method.Execute(instance);
+			var action = getMethodCallAction();
+			action.Execute(instance);
 		}
 
 		string _actionName = null;

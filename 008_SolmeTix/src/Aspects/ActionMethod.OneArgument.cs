@@ -23,7 +23,7 @@ namespace SolmeTix.Aspects {
             // next call.
             ActionManager.ProviderChanged += ResetAction;
 
-            var ctx = ServiceLocator.Current.GetInstance<CompositionContainer>();
+            var container = ServiceLocator.Current.GetInstance<CompositionContainer>();
             var batch = new CompositionBatch();
 
             // The method is exported as a bool-returning action, and it always reports success
@@ -32,7 +32,7 @@ namespace SolmeTix.Aspects {
                 method(x, arg1);
                 return true;
             }, method.Method, _actionName));
-            ctx.Compose(batch);
+            container.Compose(batch);
         }
 
         private void ResetAction() {

@@ -146,13 +146,13 @@ namespace SolmeTix.Commands
             get { return _levels.Peek(); }
         }
 
-        private void PushLevel(NestingLevel manager) {
+        private void PushLevel(NestingLevel level) {
             // Allows at most MAX_NESTING_LEVEL levels above the root. With 100, the push made at
             // depth 100 throws.
             if (CurrentNestingLevel == MaxNestingLevel)
                 throw new NestingLevelOverflowException(MaxNestingLevel);
             
-            _levels.Push(manager);
+            _levels.Push(level);
         }
 
         private void PopLevel() {

@@ -163,8 +163,8 @@ namespace SolmeTix.Commands
 				// With a handler, each command is popped before it is undone, so a failed command
 				// is not retried by the loop. Rollback stops at the first failure the handler does
 				// not resolve.
-				ICommand comamnd = UndoRedoStack.PopUndo();
-				if (!TryUndo(comamnd, onException))
+				ICommand command = UndoRedoStack.PopUndo();
+				if (!TryUndo(command, onException))
 					return;
 			}
 		}

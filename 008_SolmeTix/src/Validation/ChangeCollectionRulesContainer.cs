@@ -91,12 +91,12 @@ namespace SolmeTix.Validation
 				if (PropertyFullName != action.PropertyName)
 					return false;
 			}
-			var arg = actionType.GetGenericArguments(typeof(IChangeCollectionAction<,>));
+			var genericArguments = actionType.GetGenericArguments(typeof(IChangeCollectionAction<,>));
 			// The owner type of the action may derive from T, but the item type must match
 			// exactly. An action on a base or derived item type does not match.
-			if (!typeof(T).IsAssignableFrom(arg[0]))
+			if (!typeof(T).IsAssignableFrom(genericArguments[0]))
 				return false;
-			if (ItemType != arg[1])
+			if (ItemType != genericArguments[1])
 				return false;
 			return true;
 		}

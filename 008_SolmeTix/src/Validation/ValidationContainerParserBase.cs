@@ -66,10 +66,10 @@ namespace SolmeTix.Validation
         private IRuleSet<ARGS> InternalParse<ARGS>(Type containerType, object instance, string ruleSetName)
         {
             // A null instance means static scope, so only static methods become rules.
-            var rules = GetValidMethods(containerType, typeof(ARGS), ruleSetName, instance != null);
+            var ruleMethods = GetValidMethods(containerType, typeof(ARGS), ruleSetName, instance != null);
             var ruleSet = ServiceLocator.Current.GetInstance<IRuleSetProvider>().CreateRuleSet<ARGS>();
 
-            foreach (var method in rules)
+            foreach (var method in ruleMethods)
             {
                 var ruleDelegate = CreateRuleDelegate<ARGS>(method, instance, GetErrorResult(method, ruleSetName));
                 ruleSet.RegisterRule(new DynamicRule<ARGS>(ruleDelegate));

@@ -66,8 +66,8 @@ namespace SolmeTix.Validation
                 {
                     // Declaring type is used as E so the action is resolved on the type that
                     // declares the property.
-                    var propertyValidator = typeof(Property<,>).MakeGenericType(typeof(TYPE), item.DeclaringType, item.PropertyType);
-                    properties.Add((IProperty)System.Activator.CreateInstance(propertyValidator, item));
+                    var propertyValidatorType = typeof(Property<,>).MakeGenericType(typeof(TYPE), item.DeclaringType, item.PropertyType);
+                    properties.Add((IProperty)System.Activator.CreateInstance(propertyValidatorType, item));
                 }                
             }
 
