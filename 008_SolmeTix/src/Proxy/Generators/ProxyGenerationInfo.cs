@@ -23,7 +23,7 @@ namespace SolmeTix.Proxy.Generators
 		private static readonly LazyProperty<ModuleBuilder> _proxiesModuleBuilder
 			= new LazyProperty<ModuleBuilder>(() =>
 			{
-				var name = new AssemblyName("~ProxiesAssembly");
+				var name = new AssemblyName(Constants.ProxyAssemblyName);
 				var asmBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
 				return asmBuilder.DefineDynamicModule("ProxiesModule");
 			});

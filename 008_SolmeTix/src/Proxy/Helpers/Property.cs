@@ -294,7 +294,7 @@ namespace SolmeTix.Proxy.Helpers
                 if (IndexParams.Length > 0)
                     Getter.WithParameters(IndexParams);
 
-                MethodBuilder getBuilder = (MethodBuilder)typeBuilder.Define(Getter);
+                MethodBuilder getBuilder = typeBuilder.Define(Getter);
                 result.SetGetMethod(getBuilder);
             }
 
@@ -310,7 +310,7 @@ namespace SolmeTix.Proxy.Helpers
                             ).ToArray()
                     );
 
-                MethodBuilder setBuilder = (MethodBuilder)typeBuilder.Define(Setter);
+                MethodBuilder setBuilder = typeBuilder.Define(Setter);
                 result.SetSetMethod(setBuilder);
             }
 

@@ -44,7 +44,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
                     .WithBody(il =>
                 {
                     // Load the delegate instance first; it is the receiver for Invoke.
-                    il.Emit(OpCodes.Ldsfld, (FieldInfo)info.StaticMethodFiled);
+                    il.Emit(OpCodes.Ldsfld, info.StaticMethodFiled);
 
                     // Argument 0 is the proxy instance; it becomes the first Invoke argument.
                     il.Emit(OpCodes.Ldarg_0);

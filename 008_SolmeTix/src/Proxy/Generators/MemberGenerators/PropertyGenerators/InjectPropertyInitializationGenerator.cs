@@ -71,7 +71,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators
             // Value types must be unboxed and reference types cast. A dictionary value of the
             // wrong type throws at construction.
             ctorIL.Emit(property.PropertyType.IsValueType ? OpCodes.Unbox_Any : OpCodes.Castclass, property.PropertyType);
-            ctorIL.Emit(OpCodes.Stfld, (FieldInfo)info.StorageField);
+            ctorIL.Emit(OpCodes.Stfld, info.StorageField);
 
             ctorIL.Emit(OpCodes.Ldloc_0);
             ctorIL.Emit(OpCodes.Ldc_I4_1);
@@ -95,7 +95,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.PropertyGenerators
                 var dvAttr = (DefaultValueAttribute)dvAttrs[0];
                 LoadValue(ctorIL, dvAttr.Value);
 
-                ctorIL.Emit(OpCodes.Stfld, (FieldInfo)info.StorageField);
+                ctorIL.Emit(OpCodes.Stfld, info.StorageField);
 
                 ctorIL.MarkLabel(processWithAttribute);
             }
