@@ -36,7 +36,7 @@ namespace SolmeTix.Validation
         protected override IValidationResult DoValidate(T actionArgs)
         {
             return ValidationResult.Combine(_rules.Where(x => x.Enabled)
-                .Select(x => x is IRule<T> ? ((IRule<T>)x).Validate(actionArgs) : x.Validate((object)actionArgs))
+                .Select(x => x is IRule<T> ? ((IRule<T>)x).Validate(actionArgs) : x.Validate(actionArgs))
                 .ToArray());
         }
     }

@@ -145,7 +145,7 @@ namespace SolmeTix.Entities.InMemory
                 if (keyMember.StorageType == typeof(Int32) || keyMember.StorageType == typeof(Int32?))
                     return new IdentityKeyGenerator();
 
-                return (IKeyGenerator)null;
+                return null;
             });
         }
 
