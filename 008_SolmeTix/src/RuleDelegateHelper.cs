@@ -25,8 +25,7 @@ namespace SolmeTix
 
             for (int i = 0; i < paramTypes.Length; i++)
             {
-                Boolean res = (paramTypes[i] != parameters[i].ParameterType);
-                Guard.If(res, () => method);
+                Guard.If(paramTypes[i] != parameters[i].ParameterType, () => method);
             }
         }
 

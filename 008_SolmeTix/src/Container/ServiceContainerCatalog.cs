@@ -84,8 +84,7 @@ namespace SolmeTix.Container
          }
 
          // Changed is raised with a null scope because the change has already been committed.
-         var changedEventArgs = new ComposablePartCatalogChangeEventArgs(added, removed, null);
-         OnChanged(changedEventArgs);
+         OnChanged(new ComposablePartCatalogChangeEventArgs(added, removed, null));
       }
 
       public override IEnumerable<Tuple<ComposablePartDefinition, ExportDefinition>> GetExports(ImportDefinition definition)

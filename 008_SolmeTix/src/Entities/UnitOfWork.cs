@@ -9,8 +9,7 @@ namespace SolmeTix.Entities {
 
         public static UnitOfWork Start() {
             // Resolves a new implementation each time it is started.
-            var uof = Type<IUnitOfWork>.GetInstance();
-            return new UnitOfWork(uof);
+            return new UnitOfWork(Type<IUnitOfWork>.GetInstance());
         }
 
         UnitOfWork(IUnitOfWork inner) {

@@ -25,9 +25,8 @@ namespace SolmeTix.Logging
         {
             // The invariant culture and the upper-cased category keep the line layout the same
             // under any current culture.
-            string pattern = string.Format(CultureInfo.InvariantCulture, Resources.DefaultTextLoggerPattern,
-                                           DateTime.Now, category.ToString().ToUpper(CultureInfo.InvariantCulture), message, priority);
-            writer.WriteLine(pattern);
+            writer.WriteLine(string.Format(CultureInfo.InvariantCulture, Resources.DefaultTextLoggerPattern,
+                                           DateTime.Now, category.ToString().ToUpper(CultureInfo.InvariantCulture), message, priority));
         }
 
         #endregion

@@ -24,8 +24,7 @@ namespace SolmeTix.Settings {
 				return;
 			}
 
-			var fluent = mappings.AddDataStore(settings.DataStoreName);
-			fluent.AddEntities(new[] { typeof(IParameter) });
+			mappings.AddDataStore(settings.DataStoreName).AddEntities(new[] { typeof(IParameter) });
 		}
 	}
 }

@@ -115,8 +115,7 @@ namespace SolmeTix.Validation
 		{
 			var actionType = action.GetType();
 			Type[] genericArguments = actionType.GetGenericArguments(typeof(IChangeCollectionAction<,>));
-			IEnumerable<Type> definedArgumentsTypes = GetValidationArgumentsTypes(genericArguments[0], genericArguments[1]);
-			return definedArgumentsTypes;
+			return GetValidationArgumentsTypes(genericArguments[0], genericArguments[1]);
 		}
 		/// <summary>
 		/// Returns list of Validation argument types

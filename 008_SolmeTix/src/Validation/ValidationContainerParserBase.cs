@@ -27,8 +27,7 @@ namespace SolmeTix.Validation
             else
                 bindingFlags |= BindingFlags.Static;
 
-            var methods = containerType.GetMethods(bindingFlags);
-            return methods;
+            return containerType.GetMethods(bindingFlags);
         }
 
         /// <summary>

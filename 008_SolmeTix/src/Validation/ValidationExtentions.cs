@@ -100,8 +100,7 @@ namespace SolmeTix.Validation
             if (ReferenceEquals(instance, null))
                 return _emptyValidationResult;
 
-            ObjectValidator<T> validator = new ObjectValidator<T>();
-            return validator.Validate(instance);
+            return new ObjectValidator<T>().Validate(instance);
         }
 
         public static bool IsValid<T>(this IValidatable<T> validatableObject, T actionArgs)

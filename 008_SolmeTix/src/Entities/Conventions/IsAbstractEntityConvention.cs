@@ -13,9 +13,8 @@ namespace SolmeTix.Entities.Conventions
                 return;
             // An open generic type is always abstract; a closed abstract type counts as abstract
             // unless it carries [Entity] without [Abstract].
-            var value =  ownerEntityType.ContainsGenericParameters
+            ext.IsAbstract = ownerEntityType.ContainsGenericParameters
                     || (ownerEntityType.IsAbstract && (ownerEntityType.GetCustomAttribute<EntityAttribute>(false) == null || ownerEntityType.GetCustomAttribute<AbstractAttribute>(false) != null));
-            ext.IsAbstract = value;
 		}
 	}
 }

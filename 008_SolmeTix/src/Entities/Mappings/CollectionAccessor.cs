@@ -19,8 +19,7 @@ namespace SolmeTix.Entities.Mappings
             // The item type is the IEnumerable element type of the property, for example string
             // for a List of string.
             var collType = typeof(CollectionPropertySetter<,,>).MakeGenericType(type, propertyType, propertyType.GetGenericArgument(typeof(IEnumerable<>)));
-            var setter = Activator.CreateInstance(collType, propertyName) as ISetter ;
-            return setter;
+            return Activator.CreateInstance(collType, propertyName) as ISetter ;
         }
 
         protected class CollectionPropertySetter<ENTITY, PROPERTY, ITEM> : PropertySetter<ENTITY, PROPERTY>

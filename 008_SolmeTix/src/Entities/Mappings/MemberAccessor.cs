@@ -193,15 +193,13 @@ namespace SolmeTix.Entities.Mappings
 		protected virtual IGetter CreateGetter(Type type, string propertyName, Type propertyType)
 		{
 			var genericType = typeof(PropertyGetter<,>).MakeGenericType(type, propertyType);
-			var getter = Activator.CreateInstance(genericType, propertyName) as IGetter;
-			return getter;
+			return Activator.CreateInstance(genericType, propertyName) as IGetter;
 		}
 
 		protected virtual ISetter CreateSetter(Type type, string propertyName, Type propertyType)
 		{
 			var genericType = typeof(PropertySetter<,>).MakeGenericType(type, propertyType);
-			var setter = Activator.CreateInstance(genericType, propertyName) as ISetter;
-			return setter;
+			return Activator.CreateInstance(genericType, propertyName) as ISetter;
 		}
 		#endregion Methods
 

@@ -34,9 +34,7 @@ namespace SolmeTix.Proxy.Generators
 
         public override void Build(ProxyConfiguration config, ProxyGenerationInfo info)
         {
-            var ctor = new Constructor().Private().Static();
-
-            info.StaticCtor = info.ProxyTypeBuilder.Define(ctor);
+            info.StaticCtor = info.ProxyTypeBuilder.Define(new Constructor().Private().Static());
         }
     }
 }

@@ -96,15 +96,13 @@ namespace SolmeTix.Proxy.Helpers
             Guard.If(position < 0, () => position);
             // DefineParameter positions are 1-based: the first argument is position 1, and
             // position 0 describes the return value.
-            var parameter = method.DefineParameter(position, Attributes, Name);
-            return parameter;
+            return method.DefineParameter(position, Attributes, Name);
         }
         public ParameterBuilder Define(ConstructorBuilder method, int position)
         {
             Guard.Null(() => method);
             Guard.If(position < 0, () => position);
-            var parameter = method.DefineParameter(position, Attributes, Name);
-            return parameter;
+            return method.DefineParameter(position, Attributes, Name);
         }
     }
 }
