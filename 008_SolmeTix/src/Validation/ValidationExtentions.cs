@@ -66,8 +66,8 @@ namespace SolmeTix.Validation
                 {
                     // Declaring type is used as E so the action is resolved on the type that
                     // declares the property.
-                    var propertyValidator = typeof(Property<,>).MakeGenericType(typeof(TYPE), item.DeclaringType, item.PropertyType);
-                    properties.Add((IProperty)System.Activator.CreateInstance(propertyValidator, item));
+                    var propertyValidatorType = typeof(Property<,>).MakeGenericType(typeof(TYPE), item.DeclaringType, item.PropertyType);
+                    properties.Add((IProperty)System.Activator.CreateInstance(propertyValidatorType, item));
                 }                
             }
 
@@ -100,8 +100,7 @@ namespace SolmeTix.Validation
             if (ReferenceEquals(instance, null))
                 return _emptyValidationResult;
 
-            ObjectValidator<T> validator = new ObjectValidator<T>();
-            return validator.Validate(instance);
+            return new ObjectValidator<T>().Validate(instance);
         }
 
         public static bool IsValid<T>(this IValidatable<T> validatableObject, T actionArgs)

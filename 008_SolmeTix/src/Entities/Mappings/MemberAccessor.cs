@@ -193,15 +193,13 @@ namespace SolmeTix.Entities.Mappings
 		protected virtual IGetter CreateGetter(Type type, string propertyName, Type propertyType)
 		{
 			var genericType = typeof(PropertyGetter<,>).MakeGenericType(type, propertyType);
-			var getter = Activator.CreateInstance(genericType, propertyName) as IGetter;
-			return getter;
+			return Activator.CreateInstance(genericType, propertyName) as IGetter;
 		}
 
 		protected virtual ISetter CreateSetter(Type type, string propertyName, Type propertyType)
 		{
 			var genericType = typeof(PropertySetter<,>).MakeGenericType(type, propertyType);
-			var setter = Activator.CreateInstance(genericType, propertyName) as ISetter;
-			return setter;
+			return Activator.CreateInstance(genericType, propertyName) as ISetter;
 		}
 		#endregion Methods
 
@@ -274,11 +272,11 @@ namespace SolmeTix.Entities.Mappings
 			{
 				var prop = GetProperty(propertyName);
 
-				var getMethod = prop.GetSetMethod(true);
+				var setMethod = prop.GetSetMethod(true);
 				// A property without any set method turns a write into a silent no-op.
-				if (getMethod == null)
+				if (setMethod == null)
 					return (x, y) => { };
-				return (Action<ENTITY, PROPERTY>)Delegate.CreateDelegate(typeof(Action<ENTITY, PROPERTY>), getMethod);
+				return (Action<ENTITY, PROPERTY>)Delegate.CreateDelegate(typeof(Action<ENTITY, PROPERTY>), setMethod);
 			}
 
 			#endregion Services
