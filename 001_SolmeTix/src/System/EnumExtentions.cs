@@ -22,12 +22,12 @@ namespace System
 
             // Only int-backed enums work: unboxing any other underlying type throws
             // InvalidCastException.
-            var isInt = (int)(object)enumerator;
+            var currentValue = (int)(object)enumerator;
             var newInt = (int)(object)newValue;
 
             // A zero newValue always returns true. For example, Read|Write with Write gives
             // (3&2)==2.
-            return ((isInt & newInt) == newInt);
+            return ((currentValue & newInt) == newInt);
         }
 
         /// <summary>
@@ -42,15 +42,15 @@ namespace System
             if (enumerator.GetType() != typeof(T))
                 throw new InvalidCastException();
 
-            var isInt = (int)(object)enumerator;
+            var currentValue = (int)(object)enumerator;
             var newInt = (int)(object)value;
 
             // If not all bits of value are set, the input is returned unchanged. If they are, XOR
             // clears exactly those bits: 3 with 1 gives 2.
-            if ((isInt & newInt) != newInt)
-                return (T)(object)isInt;
+            if ((currentValue & newInt) != newInt)
+                return (T)(object)currentValue;
 
-            return (T)(object)(isInt ^ newInt);
+            return (T)(object)(currentValue ^ newInt);
         }
 
         /// <summary>
@@ -65,10 +65,10 @@ namespace System
             if (enumerator.GetType() != typeof(T))
                 throw new InvalidCastException();
 
-            var isInt = (int)(object)enumerator;
+            var currentValue = (int)(object)enumerator;
             var newInt = (int)(object)value;
             // Bitwise OR, so adding a flag already present changes nothing: 1 with 3 gives 3.
-            return (T)(object)(isInt | newInt);
+            return (T)(object)(currentValue | newInt);
         }
     }
 }

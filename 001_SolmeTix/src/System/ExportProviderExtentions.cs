@@ -336,19 +336,19 @@ namespace System
     {
       // The Export itself is tested for IDisposable, not its value, so callers can dispose the
       // export through the returned Lazy.
-      var disposableValue = export as IDisposable;
-      return disposableValue != null ? 
+      var disposableExport = export as IDisposable;
+      return disposableExport != null ? 
         new DisposableLazy<T, M>( () => GetExportedValueFromLazy<T>( export ),
-          AttributedModelServices.GetMetadataView<M>( export.Metadata ), disposableValue ) : 
+          AttributedModelServices.GetMetadataView<M>( export.Metadata ), disposableExport ) : 
         new Lazy<T, M>( () => GetExportedValueFromLazy<T>( export ),
           AttributedModelServices.GetMetadataView<M>( export.Metadata ), false );
     }
 
     private static Lazy<T> CreateStronglyTypedExport<T>( Export export )
     {
-      var disposableValue = export as IDisposable;
-      return disposableValue != null ? new DisposableLazy<T>( () => GetExportedValueFromLazy<T>( export ),
-        disposableValue ) : new Lazy<T>( () => GetExportedValueFromLazy<T>( export ), false );
+      var disposableExport = export as IDisposable;
+      return disposableExport != null ? new DisposableLazy<T>( () => GetExportedValueFromLazy<T>( export ),
+        disposableExport ) : new Lazy<T>( () => GetExportedValueFromLazy<T>( export ), false );
     }
 
     private static T GetExportedValueFromLazy<T>( Export export )

@@ -30,9 +30,9 @@ namespace SolmeTix.Conventions
         public void RegisterConventions(IConventionService service)
         {
             // Applied in the order MEF supplies them, with no sorting by priority or dependency.
-            foreach (var _config in _configs)
+            foreach (var config in _configs)
             {
-                _config.Apply(service);
+                config.Apply(service);
             }
         }
     }

@@ -46,9 +46,9 @@ namespace SolmeTix.Utils
       List<IBuildPartOld> allRes = new List<IBuildPartOld>();
       // Shared across all result types, so a part that matched for a derived type is not added
       // again for its base or interfaces.
-      HashSet<BuilderPartDef> usedPartIDs = new HashSet<BuilderPartDef>();
+      HashSet<BuilderPartDef> usedPartDefs = new HashSet<BuilderPartDef>();
       foreach (Type type in resultTypes)
-        allRes.AddRange(GetBuildChainInternal(type, args, usedPartIDs));
+        allRes.AddRange(GetBuildChainInternal(type, args, usedPartDefs));
       return allRes.SolveDependencies();
     }
 
@@ -63,42 +63,42 @@ namespace SolmeTix.Utils
       argsTypes[0] = resultType;
       // A null argument has no runtime type, so such requests are neither looked up in the cache
       // nor stored in it.
-      bool categoryKeyIsNull = false;
+      bool hasNullArgument = false;
       for (int i = 0; i < args.Length; i++)
       {
         argsTypes[i + 1] = args[i] == null ? null : args[i].GetType();
         if (argsTypes[i + 1] == null)
-          categoryKeyIsNull = true;
+          hasNullArgument = true;
       }
       // Keys exist for up to three arguments only; with more, every request shares the key 1, so
       // the first cached chain is reused for them.
-      object catKey = 1;
-      if (!categoryKeyIsNull)
+      object cacheKey = 1;
+      if (!hasNullArgument)
       {
         switch (argsTypes.Length)
         {
           case 1:
-            catKey = argsTypes[0];
+            cacheKey = argsTypes[0];
             break;
           case 2:
-            catKey = Tuple.From(argsTypes[0], argsTypes[1]);
+            cacheKey = Tuple.From(argsTypes[0], argsTypes[1]);
             break;
           case 3:
-            catKey = Tuple.From(argsTypes[0], argsTypes[1], argsTypes[2]);
+            cacheKey = Tuple.From(argsTypes[0], argsTypes[1], argsTypes[2]);
             break;
           case 4:
-            catKey = Tuple.From(argsTypes[0], argsTypes[1], argsTypes[2], argsTypes[3]);
+            cacheKey = Tuple.From(argsTypes[0], argsTypes[1], argsTypes[2], argsTypes[3]);
             break;
         }
-        IEnumerable<IBuildPartOld> resolvedChainCachedWithNulls;
+        IEnumerable<IBuildPartOld> cachedChain;
         List<BuilderPartDef> cachedDefs;
         // A cached chain is used only when none of its parts are already used, and its parts are
         // then marked as used for later types in the same request.
-        if (_resolvedChainDefs.TryGetValue(catKey, out cachedDefs) && !cachedDefs.Any(alreadyUsedDefs.Contains)
-          && _resolvedChains.TryGetValue(catKey, out resolvedChainCachedWithNulls))
+        if (_resolvedChainDefs.TryGetValue(cacheKey, out cachedDefs) && !cachedDefs.Any(alreadyUsedDefs.Contains)
+          && _resolvedChains.TryGetValue(cacheKey, out cachedChain))
         {
           alreadyUsedDefs.UnionWith(cachedDefs);
-          return resolvedChainCachedWithNulls;
+          return cachedChain;
         }
       }
       List<BuilderPartDef> matchedDefs = new List<BuilderPartDef>();
@@ -120,10 +120,10 @@ namespace SolmeTix.Utils
       // The cache holds this lazy query; it reads the list again on every enumeration, and
       // Priority is read again each time.
       IOrderedEnumerable<IBuildPartOld> resolvedChain = list.OrderBy(x => x.Priority);
-      if (!categoryKeyIsNull && !skippedUsedDef)
+      if (!hasNullArgument && !skippedUsedDef)
       {
-        _resolvedChainDefs[catKey] = matchedDefs;
-        _resolvedChains.TryAdd(catKey, resolvedChain);
+        _resolvedChainDefs[cacheKey] = matchedDefs;
+        _resolvedChains.TryAdd(cacheKey, resolvedChain);
       }
       return resolvedChain;
     }

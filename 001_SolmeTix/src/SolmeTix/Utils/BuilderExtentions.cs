@@ -15,12 +15,12 @@ namespace SolmeTix.Utils
         {
             Guard.Null(() => builder);
 
-            IEnumerable<IBuildPartOld> proxies = builder.GetBuildChain(typeof (RESULT), args);
-            foreach (var r in proxies)
+            IEnumerable<IBuildPartOld> buildChain = builder.GetBuildChain(typeof (RESULT), args);
+            foreach (var part in buildChain)
             {
-                if (r.CanBuild(null, args))
+                if (part.CanBuild(null, args))
                 {
-                    return (RESULT)r.Build(null, args);
+                    return (RESULT)part.Build(null, args);
                 }
             }
             return default(RESULT);
@@ -30,15 +30,15 @@ namespace SolmeTix.Utils
         {
             Guard.Null(() => builder);
 
-            IEnumerable<IBuildPartOld> proxies = builder.GetBuildChain(typeof(OBJECT), args);
+            IEnumerable<IBuildPartOld> buildChain = builder.GetBuildChain(typeof(OBJECT), args);
             object current = obj;
-            foreach (var r in proxies)
+            foreach (var part in buildChain)
             {
                 // CanBuild always sees the original obj, while Build receives the output of the
                 // previous step. The final result is discarded.
-                if (r.CanBuild(obj, args))
+                if (part.CanBuild(obj, args))
                 {
-                    current = r.Build(current, args);
+                    current = part.Build(current, args);
                 }
             }
         }
@@ -48,13 +48,13 @@ namespace SolmeTix.Utils
             Guard.Null(() => builder);
             Guard.Null(() => obj);
 
-            IEnumerable<IBuildPartOld> proxies = builder.GetBuildChain(obj.GetType(), args);
+            IEnumerable<IBuildPartOld> buildChain = builder.GetBuildChain(obj.GetType(), args);
             object current = obj;
-            foreach (var r in proxies)
+            foreach (var part in buildChain)
             {
-                if (r.CanBuild(obj, args))
+                if (part.CanBuild(obj, args))
                 {
-                    current = r.Build(current, args);
+                    current = part.Build(current, args);
                     break;
                 }
             }
@@ -69,13 +69,13 @@ namespace SolmeTix.Utils
             // ArgumentException naming obj.
             Guard.If(!obj.GetType().Is(resolvingType), () => obj);
 
-            IEnumerable<IBuildPartOld> proxies = builder.GetBuildChain(resolvingType, args);
+            IEnumerable<IBuildPartOld> buildChain = builder.GetBuildChain(resolvingType, args);
             object current = obj;
-            foreach (var r in proxies)
+            foreach (var part in buildChain)
             {
-                if (r.CanBuild(obj, args))
+                if (part.CanBuild(obj, args))
                 {
-                    current = r.Build(current, args);
+                    current = part.Build(current, args);
                 }
             }
         }
@@ -85,12 +85,12 @@ namespace SolmeTix.Utils
         {
             Guard.Null(() => builder);
 
-            IEnumerable<IBuildPartOld> proxies = builder.GetBuildChain(typeof(RESULT), args);
-            foreach (var r in proxies)
+            IEnumerable<IBuildPartOld> buildChain = builder.GetBuildChain(typeof(RESULT), args);
+            foreach (var part in buildChain)
             {
-                if (r.CanBuild(null, args))
+                if (part.CanBuild(null, args))
                 {
-                    yield return (RESULT)r.Build(null, args);
+                    yield return (RESULT)part.Build(null, args);
                 }
             }
         }

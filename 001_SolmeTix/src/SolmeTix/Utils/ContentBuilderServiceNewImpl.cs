@@ -60,7 +60,7 @@ namespace SolmeTix.Utils
             object nodeKey = node == null ? _nullNodeKey : node.GetType();
             // With no args this uses _emptyArgsKey, whose type array is null. It still equals new
             // ArgsKey over an empty array, because Equals treats null as length 0.
-            ArgsKey argsTypes = args.Length == 0 ? _emptyArgsKey : new ArgsKey(args);
+            ArgsKey argsKey = args.Length == 0 ? _emptyArgsKey : new ArgsKey(args);
 
             Dictionary<object, Dictionary<ArgsKey, List<IBuildPart>>> nodeMap = _contentBuildersMap.FindOrDefault(context);
             if (nodeMap == null)
@@ -76,14 +76,14 @@ namespace SolmeTix.Utils
                 nodeMap.Add(nodeKey, argsMap);
             }
 
-            List<IBuildPart> builders = argsMap.FindOrDefault(argsTypes);
+            List<IBuildPart> builders = argsMap.FindOrDefault(argsKey);
             if (builders == null)
             {
                 builders = new List<IBuildPart>();
-                argsMap.Add(argsTypes, builders);
+                argsMap.Add(argsKey, builders);
 
-                List<IBuildPart> args1 = _builders.FindOrDefault(context, _empty);
-                foreach (IBuildPart bd in args1)
+                List<IBuildPart> contextParts = _builders.FindOrDefault(context, _empty);
+                foreach (IBuildPart part in contextParts)
                 {
                     // The node type takes slot 0 and argument types follow. For example, node "x"
                     // with args (5, null) gives [String, Int32, null].
@@ -94,9 +94,9 @@ namespace SolmeTix.Utils
                         argTypes[i+1] = args[i] == null ? null : args[i].GetType();
                     }
 
-                    if (bd.IsValidArgumentTypes(argTypes, null))
+                    if (part.IsValidArgumentTypes(argTypes, null))
                     {
-                        builders.Add(bd);
+                        builders.Add(part);
                     }
                 }
 
@@ -124,7 +124,7 @@ namespace SolmeTix.Utils
         {
             // Unlike Build, no node slot is used: argTypes holds only the args, and resultType
             // goes to IsValidArgumentTypes.
-            ArgsKey argsTypes = args.Length == 0 ? _emptyArgsKey : new ArgsKey(args);
+            ArgsKey argsKey = args.Length == 0 ? _emptyArgsKey : new ArgsKey(args);
 
             Dictionary<Type, Dictionary<ArgsKey, List<IBuildPart>>> typeMap = _factoryMap.FindOrDefault(context);
             if (typeMap == null)
@@ -141,14 +141,14 @@ namespace SolmeTix.Utils
             }
 
 
-            List<IBuildPart> builders = argsMap.FindOrDefault(argsTypes);
+            List<IBuildPart> builders = argsMap.FindOrDefault(argsKey);
             if (builders == null)
             {
                 builders = new List<IBuildPart>();
-                argsMap.Add(argsTypes, builders);
+                argsMap.Add(argsKey, builders);
 
-                List<IBuildPart> args1 = _builders.FindOrDefault(context, _empty);
-                foreach (IBuildPart bd in args1)
+                List<IBuildPart> contextParts = _builders.FindOrDefault(context, _empty);
+                foreach (IBuildPart part in contextParts)
                 {
                     Type[] argTypes = new Type[args.Length];
                     for (int i = 0; i < args.Length; i++)
@@ -156,9 +156,9 @@ namespace SolmeTix.Utils
                         argTypes[i] = args[i] == null ? null : args[i].GetType();
                     }
 
-                    if (bd.IsValidArgumentTypes(argTypes, resultType))
+                    if (part.IsValidArgumentTypes(argTypes, resultType))
                     {
-                        builders.Add(bd);
+                        builders.Add(part);
                     }
                 }
             }

@@ -220,16 +220,16 @@ namespace SolmeTix.Utils
         /// </summary>
         private static MethodInfo GetPropertyMethod(PropertyInfo property)
         {
-            MethodInfo getter = property.GetGetMethod(nonPublic: true);
-            if (getter == null)
-                getter = property.GetSetMethod(nonPublic: true);
-            MethodInfo baseMethod = getter.GetBaseDefinition();
+            MethodInfo accessor = property.GetGetMethod(nonPublic: true);
+            if (accessor == null)
+                accessor = property.GetSetMethod(nonPublic: true);
+            MethodInfo baseMethod = accessor.GetBaseDefinition();
             // When the accessor is its own base definition, the base MethodInfo is used so later
             // equality checks against GetParentDefinition compare the same instance.
-            if (getter.MethodHandle == baseMethod.MethodHandle)
-                getter = baseMethod; // prevent BaseDef ot null
+            if (accessor.MethodHandle == baseMethod.MethodHandle)
+                accessor = baseMethod; // prevent BaseDef ot null
 
-            return getter;
+            return accessor;
         }
 
         // abstract attributes of abstract classes wich declared as virtual
@@ -335,29 +335,29 @@ namespace SolmeTix.Utils
         /// </summary>
         private static MethodInfo GetParentDefinition(this MethodInfo method)
         {
-            var baseType = method.GetBaseDefinition();
-            if (baseType == method || method.IsVirtual == false)
+            var baseDefinition = method.GetBaseDefinition();
+            if (baseDefinition == method || method.IsVirtual == false)
                 return method;
             if (method.DeclaringType.BaseType == null)
                 return method;
-            var args = method.GetParameters();
-            Type[] test = new Type[args.Length];
-            for (int i = 0; i < args.Length; i++)
-                test[i] = args[i].ParameterType;
+            var parameters = method.GetParameters();
+            Type[] parameterTypes = new Type[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+                parameterTypes[i] = parameters[i].ParameterType;
             var type = method.DeclaringType.BaseType;
             MethodInfo parentMethod = method.DeclaringType.BaseType.GetMethod(method.Name,
                 BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null,
-                test, null);
+                parameterTypes, null);
             while (parentMethod == null && type.BaseType != null)
             {
                 type = type.BaseType;
                 parentMethod = type.GetMethod(method.Name,
                     BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null,
-                    test, null);
+                    parameterTypes, null);
             }
             // Nothing matched by signature while climbing, so fall back to the root declaration.
             if (parentMethod == null)
-                return baseType;
+                return baseDefinition;
             return parentMethod;
         }
 
@@ -480,8 +480,8 @@ namespace SolmeTix.Utils
 
                 // Skipping visibility checks and attaching the method to the type lets it call
                 // non-public constructors.
-                var m = new DynamicMethod("~New{0}".SetArguments(ctorCount++), typeof(object), args, type, true);
-                var il = m.GetILGenerator();
+                var dynamicMethod = new DynamicMethod("~New{0}".SetArguments(ctorCount++), typeof(object), args, type, true);
+                var il = dynamicMethod.GetILGenerator();
                 for (int i = 0; i < args.Length; i++)
                 {
                     switch (i)
@@ -510,7 +510,7 @@ namespace SolmeTix.Utils
 
                 il.Emit(OpCodes.Ret);
 
-                factory = m.CreateDelegate(funcType);
+                factory = dynamicMethod.CreateDelegate(funcType);
                 _ctors.Add(ctorId, factory);
 
                 return factory;
