@@ -39,12 +39,12 @@ namespace SolmeTix.Actions
 
             try
             {
-                var pair = _actions.FindOrDefault(actionType);
+                var actionsByKey = _actions.FindOrDefault(actionType);
                 IAction action = null;
 
-                if (pair != null)
+                if (actionsByKey != null)
                 {
-                    action = pair.FindOrDefault(key ?? string.Empty);
+                    action = actionsByKey.FindOrDefault(key ?? string.Empty);
                 }
 
                 if (action != null)
@@ -74,13 +74,13 @@ namespace SolmeTix.Actions
 
             try
             {
-                var value = _actions.FindOrAdd(actionType, () => new Dictionary<string, IAction>());
+                var actionsByKey = _actions.FindOrAdd(actionType, () => new Dictionary<string, IAction>());
 
                 // Skipped or null actions are stored at once; all others are tuned by the builder
                 // first, with the write lock released during tuning.
                 if (action == null || action.GetType().GetCustomAttributes<SkipTuningAttribute>(true).Length > 0)
                 {
-                    value[key] = action;
+                    actionsByKey[key] = action;
                     return;
                 }
             }
@@ -97,9 +97,9 @@ namespace SolmeTix.Actions
 
             try
             {
-                var value = _actions.FindOrAdd(actionType, () => new Dictionary<string, IAction>());
+                var actionsByKey = _actions.FindOrAdd(actionType, () => new Dictionary<string, IAction>());
 
-                value[key] = action;
+                actionsByKey[key] = action;
             }
             finally
             {

@@ -20,13 +20,13 @@ namespace SolmeTix.Actions
         /// One validator per argument type; rules whose argument type cannot be found share the
         /// object validator.
         /// </summary>
-        private readonly IDictionary<Type, IResetableValidator> rules;
+        private readonly IDictionary<Type, IResetableValidator> validators;
         private readonly ExtentableArgumentConverterImpl argumentConverter;
 
         public DefaultActionValidator()
         {
             argumentConverter = new ExtentableArgumentConverterImpl();
-            rules = new Dictionary<Type, IResetableValidator>();
+            validators = new Dictionary<Type, IResetableValidator>();
         }
 
         #region validator
@@ -34,7 +34,7 @@ namespace SolmeTix.Actions
         public IValidationResult Validate<ARGS>(ARGS args, ExceptionAction actionOnException)
         {
             // With no rules there is nothing to run, so even Skip is not looked at.
-            if (rules.Count == 0)
+            if (validators.Count == 0)
             {
                 return ValidationResult.Valid;
             }
@@ -49,7 +49,7 @@ namespace SolmeTix.Actions
             }
 
             IValidationResult result = ValidationResult.Valid;
-            foreach (var validator in rules.Values)
+            foreach (var validator in validators.Values)
             {
                 // A validator returns null when it cannot convert the arguments, which counts as
                 // valid.
@@ -106,7 +106,7 @@ namespace SolmeTix.Actions
             }
 
             // Creates the validator for this argument type on first use and reuses it afterwards.
-            var validator = rules.FindOrAdd(argsType, () =>
+            var validator = validators.FindOrAdd(argsType, () =>
             {
                 var type = typeof(Validator<>).MakeGenericType(argsType);
                 return (IResetableValidator)Activator.CreateInstance(type, argumentConverter);
@@ -118,7 +118,7 @@ namespace SolmeTix.Actions
         {
             get
             {
-                foreach (var validator in rules.Values)
+                foreach (var validator in validators.Values)
                 {
                     foreach(var rule in validator.Rules)
                     {

@@ -20,31 +20,31 @@ namespace SolmeTix.Actions
         }
 
         public void Wrap(Action<Action> interceptor, string name, int priority = 0) {
-            var ai = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
-            if (ai == null) {
-                ai = new ActionInterceptor();
+            var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
+            if (actionInterceptor == null) {
+                actionInterceptor = new ActionInterceptor();
                 // The shared interceptor is created and registered on the first Wrap only. Later
                 // calls add to it.
-                ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallAction, _methodName, ai);
+                ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallAction, _methodName, actionInterceptor);
             }
-            ai.AddInterceptor(interceptor, name, priority);
+            actionInterceptor.AddInterceptor(interceptor, name, priority);
         }
 
         public void RemoveInterceptor(string name){
-            var ai = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
-            if (ai == null)
+            var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
+            if (actionInterceptor == null)
                 return;
-            ai.RemoveInterceptor(name);
+            actionInterceptor.RemoveInterceptor(name);
             // When the last interceptor is removed, the whole entry is dropped from the store.
-            if(!ai.GetOrderedInterceptors().Any())
+            if(!actionInterceptor.GetOrderedInterceptors().Any())
                 ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallAction, _methodName);
         }
 
         public IEnumerable<string> GetOrderedInterceptors() {
-            var ai = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
-            if (ai == null)
+            var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
+            if (actionInterceptor == null)
                 return Enumerable.Empty<string>();
-            return ai.GetOrderedInterceptors();
+            return actionInterceptor.GetOrderedInterceptors();
         }
 
         class ActionInterceptor : BaseObjectInterceptor, IObjectInterceptor {

@@ -24,34 +24,34 @@ namespace SolmeTix.Actions
 		/// </summary>
 		public void Wrap(Func<ARG, Func<ARG, RESULT>, RESULT> interceptor, string name, int priority = 0)
 		{
-			var mi = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
-			if (mi == null)
+			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			if (funcInterceptor == null)
 			{
-				mi = new FuncInterceptor();
-				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallFunc, _methodName, mi);
+				funcInterceptor = new FuncInterceptor();
+				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallFunc, _methodName, funcInterceptor);
 			}
-			mi.AddInterceptor(interceptor, name, priority);
+			funcInterceptor.AddInterceptor(interceptor, name, priority);
 		}
 
 		public void RemoveInterceptor(string name)
 		{
-			var mi = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
-			if (mi == null)
+			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			if (funcInterceptor == null)
 				return;
-			mi.RemoveInterceptor(name);
+			funcInterceptor.RemoveInterceptor(name);
 			// Unregisters the interceptor object once its last entry is removed, so the call
 			// returns to running unwrapped.
-			if (mi.GetOrderedInterceptors().Any())
+			if (funcInterceptor.GetOrderedInterceptors().Any())
 				return;
 			ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallFunc, _methodName);
 		}
 
 		public IEnumerable<string> GetOrderedInterceptors()
 		{
-			var mi = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
-			if (mi == null)
+			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			if (funcInterceptor == null)
 				return Enumerable.Empty<string>();
-			return mi.GetOrderedInterceptors();
+			return funcInterceptor.GetOrderedInterceptors();
 		}
 
 		private class FuncInterceptor : BaseObjectInterceptor, IObjectInterceptor

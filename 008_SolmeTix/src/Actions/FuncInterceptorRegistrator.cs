@@ -19,33 +19,33 @@ namespace SolmeTix.Actions
 		{
 			// All interceptors registered for one instance and method share a single
 			// FuncInterceptor, created on first Wrap.
-			FuncInterceptor ri = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
-			if (ri == null)
+			FuncInterceptor funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			if (funcInterceptor == null)
 			{
-				ri = new FuncInterceptor();
-				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallFunc, _methodName, ri);
+				funcInterceptor = new FuncInterceptor();
+				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallFunc, _methodName, funcInterceptor);
 			}
-			ri.AddInterceptor(interceptor, name, priority);
+			funcInterceptor.AddInterceptor(interceptor, name, priority);
 		}
 
 		public void RemoveInterceptor(string name)
 		{
-			FuncInterceptor ri = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
-			if (ri == null)
+			FuncInterceptor funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			if (funcInterceptor == null)
 				return;
-			ri.RemoveInterceptor(name);
+			funcInterceptor.RemoveInterceptor(name);
 			// The registration is dropped once the last interceptor is removed, so the call goes
 			// straight to the inner method again.
-			if (!ri.GetOrderedInterceptors().Any())
+			if (!funcInterceptor.GetOrderedInterceptors().Any())
 				ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallFunc, _methodName);
 		}
 
 		public IEnumerable<string> GetOrderedInterceptors()
 		{
-			FuncInterceptor ri = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
-			if (ri == null)
+			FuncInterceptor funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			if (funcInterceptor == null)
 				return Enumerable.Empty<string>();
-			return ri.GetOrderedInterceptors();
+			return funcInterceptor.GetOrderedInterceptors();
 		}
 
 		/// <summary>

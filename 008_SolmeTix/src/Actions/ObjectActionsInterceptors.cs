@@ -23,52 +23,52 @@ namespace SolmeTix.Actions
 
         public static IObjectInterceptor GetInterceptor(object instance, ObjectActionType type, string key)
         {
-            var dependsHash = _map.FindOrDefault(instance);
+            var interceptorsByType = _map.FindOrDefault(instance);
 
-            if (dependsHash == null)
+            if (interceptorsByType == null)
             {
                 return null;
             }
 
-            var hash = dependsHash.FindOrDefault(type);
+            var interceptorsByKey = interceptorsByType.FindOrDefault(type);
 
-            if (hash == null)
+            if (interceptorsByKey == null)
             {
                 return null;
             }
 
-            return hash.FindOrDefault(key);
+            return interceptorsByKey.FindOrDefault(key);
         }
 
         public static void RemoveInterceptor(object instance, ObjectActionType type, string key)
         {
-            var dependsHash = _map.FindOrDefault(instance);
+            var interceptorsByType = _map.FindOrDefault(instance);
 
-            if (dependsHash == null)
+            if (interceptorsByType == null)
             {
                 return;
             }
 
-            var hash = dependsHash.FindOrDefault(type);
+            var interceptorsByKey = interceptorsByType.FindOrDefault(type);
 
-            if (hash == null)
+            if (interceptorsByKey == null)
             {
                 return;
             }
 
-            if (!hash.TryRemove(key))
+            if (!interceptorsByKey.TryRemove(key))
             {
                 return;
             }
 
             // Empty inner tables are removed from the bottom up, so an instance with no
             // interceptors leaves no entry behind.
-            if(hash.Count == 0)
+            if(interceptorsByKey.Count == 0)
             {
-                dependsHash.Remove(type);
+                interceptorsByType.Remove(type);
             }
 
-            if (dependsHash.Count == 0)
+            if (interceptorsByType.Count == 0)
             {
                 _map.Remove(instance);
             }

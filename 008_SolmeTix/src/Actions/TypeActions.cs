@@ -19,29 +19,29 @@ namespace SolmeTix.Actions
         /// <summary>
         /// Methods returning void are exposed as actions whose RESULT is bool.
         /// </summary>
-        public static IMethodCallAction<TYPE, ARG, bool> MethodCall<ARG>(Expression<Action<TYPE, ARG>> methodExpression) { return _container.MethodCall(methodExpression); }
-        public static IMethodCallAction<TYPE, ARG1, ARG2, ARG3, bool> MethodCall<ARG1, ARG2, ARG3>(Expression<Action<TYPE, ARG1, ARG2, ARG3>> methodExpression) { return _container.MethodCall(methodExpression); }
-        public static IMethodCallAction<TYPE, ARG1, ARG2, bool> MethodCall<ARG1, ARG2>(Expression<Action<TYPE, ARG1, ARG2>> methodExpression) { return _container.MethodCall(methodExpression); }
-        public static IMethodCallAction<TYPE, bool> MethodCall(Expression<Action<TYPE>> methodExpression) { return _container.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, ARG, bool> MethodCall<ARG>(Expression<Action<TYPE, ARG>> methodExpression) { return _facade.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, ARG1, ARG2, ARG3, bool> MethodCall<ARG1, ARG2, ARG3>(Expression<Action<TYPE, ARG1, ARG2, ARG3>> methodExpression) { return _facade.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, ARG1, ARG2, bool> MethodCall<ARG1, ARG2>(Expression<Action<TYPE, ARG1, ARG2>> methodExpression) { return _facade.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, bool> MethodCall(Expression<Action<TYPE>> methodExpression) { return _facade.MethodCall(methodExpression); }
 
-        public static IMethodCallAction<TYPE, ARG1, ARG2, ARG3, RESULT> MethodCall<ARG1, ARG2, ARG3, RESULT>(Expression<Func<TYPE, ARG1, ARG2, ARG3, RESULT>> methodExpression) { return _container.MethodCall(methodExpression); }
-        public static IMethodCallAction<TYPE, ARG1, ARG2, RESULT> MethodCall<ARG1, ARG2, RESULT>(Expression<Func<TYPE, ARG1, ARG2, RESULT>> methodExpression) { return _container.MethodCall(methodExpression); }
-        public static IMethodCallAction<TYPE, ARG, RESULT> MethodCall<ARG, RESULT>(Expression<Func<TYPE, ARG, RESULT>> methodExpression) { return _container.MethodCall(methodExpression); }
-        public static IMethodCallAction<TYPE, RESULT> MethodCall<RESULT>(Expression<Func<TYPE, RESULT>> methodExpression) { return _container.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, ARG1, ARG2, ARG3, RESULT> MethodCall<ARG1, ARG2, ARG3, RESULT>(Expression<Func<TYPE, ARG1, ARG2, ARG3, RESULT>> methodExpression) { return _facade.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, ARG1, ARG2, RESULT> MethodCall<ARG1, ARG2, RESULT>(Expression<Func<TYPE, ARG1, ARG2, RESULT>> methodExpression) { return _facade.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, ARG, RESULT> MethodCall<ARG, RESULT>(Expression<Func<TYPE, ARG, RESULT>> methodExpression) { return _facade.MethodCall(methodExpression); }
+        public static IMethodCallAction<TYPE, RESULT> MethodCall<RESULT>(Expression<Func<TYPE, RESULT>> methodExpression) { return _facade.MethodCall(methodExpression); }
 
         #endregion
 
         #region PropertyCall
 
-        public static IGetPropertyAction<TYPE, PROPERTY> GetProperty<PROPERTY>(Expression<Func<TYPE, PROPERTY>> propertyExpression) { return _container.GetProperty(propertyExpression); }
-        public static ISetPropertyAction<TYPE, PROPERTY> SetProperty<PROPERTY>(Expression<Func<TYPE, PROPERTY>> propertyExpression) { return _container.SetProperty(propertyExpression); }
+        public static IGetPropertyAction<TYPE, PROPERTY> GetProperty<PROPERTY>(Expression<Func<TYPE, PROPERTY>> propertyExpression) { return _facade.GetProperty(propertyExpression); }
+        public static ISetPropertyAction<TYPE, PROPERTY> SetProperty<PROPERTY>(Expression<Func<TYPE, PROPERTY>> propertyExpression) { return _facade.SetProperty(propertyExpression); }
 
         #endregion
 
         #region CollectionChange
 
-        public static IAddCollectionItemAction<TYPE, ITEM> AddItem<ITEM>(Expression<Func<TYPE, IEnumerable<ITEM>>> propertyExpression) { return _container.AddItem(propertyExpression); }
-        public static IRemoveCollectionItemAction<TYPE, ITEM> RemoveItem<ITEM>(Expression<Func<TYPE, IEnumerable<ITEM>>> propertyExpression) { return _container.RemoveItem(propertyExpression); }
+        public static IAddCollectionItemAction<TYPE, ITEM> AddItem<ITEM>(Expression<Func<TYPE, IEnumerable<ITEM>>> propertyExpression) { return _facade.AddItem(propertyExpression); }
+        public static IRemoveCollectionItemAction<TYPE, ITEM> RemoveItem<ITEM>(Expression<Func<TYPE, IEnumerable<ITEM>>> propertyExpression) { return _facade.RemoveItem(propertyExpression); }
 
         #endregion
 
@@ -50,7 +50,7 @@ namespace SolmeTix.Actions
         /// ActionManager.Current at that moment, so replacing Current later is not seen by an
         /// already-initialised TYPE.
         /// </summary>
-        static TypeActionsFacade<TYPE> _container = ActionManager.Current.ObjectActions<TYPE>();
+        static TypeActionsFacade<TYPE> _facade = ActionManager.Current.ObjectActions<TYPE>();
     }
 
     /// <summary>

@@ -85,25 +85,25 @@ namespace SolmeTix.Actions.Associations
 			public void Add(object entity, object value)
 			{
 				TYPE concreteEntity = (TYPE)entity;
-				var property = getter.Execute(concreteEntity) as ICollection<ITEM>;
+				var collection = getter.Execute(concreteEntity) as ICollection<ITEM>;
 				// A null collection, or one that is not an ICollection of the item type, is left
 				// unchanged.
-				if (property == null)
+				if (collection == null)
 				{
 					return;
 				}
-				property.Add((ITEM)value);
+				collection.Add((ITEM)value);
 			}
 
 			public void Remove(object entity, object value)
 			{
 				TYPE concreteEntity = (TYPE)entity;
-				var property = getter.Execute(concreteEntity) as ICollection<ITEM>;
-				if (property == null)
+				var collection = getter.Execute(concreteEntity) as ICollection<ITEM>;
+				if (collection == null)
 				{
 					return;
 				}
-				property.Remove((ITEM)value);
+				collection.Remove((ITEM)value);
 			}
 		}
 	}

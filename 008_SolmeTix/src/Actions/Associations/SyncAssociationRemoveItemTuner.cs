@@ -23,9 +23,9 @@ namespace SolmeTix.Actions.Associations
 
         protected override void Tune(IRemoveCollectionItemAction<ENTITY, ITEM> action, IActionManager actionManager)
         {
-            var addAction = action as RemoveCollectionItemAction<ENTITY, ITEM>;
-            if (addAction == null) return;
-            var property = addAction.Property;
+            var removeAction = action as RemoveCollectionItemAction<ENTITY, ITEM>;
+            if (removeAction == null) return;
+            var property = removeAction.Property;
             if (!CanDecorate(property)) return;
             var interceptor = CreateInterceptor(property, actionManager);
             action.AddInterceptor(interceptor, priority: 1000);

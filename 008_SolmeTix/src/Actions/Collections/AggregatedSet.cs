@@ -129,9 +129,9 @@ using System;
             NotifyCollectionChangedAction action, object item, int index) {
 
             // A local copy keeps the handler from becoming null between the check and the call.
-            var _collectionChangedHandler = this._collectionChangedHandler;
-            if (_collectionChangedHandler != null) {
-                _collectionChangedHandler(this, new NotifyCollectionChangedEventArgs(action, item, index));
+            var handler = this._collectionChangedHandler;
+            if (handler != null) {
+                handler(this, new NotifyCollectionChangedEventArgs(action, item, index));
             }
         }
 

@@ -55,10 +55,10 @@ namespace SolmeTix.Actions.Collections
             var collectionItemType = typeof (PROPERTY).GetGenericArgument(typeof (IEnumerable<>));
             // The nested provider is generic inside a generic class, so it needs the outer TYPE
             // and PROPERTY plus the item type.
-            var decoratorType = typeof (AutoCreateCollectionInterceptorProvider<>).MakeGenericType(typeof (TYPE), typeof (PROPERTY),
+            var providerType = typeof (AutoCreateCollectionInterceptorProvider<>).MakeGenericType(typeof (TYPE), typeof (PROPERTY),
                                                                                                   collectionItemType);
-            var decorator = Activator.CreateInstance(decoratorType, propertyName, actionManager) as IInterceptorProvider;
-            return decorator.Interceptor;
+            var provider = Activator.CreateInstance(providerType, propertyName, actionManager) as IInterceptorProvider;
+            return provider.Interceptor;
         }
         
         private class AutoCreateCollectionInterceptorProvider<ITEM> : IInterceptorProvider

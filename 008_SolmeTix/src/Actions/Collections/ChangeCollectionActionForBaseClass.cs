@@ -125,8 +125,8 @@ namespace SolmeTix.Actions.Collections
                 // to ITEM, and the cast throws if it does not fit.
                 if (args.Items[1] != null && args.Items[1] is Type)
                     return _action.Validator.Validate(new Pair<T, Type>((T)args.Items[0], (Type)args.Items[1]), exceptionAction);
-                var array = new Pair<T, ITEM>((T)args.Items[0], (ITEM)args.Items[1]);
-                return _action.Validator.Validate(array, exceptionAction);
+                var argument = new Pair<T, ITEM>((T)args.Items[0], (ITEM)args.Items[1]);
+                return _action.Validator.Validate(argument, exceptionAction);
             }
 
         }

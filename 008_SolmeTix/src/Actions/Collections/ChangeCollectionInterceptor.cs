@@ -61,8 +61,8 @@ namespace SolmeTix.Actions.Collections
                     {
                         // Saves the outer values so nested interceptions on one thread restore the
                         // outer context when they return.
-                        Func<ChangeCollectionActionArgs<TYPE, ITEM>, bool> __currentInnerAction = _currentInnerAction;
-                        var __currentArgs = _currentArgs;
+                        Func<ChangeCollectionActionArgs<TYPE, ITEM>, bool> outerInnerAction = _currentInnerAction;
+                        var outerArgs = _currentArgs;
 
                         _currentInnerAction = inner;
                         _currentArgs = args;
@@ -77,8 +77,8 @@ namespace SolmeTix.Actions.Collections
                         {
                             // Restoring in finally keeps the context right even when Intercept
                             // throws.
-                            _currentInnerAction = __currentInnerAction;
-                            _currentArgs = __currentArgs;
+                            _currentInnerAction = outerInnerAction;
+                            _currentArgs = outerArgs;
                         }
                     }, Priority);
             }

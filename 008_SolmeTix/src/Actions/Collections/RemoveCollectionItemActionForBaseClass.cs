@@ -24,13 +24,13 @@ namespace SolmeTix.Actions.Collections
         }
 
         /// <summary>
-        /// The collection must be an IAggregatedCollection&lt;ITEM&gt;; otherwise c is null and
+        /// The collection must be an IAggregatedCollection&lt;ITEM&gt;; otherwise aggregatedCollection is null and
         /// reading Owner throws.
         /// </summary>
         bool IRemoveCollectionItemAction<TYPE, ITEM>.RemoveItemCore(IEnumerable<ITEM> collection, int index, ITEM item)
         {
-            var c = collection as IAggregatedCollection<ITEM>;
-            Type type = c.Owner.GetType();
+            var aggregatedCollection = collection as IAggregatedCollection<ITEM>;
+            Type type = aggregatedCollection.Owner.GetType();
             return ((IRemoveItemActionWrapper)GetWrapper(type)).RemoveItemCore(collection, index, item);
         }
 

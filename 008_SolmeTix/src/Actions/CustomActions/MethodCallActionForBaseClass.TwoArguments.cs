@@ -49,10 +49,10 @@ namespace SolmeTix.Actions.CustomActions
             /// </summary>
             public override Validation.IValidationResult Validate(object args, Validation.ExceptionAction exceptionAction)
             {
-                var t = args as ITuple;
-                if (t == null)
+                var tuple = args as ITuple;
+                if (tuple == null)
                     throw new NotSupportedException();
-                return Action.Validator.Validate(new Triple<T, ARG1, ARG2>((T)t.Items[0], (ARG1)t.Items[1], (ARG2)t.Items[2]), exceptionAction);
+                return Action.Validator.Validate(new Triple<T, ARG1, ARG2>((T)tuple.Items[0], (ARG1)tuple.Items[1], (ARG2)tuple.Items[2]), exceptionAction);
             }
         }
     }

@@ -31,25 +31,25 @@ namespace SolmeTix.Actions.CustomActions {
 
 			public override RESULT ExecuteCore (object args) {
 
-				var t = (ITuple)args;
+				var tuple = (ITuple)args;
 				// Reads the tuple items as an object array: item 0 becomes the instance cast to T,
 				// item 1 becomes the argument. A wrong runtime type throws InvalidCastException.
-				return Action.ExecuteCore (new Pair<T, ARG> ((T)((object[])t.Items)[0], (ARG)((object[])t.Items)[1]));
+				return Action.ExecuteCore (new Pair<T, ARG> ((T)((object[])tuple.Items)[0], (ARG)((object[])tuple.Items)[1]));
 			}
 
 			public override RESULT Execute (object args) {
-				var t = (ITuple)args;
-				return Action.Execute (new Pair<T, ARG> ((T)((object[])t.Items)[0], (ARG)((object[])t.Items)[1]));
+				var tuple = (ITuple)args;
+				return Action.Execute (new Pair<T, ARG> ((T)((object[])tuple.Items)[0], (ARG)((object[])tuple.Items)[1]));
 			}
 
 			public override IValidationResult Validate (object args, ExceptionAction exceptionAction) {
-				var t = args as ITuple;
+				var tuple = args as ITuple;
 				// Unlike Execute, a non-tuple argument here throws NotSupportedException rather
 				// than an invalid cast.
-				if (t == null) {
+				if (tuple == null) {
 					throw new NotSupportedException ();
 				}
-				return Action.Validator.Validate (new Pair<T, ARG> ((T)((object[])t.Items)[0], (ARG)((object[])t.Items)[1]), exceptionAction);
+				return Action.Validator.Validate (new Pair<T, ARG> ((T)((object[])tuple.Items)[0], (ARG)((object[])tuple.Items)[1]), exceptionAction);
 			}
 		}
 		#endregion

@@ -37,14 +37,14 @@ namespace SolmeTix.Actions.CustomActions
             {
                 // The arguments arrive untyped; the first four tuple items are taken as instance,
                 // ARG1, ARG2 and ARG3, and a wrong count or type throws on index or cast.
-                var t = (ITuple)args;
-                return Action.ExecuteCore(new Quad<T, ARG1, ARG2, ARG3>((T)t.Items[0], (ARG1)t.Items[1], (ARG2)t.Items[2], (ARG3)t.Items[3]));
+                var tuple = (ITuple)args;
+                return Action.ExecuteCore(new Quad<T, ARG1, ARG2, ARG3>((T)tuple.Items[0], (ARG1)tuple.Items[1], (ARG2)tuple.Items[2], (ARG3)tuple.Items[3]));
             }
 
             public override RESULT Execute(object args)
             {
-                var t = (ITuple)args;
-                return Action.Execute(new Quad<T, ARG1, ARG2, ARG3>((T)t.Items[0], (ARG1)t.Items[1], (ARG2)t.Items[2], (ARG3)t.Items[3]));
+                var tuple = (ITuple)args;
+                return Action.Execute(new Quad<T, ARG1, ARG2, ARG3>((T)tuple.Items[0], (ARG1)tuple.Items[1], (ARG2)tuple.Items[2], (ARG3)tuple.Items[3]));
             }
 
             /// <summary>
@@ -53,10 +53,10 @@ namespace SolmeTix.Actions.CustomActions
             /// </summary>
             public override Validation.IValidationResult Validate(object args, Validation.ExceptionAction exceptionAction)
             {
-                var t = args as ITuple;
-                if (t == null)
+                var tuple = args as ITuple;
+                if (tuple == null)
                     throw new NotSupportedException();
-                return Action.Validator.Validate(new Quad<T, ARG1, ARG2, ARG3>((T)t.Items[0], (ARG1)t.Items[1], (ARG2)t.Items[2], (ARG3)t.Items[3]), exceptionAction);
+                return Action.Validator.Validate(new Quad<T, ARG1, ARG2, ARG3>((T)tuple.Items[0], (ARG1)tuple.Items[1], (ARG2)tuple.Items[2], (ARG3)tuple.Items[3]), exceptionAction);
             }
         }
     }

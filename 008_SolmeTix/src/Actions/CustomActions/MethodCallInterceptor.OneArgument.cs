@@ -34,8 +34,8 @@ namespace SolmeTix.Actions.CustomActions
         {
             // The previous values are saved and restored in finally, so nested interceptions on
             // one thread each see their own state.
-            var onceInnerAction = _currentInnerAction;
-            var onceArgs = _currentArgs;
+            var prevInnerAction = _currentInnerAction;
+            var prevArgs = _currentArgs;
             _currentInnerAction = action;
             _currentArgs = args;
 
@@ -45,8 +45,8 @@ namespace SolmeTix.Actions.CustomActions
             }
             finally
             {
-                _currentInnerAction = onceInnerAction;
-                _currentArgs = onceArgs;
+                _currentInnerAction = prevInnerAction;
+                _currentArgs = prevArgs;
             }
             
         }

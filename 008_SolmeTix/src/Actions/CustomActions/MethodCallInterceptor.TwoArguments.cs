@@ -60,7 +60,7 @@ namespace SolmeTix.Actions.CustomActions
         {
             // The previous values are saved and then restored in finally, so nested or reentrant
             // interceptions on the same thread each see their own chain after an exception too.
-            var old = _currentInnerAction;
+            var oldInnerAction = _currentInnerAction;
             var oldArgs = _currentArgs;
             _currentInnerAction = action;
             _currentArgs = args;
@@ -70,7 +70,7 @@ namespace SolmeTix.Actions.CustomActions
             }
             finally
             {
-                _currentInnerAction = old;
+                _currentInnerAction = oldInnerAction;
                 _currentArgs = oldArgs;
             }
         }

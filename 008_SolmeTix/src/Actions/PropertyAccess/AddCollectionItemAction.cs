@@ -34,9 +34,9 @@ namespace SolmeTix.Actions.Collections
       {
          // Only aggregated collections are supported. Any other enumerable throws
          // NotSupportedException.
-         var con = collection as IAggregatedCollection<ITEM>;
-         if(con != null)
-            return this.ActionCore(con, index, item);
+         var aggregatedCollection = collection as IAggregatedCollection<ITEM>;
+         if(aggregatedCollection != null)
+            return this.ActionCore(aggregatedCollection, index, item);
          throw new NotSupportedException();
       }
    }

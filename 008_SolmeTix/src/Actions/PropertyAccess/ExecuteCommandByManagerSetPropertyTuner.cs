@@ -38,15 +38,15 @@ namespace SolmeTix.Actions.PropertyAccess
         class Command : ICommand
         {
             readonly SetPropertyActionArgs<TYPE, PROPERTY> _args;
-            readonly PROPERTY _property;
+            readonly PROPERTY _oldValue;
             readonly Func<SetPropertyActionArgs<TYPE, PROPERTY>, bool> _inner;
             public bool CanUndo;
 
-            public Command(SetPropertyActionArgs<TYPE, PROPERTY> args, PROPERTY property, 
+            public Command(SetPropertyActionArgs<TYPE, PROPERTY> args, PROPERTY oldValue, 
                 Func<SetPropertyActionArgs<TYPE, PROPERTY>, bool> inner)
             {
                 this._args = args;
-                this._property = property;
+                this._oldValue = oldValue;
                 this._inner = inner;
             }
 
@@ -64,7 +64,7 @@ namespace SolmeTix.Actions.PropertyAccess
                 {
                     // Undo reruns the same inner pipeline with the old value, bypassing this
                     // interceptor so no new command is recorded.
-                    _inner(new SetPropertyActionArgs<TYPE, PROPERTY>(_args.Owner, _property));
+                    _inner(new SetPropertyActionArgs<TYPE, PROPERTY>(_args.Owner, _oldValue));
                     // Prevents a second Undo from reapplying the old value.
                     CanUndo = false;
                 }

@@ -168,12 +168,12 @@ namespace SolmeTix.Actions.PropertyAccess
                     }
                     // ActionWrapper is nested in a generic class, so its open form takes the outer
                     // TYPE and PROPERTY first and then its own T, three arguments in that order.
-                    var elementType = typeof(ActionWrapper<>).MakeGenericType(
+                    var wrapperType = typeof(ActionWrapper<>).MakeGenericType(
                                 new Type[] { typeof(TYPE), typeof(PROPERTY), valuePropertyDeclaringType });
 
                     // The wrapper is built by reflection because T is known only at runtime; the
                     // action manager comes from Type<IActionManager>.GetInstance().
-                    return (IActionWrapper)Activator.CreateInstance(elementType,
+                    return (IActionWrapper)Activator.CreateInstance(wrapperType,
                         Type<IActionManager>.GetInstance(),
                         _propertyName);
                 });
