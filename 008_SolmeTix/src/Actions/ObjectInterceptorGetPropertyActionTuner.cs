@@ -20,7 +20,7 @@ namespace SolmeTix.Actions
 
             var propertyName = action.PropertyName;
 
-            // Priority -1000 sets this interceptor's place among the others on the action. If no
+            // InterceptObjectActionPriority sets this interceptor's place among the others on the action. If no
             // object interceptor is found, the call goes straight to the inner getter.
             action.AddInterceptor(new ActionInterceptor<TYPE, PROPERTY>((instance, inner) =>
             {
@@ -34,7 +34,7 @@ namespace SolmeTix.Actions
                 // whether, and when, to read the real value.
                 Func<PROPERTY> p = () => inner(instance);
                 return (PROPERTY)interceptor.Invoke(instance, p);
-            }), -1000);
+            }), Constants.InterceptorsPriority.InterceptObjectActionPriority);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace SolmeTix.Actions
 			// is returned.
 			if (method.ReturnType == typeof(void)) // action allows to log, validate, cancel
 			{				
-				// Priority -1000 is given to this interceptor among the action's interceptors.
+				// InterceptObjectActionPriority is given to this interceptor among the action's interceptors.
 				// Per-instance interceptors are looked up on every call, so adding one later takes
 				// effect without re-tuning.
 				action.AddInterceptor((instance, inner) =>
@@ -51,7 +51,7 @@ namespace SolmeTix.Actions
 							return result;
 						}
 					}, 
-					-1000);
+					Constants.InterceptorsPriority.InterceptObjectActionPriority);
 			}
 			else //get calculate
 				action.AddInterceptor((instance, inner) =>{
@@ -66,7 +66,7 @@ namespace SolmeTix.Actions
 							return (RESULT)interceptor.Invoke(instance, callDelegate);
 						}
 					},
-					-1000);
+					Constants.InterceptorsPriority.InterceptObjectActionPriority);
 		}
 	}
 }

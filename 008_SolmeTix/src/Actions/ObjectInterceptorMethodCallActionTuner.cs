@@ -53,7 +53,7 @@ namespace SolmeTix.Actions
                             interceptor.Invoke(args.Item2, function);
 
                             return result;
-                        }, -1000
+                        }, Constants.InterceptorsPriority.InterceptObjectActionPriority
                 );
             else
                 action.AddInterceptor((args, inner) =>
@@ -66,7 +66,7 @@ namespace SolmeTix.Actions
                         Func<ARG, RESULT> function = x => inner(new Pair<TYPE, ARG>(args.Item1, x));
 
                         return (RESULT)interceptor.Invoke(args.Item2, function);
-                    }, -1000
+                    }, Constants.InterceptorsPriority.InterceptObjectActionPriority
                 );
         }
     }

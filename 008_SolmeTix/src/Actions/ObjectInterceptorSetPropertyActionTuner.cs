@@ -18,7 +18,7 @@ namespace SolmeTix.Actions
             if ((resolver == null) || !resolver.IsSupportObjectActions(typeof(TYPE))) return;
 
             String propertyName = action.PropertyName;
-            // Priority -1000 places this hook among the property-set interceptors.
+            // InterceptObjectActionPriority places this hook among the property-set interceptors.
             action.AddInterceptor((args, inner) =>
             {
                 var interceptor = ObjectActionsInterceptors.GetInterceptor(args.Owner, ObjectActionType.SetProperty, propertyName);
@@ -28,7 +28,7 @@ namespace SolmeTix.Actions
                 // the same.
                 Func<PROPERTY, Boolean> invokeInner = value => inner(new SetPropertyActionArgs<TYPE, PROPERTY>(args.Owner, value));
                 return (bool)interceptor.Invoke(args.Value, invokeInner);
-            }, -1000);
+            }, Constants.InterceptorsPriority.InterceptObjectActionPriority);
         }
     }
 }

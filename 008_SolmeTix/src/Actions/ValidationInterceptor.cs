@@ -20,7 +20,7 @@ namespace SolmeTix.Actions
                 // is expected to stop the call before innerAction is reached.
                 validator.Validate<ARGS>(args, ExceptionAction.Default);
                 return innerAction(args);
-            }), 900);
+            }), Constants.InterceptorsPriority.ValidationPriority);
         }
     }
 }

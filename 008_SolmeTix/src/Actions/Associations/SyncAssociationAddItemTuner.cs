@@ -31,8 +31,8 @@ namespace SolmeTix.Actions.Associations
                 return;
 
             var interceptor = CreateInterceptor(property, actionManager);
-            // The interceptor is registered with priority 1000.
-            action.AddInterceptor(interceptor, 1000);
+            // The interceptor is registered with SyncAssociationPriority.
+            action.AddInterceptor(interceptor, Constants.InterceptorsPriority.SyncAssociationPriority);
         }
 
         private ActionInterceptor<SolmeTix.Actions.Collections.ChangeCollectionActionArgs<ENTITY, ITEM>, bool>

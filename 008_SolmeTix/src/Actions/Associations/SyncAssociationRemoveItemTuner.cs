@@ -28,7 +28,7 @@ namespace SolmeTix.Actions.Associations
             var property = removeAction.Property;
             if (!CanDecorate(property)) return;
             var interceptor = CreateInterceptor(property, actionManager);
-            action.AddInterceptor(interceptor, priority: 1000);
+            action.AddInterceptor(interceptor, priority: Constants.InterceptorsPriority.SyncAssociationPriority);
         }
 
         ActionInterceptor<ChangeCollectionActionArgs<ENTITY, ITEM>, bool> CreateInterceptor(PropertyInfo property, IActionManager actionManager)

@@ -23,9 +23,9 @@ namespace SolmeTix.Actions.Collections {
                 return;
             }
             var interceptor = this.CreateInterceptor(action.PropertyName, actionManager);
-            // Priority 600 ties this interceptor's place among the other setter interceptors;
-            // SkipModificationTuner uses 800.
-            action.AddInterceptor(interceptor, priority: 600);
+            // AdaptCollectionPriority ties this interceptor's place among the other setter interceptors;
+            // SkipModificationTuner uses SkipModificationsPriority.
+            action.AddInterceptor(interceptor, priority: Constants.InterceptorsPriority.AdaptCollectionPriority);
         }
 
         private ActionInterceptor<SetPropertyActionArgs<TYPE, PROPERTY>, bool> CreateInterceptor(

@@ -6,7 +6,7 @@ namespace SolmeTix.Actions.Collections
 	public class AddItemNotificationTuner<ENTITY, ITEM> : AddItemActionTuner<ENTITY, ITEM>
 	{
 		/// <summary>
-		/// Priority -500 places this hook relative to other interceptors. The event fires only
+		/// NotificationPriority places this hook relative to other interceptors. The event fires only
 		/// after the inner add succeeded and the collection can raise it.
 		/// </summary>
 		protected override void Tune(IAddCollectionItemAction<ENTITY, ITEM> action, IActionManager actionManager)
@@ -20,7 +20,7 @@ namespace SolmeTix.Actions.Collections
 
 				collection.FireCollectionChanged(NotifyCollectionChangedAction.Add, args.Item, args.Index);
 				return true;
-			}, -500);
+			}, Constants.InterceptorsPriority.NotificationPriority);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace SolmeTix.Actions.Collections
                 return;
             
             var actionInterceptor = CreateInterceptor(action.PropertyName, actionManager);
-            action.AddInterceptor(actionInterceptor, 400);
+            action.AddInterceptor(actionInterceptor, Constants.InterceptorsPriority.AutoCreateCollectionPriority);
         }
 
         private ActionInterceptor<TYPE, PROPERTY> CreateInterceptor(string propertyName, IActionManager actionManager)

@@ -24,9 +24,9 @@ namespace SolmeTix.Actions.Collections
          if (!CanTune(action.PropertyName)) return;
 
          var interceptor = CreateInterceptor(action.PropertyName, actionManager);
-         // The interceptor is registered with priority 400 among the other interceptors on this
+         // The interceptor is registered with AutoCreateCollectionPriority among the other interceptors on this
          // get action.
-         action.AddInterceptor(interceptor, 400);
+         action.AddInterceptor(interceptor, Constants.InterceptorsPriority.AutoCreateCollectionPriority);
       }
 
       private ActionInterceptor<TYPE, PROPERTY> CreateInterceptor(string propertyName, IActionManager actionManager)

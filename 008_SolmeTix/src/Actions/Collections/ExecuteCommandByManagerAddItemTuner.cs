@@ -55,9 +55,9 @@ namespace SolmeTix.Actions.Collections
         {
             var interceptor = CreateInterceptor(action.PropertyName, actionManager);
 
-            // Priority 700 fixes where this interceptor sits relative to others on the same
+            // CommandExecutionPriority fixes where this interceptor sits relative to others on the same
             // action.
-            action.AddInterceptor(interceptor, 700);
+            action.AddInterceptor(interceptor, Constants.InterceptorsPriority.CommandExecutionPriority);
         }
         
         private ActionInterceptor<ChangeCollectionActionArgs<TYPE, ITEM>, bool> CreateInterceptor(string propertyName, IActionManager actionManager)

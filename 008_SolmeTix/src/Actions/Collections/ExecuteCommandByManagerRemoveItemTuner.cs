@@ -12,9 +12,9 @@ namespace SolmeTix.Actions.Collections
         {
             var interceptor = CreateInterceptor(action.PropertyName, actionManager);
 
-            // The interceptor is added with priority 700, which sets where it runs among the
+            // The interceptor is added with CommandExecutionPriority, which sets where it runs among the
             // action's other interceptors.
-            action.AddInterceptor(interceptor, 700);
+            action.AddInterceptor(interceptor, Constants.InterceptorsPriority.CommandExecutionPriority);
         }
 
         private ActionInterceptor<ChangeCollectionActionArgs<TYPE, ITEM>, bool> CreateInterceptor(string propertyName, IActionManager actionManager)

@@ -26,7 +26,7 @@ namespace SolmeTix.Actions.Collections {
 						return true;
 					}
 				),
-				-500
+				Constants.InterceptorsPriority.NotificationPriority
 			);
 		}
 	}

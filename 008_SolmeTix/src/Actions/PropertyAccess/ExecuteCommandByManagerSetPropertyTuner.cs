@@ -13,7 +13,7 @@ namespace SolmeTix.Actions.PropertyAccess
         protected override void Tune(ISetPropertyAction<TYPE, PROPERTY> action, IActionManager actionManager)
         {
             var interceptor = CreateInterceptor(action.PropertyName, actionManager);
-            // Priority 700 places it below validation and skip-modification interceptors and above
+            // CommandExecutionPriority places it below validation and skip-modification interceptors and above
             // collection adaptation.
             action.AddInterceptor(interceptor, Constants.InterceptorsPriority.CommandExecutionPriority);
         }

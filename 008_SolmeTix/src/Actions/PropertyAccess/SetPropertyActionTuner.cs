@@ -31,10 +31,10 @@ namespace SolmeTix.Actions.PropertyAccess
                 var setPropertyResult = innerAction(args);
                 owner.OnPropertyChanged(propertyName);
 
-                // -500 is the interceptor's ordering value among other interceptors on this
+                // NotificationPriority is the interceptor's ordering value among other interceptors on this
                 // action.
                 return setPropertyResult;
-            }), -500);
+            }), Constants.InterceptorsPriority.NotificationPriority);
         }
 
         #endregion

@@ -7,7 +7,7 @@ namespace SolmeTix.Actions.PropertyAccess {
     public class SkipModificationTuner<TYPE, PROPERTY> : SetPropertyActionTuner<TYPE, PROPERTY> {
         protected override void Tune(ISetPropertyAction<TYPE, PROPERTY> action, IActionManager actionManager) {
             var interceptor = this.CreateInterceptor(action.PropertyName, actionManager);
-            action.AddInterceptor(interceptor, priority: 800);
+            action.AddInterceptor(interceptor, priority: Constants.InterceptorsPriority.SkipModificationsPriority);
         }
 
         private ActionInterceptor<SetPropertyActionArgs<TYPE, PROPERTY>, bool> CreateInterceptor(
