@@ -232,8 +232,7 @@ namespace System
         {
             // Strings hash as their UTF-8 bytes, so "A" matches new byte[]{0x41}; a null string
             // throws.
-            var temp = Encoding.UTF8.GetBytes( s );
-            return GetCRC64( temp, seed );
+            return GetCRC64( Encoding.UTF8.GetBytes( s ), seed );
         }
 
         /// <summary>
@@ -254,8 +253,7 @@ namespace System
         {
             // Same UTF-8 encoding as the string overload, so a char array and the equal string
             // give the same hash.
-            var temp = Encoding.UTF8.GetBytes( chars );
-            return GetCRC64( temp, seed );
+            return GetCRC64( Encoding.UTF8.GetBytes( chars ), seed );
 
         }
     }

@@ -180,10 +180,9 @@ namespace System
       Guard.Null( () => contractName );
       // Returns the Export objects without reading Value, so no part is created until a caller
       // reads it.
-      var exports = container.GetExports( new ContractBasedImportDefinition( contractName,
+      return container.GetExports( new ContractBasedImportDefinition( contractName,
         AttributedModelServices.GetTypeIdentity( type ), _emptyMetadata,
         ImportCardinality.ZeroOrMore, false, true, creationPolicy ) );
-      return exports;
     }
 
     /// <summary>

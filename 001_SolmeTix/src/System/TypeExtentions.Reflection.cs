@@ -75,7 +75,7 @@ namespace System
         /// <param name="member">The member.</param>
         public static PropertyInfo GetInterfacePropertyImpl(this Type type, PropertyInfo member)
         {
-            return (PropertyInfo)(MemberInfo)GetInterfaceMemberImpl(type, member);
+            return (PropertyInfo)GetInterfaceMemberImpl(type, member);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace System
             }
 
             Guard.Null(() => property);
-            return (PropertyInfo)(MemberInfo)GetInterfaceMemberImpl(type, property);
+            return (PropertyInfo)GetInterfaceMemberImpl(type, property);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace System
         /// <param name="member">The member.</param>
         public static MethodInfo GetInterfaceMethodImpl(this Type type, MethodInfo member)
         {
-            return (MethodInfo)(MemberInfo)GetInterfaceMemberImpl(type, member);
+            return (MethodInfo)GetInterfaceMemberImpl(type, member);
         }
 
         private static MemberInfo GetInterfaceMemberImpl(this Type type, MemberInfo member)

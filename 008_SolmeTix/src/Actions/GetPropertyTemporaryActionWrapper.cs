@@ -33,7 +33,7 @@ namespace SolmeTix.Actions
 
         public void AddInterceptor(ActionInterceptor<I, P> interceptor, int priority)
         {
-            _action.AddInterceptor((T args, Func<T, P> inner) => interceptor((I)args, x => inner((T)x)), priority);
+            _action.AddInterceptor((T args, Func<T, P> inner) => interceptor(args, x => inner((T)x)), priority);
         }
     }
 }

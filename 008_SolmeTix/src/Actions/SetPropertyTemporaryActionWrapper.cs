@@ -35,7 +35,7 @@ namespace SolmeTix.Actions
 			// When an interceptor passes on its original value the original arguments go through
 			// unchanged; a changed value is forwarded with the original owner.
 			_action.AddInterceptor(
-				(args, inner) => interceptor(new SetPropertyActionArgs<I, P>((I)args.Owner, args.Value), (x) => Object.Equals(args.Value, x.Value) ? inner(args) : inner(new SetPropertyActionArgs<T, P>(args.Owner, x.Value))),
+				(args, inner) => interceptor(new SetPropertyActionArgs<I, P>(args.Owner, args.Value), (x) => Object.Equals(args.Value, x.Value) ? inner(args) : inner(new SetPropertyActionArgs<T, P>(args.Owner, x.Value))),
 				priority);
 		}
 

@@ -58,14 +58,13 @@ namespace SolmeTix.Actions.Associations
 		IAssociationEndSyncronizer GetSyncronizer(object entity)
 		{
 			var entityType = GetEntityType(entity);
-			var syncronizer = syncronizers.FindOrAdd(entityType, () =>
+			return syncronizers.FindOrAdd(entityType, () =>
 			{
 				var property = entityType.GetPropertyEx(_property.Name);
 				// The item type is taken from the IEnumerable<> that the property type implements.
 				var syncronizerType = typeof(InnerSyncronizer<,,>).MakeGenericType(property.DeclaringType, property.PropertyType, property.PropertyType.GetGenericArgument(typeof(IEnumerable<>)));
 				return (IAssociationEndSyncronizer)Activator.CreateInstance(syncronizerType, _property.Name, _actionManager);
 			});
-			return syncronizer;
 		}
 
 		/// <summary>

@@ -54,7 +54,7 @@ namespace SolmeTix.Actions.Associations
 		private IAssociationEndSyncronizer GetSyncronizer(object entity)
 		{
 			Type entityType = GetEntityType(entity);
-			var innerSync = innerSyncs.FindOrAdd(entityType,
+			return innerSyncs.FindOrAdd(entityType,
 				() =>
 				{
 					// The property is looked up again on the concrete type, so the generic
@@ -64,7 +64,6 @@ namespace SolmeTix.Actions.Associations
 					Type genericType = typeof(InnerSyncronizer<,>).MakeGenericType(property.DeclaringType, property.PropertyType);
 					return (IAssociationEndSyncronizer)Activator.CreateInstance(genericType, _property.Name, _actionManager);
 				});
-			return innerSync;
 		}
 
 		private class InnerSyncronizer<ENTITY, PROPERTY> : IAssociationEndSyncronizer

@@ -114,8 +114,7 @@ namespace SolmeTix.Actions.Collections
 
                 // A null value, or one that is not an ICollection<ITEM>, reaches the factory as a
                 // null core collection.
-                var wrap = _createCollection((TYPE)instance, result as ICollection<ITEM>);
-                result = (PROPERTY)wrap;
+                result = (PROPERTY)_createCollection(instance, result as ICollection<ITEM>);
 
                 // Storing the wrapper makes later reads take the already-wrapped path above.
                 setPropertyAction.SetValueCore(instance, result);

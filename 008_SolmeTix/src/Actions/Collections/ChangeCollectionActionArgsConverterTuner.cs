@@ -18,8 +18,8 @@ namespace SolmeTix.Actions.Collections
             if (typeof(TYPE) != typeof(ITEM))
                 validatorConvert.AddConverter(new ArgumentConverter<ChangeCollectionActionArgs<TYPE, ITEM>, TYPE>(args => args.Owner));
             validatorConvert.AddConverter(new ArgumentConverter<ChangeCollectionActionArgs<TYPE, ITEM>, Pair<TYPE, ITEM>>(args => new Pair<TYPE, ITEM>(args.Owner, args.Item)));
-            validatorConvert.AddConverter(new ArgumentConverter<ChangeCollectionActionArgs<TYPE, ITEM>, Pair<ICollection<ITEM>, ITEM>>(args => new Pair<ICollection<ITEM>, ITEM>((ICollection<ITEM>)args.Collection, args.Item)));
-            validatorConvert.AddConverter(new ArgumentConverter<ChangeCollectionActionArgs<TYPE, ITEM>, Triple<TYPE, ICollection<ITEM>, ITEM>>(args => new Triple<TYPE, ICollection<ITEM>, ITEM>(args.Owner, (ICollection<ITEM>)args.Collection, args.Item)));
+            validatorConvert.AddConverter(new ArgumentConverter<ChangeCollectionActionArgs<TYPE, ITEM>, Pair<ICollection<ITEM>, ITEM>>(args => new Pair<ICollection<ITEM>, ITEM>(args.Collection, args.Item)));
+            validatorConvert.AddConverter(new ArgumentConverter<ChangeCollectionActionArgs<TYPE, ITEM>, Triple<TYPE, ICollection<ITEM>, ITEM>>(args => new Triple<TYPE, ICollection<ITEM>, ITEM>(args.Owner, args.Collection, args.Item)));
 
             // These converters further reduce pair-shaped arguments to their second element or to
             // a pair.

@@ -42,7 +42,7 @@ namespace SolmeTix.Actions.Collections
             {
                 if (CanUndo)
                 {
-                    _remover.RemoveItem((IEnumerable<ITEM>)_args.Collection, _args.Index, _args.Item);
+                    _remover.RemoveItem(_args.Collection, _args.Index, _args.Item);
                     // Cleared after one removal so a repeated Undo does not remove the item twice.
                     CanUndo = false;
                 }

@@ -34,12 +34,12 @@ namespace SolmeTix.Actions.CustomActions {
 				var tuple = (ITuple)args;
 				// Reads the tuple items as an object array: item 0 becomes the instance cast to T,
 				// item 1 becomes the argument. A wrong runtime type throws InvalidCastException.
-				return Action.ExecuteCore (new Pair<T, ARG> ((T)((object[])tuple.Items)[0], (ARG)((object[])tuple.Items)[1]));
+				return Action.ExecuteCore (new Pair<T, ARG> ((T)tuple.Items[0], (ARG)tuple.Items[1]));
 			}
 
 			public override RESULT Execute (object args) {
 				var tuple = (ITuple)args;
-				return Action.Execute (new Pair<T, ARG> ((T)((object[])tuple.Items)[0], (ARG)((object[])tuple.Items)[1]));
+				return Action.Execute (new Pair<T, ARG> ((T)tuple.Items[0], (ARG)tuple.Items[1]));
 			}
 
 			public override IValidationResult Validate (object args, ExceptionAction exceptionAction) {
@@ -49,7 +49,7 @@ namespace SolmeTix.Actions.CustomActions {
 				if (tuple == null) {
 					throw new NotSupportedException ();
 				}
-				return Action.Validator.Validate (new Pair<T, ARG> ((T)((object[])tuple.Items)[0], (ARG)((object[])tuple.Items)[1]), exceptionAction);
+				return Action.Validator.Validate (new Pair<T, ARG> ((T)tuple.Items[0], (ARG)tuple.Items[1]), exceptionAction);
 			}
 		}
 		#endregion

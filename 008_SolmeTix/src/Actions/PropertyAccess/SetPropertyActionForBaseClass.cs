@@ -51,7 +51,7 @@ namespace SolmeTix.Actions.PropertyAccess
             {
                 // Items is expected to be an object array of exactly owner then value; any other
                 // shape throws on the cast or the index.
-                var pairArgs = new Pair<T, PROPERTY>((T)((object[])args.Items)[0], (PROPERTY)((object[])args.Items)[1]);
+                var pairArgs = new Pair<T, PROPERTY>((T)args.Items[0], (PROPERTY)args.Items[1]);
                 return action.Validator.Validate(pairArgs, exceptionAction);
             }
 
@@ -82,7 +82,7 @@ namespace SolmeTix.Actions.PropertyAccess
 
                 if (pairArgs != null)
                 {
-                    return action.GetWrapper(((object[])pairArgs.Items)[0].GetType()).Validate(pairArgs, actionOnException);
+                    return action.GetWrapper(pairArgs.Items[0].GetType()).Validate(pairArgs, actionOnException);
                 }
 
                 throw new NotSupportedException();

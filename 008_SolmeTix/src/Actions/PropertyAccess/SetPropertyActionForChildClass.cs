@@ -49,7 +49,7 @@ namespace SolmeTix.Actions.PropertyAccess
 			{
 				// Expects the tuple items to be an object array of exactly two elements: the owner
 				// first, then the value.
-				Pair<T, PROPERTY> localArgs = new Pair<T, PROPERTY>((T)((object[])args.Items)[0], (PROPERTY)((object[])args.Items)[1]);
+				Pair<T, PROPERTY> localArgs = new Pair<T, PROPERTY>((T)args.Items[0], (PROPERTY)args.Items[1]);
 				return action.Validator.Validate(localArgs, exceptionAction);
 			}
 			public string PropertyName
