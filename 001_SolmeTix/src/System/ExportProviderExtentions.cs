@@ -180,10 +180,9 @@ namespace System
       Guard.Null( () => contractName );
       // Returns the Export objects without reading Value, so no part is created until a caller
       // reads it.
-      var exports = container.GetExports( new ContractBasedImportDefinition( contractName,
+      return container.GetExports( new ContractBasedImportDefinition( contractName,
         AttributedModelServices.GetTypeIdentity( type ), _emptyMetadata,
         ImportCardinality.ZeroOrMore, false, true, creationPolicy ) );
-      return exports;
     }
 
     /// <summary>
@@ -336,19 +335,19 @@ namespace System
     {
       // The Export itself is tested for IDisposable, not its value, so callers can dispose the
       // export through the returned Lazy.
-      var disposableValue = export as IDisposable;
-      return disposableValue != null ? 
+      var disposableExport = export as IDisposable;
+      return disposableExport != null ? 
         new DisposableLazy<T, M>( () => GetExportedValueFromLazy<T>( export ),
-          AttributedModelServices.GetMetadataView<M>( export.Metadata ), disposableValue ) : 
+          AttributedModelServices.GetMetadataView<M>( export.Metadata ), disposableExport ) : 
         new Lazy<T, M>( () => GetExportedValueFromLazy<T>( export ),
           AttributedModelServices.GetMetadataView<M>( export.Metadata ), false );
     }
 
     private static Lazy<T> CreateStronglyTypedExport<T>( Export export )
     {
-      var disposableValue = export as IDisposable;
-      return disposableValue != null ? new DisposableLazy<T>( () => GetExportedValueFromLazy<T>( export ),
-        disposableValue ) : new Lazy<T>( () => GetExportedValueFromLazy<T>( export ), false );
+      var disposableExport = export as IDisposable;
+      return disposableExport != null ? new DisposableLazy<T>( () => GetExportedValueFromLazy<T>( export ),
+        disposableExport ) : new Lazy<T>( () => GetExportedValueFromLazy<T>( export ), false );
     }
 
     private static T GetExportedValueFromLazy<T>( Export export )

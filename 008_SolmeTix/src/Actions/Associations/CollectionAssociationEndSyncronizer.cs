@@ -58,14 +58,13 @@ namespace SolmeTix.Actions.Associations
 		IAssociationEndSyncronizer GetSyncronizer(object entity)
 		{
 			var entityType = GetEntityType(entity);
-			var syncronizer = syncronizers.FindOrAdd(entityType, () =>
+			return syncronizers.FindOrAdd(entityType, () =>
 			{
 				var property = entityType.GetPropertyEx(_property.Name);
 				// The item type is taken from the IEnumerable<> that the property type implements.
 				var syncronizerType = typeof(InnerSyncronizer<,,>).MakeGenericType(property.DeclaringType, property.PropertyType, property.PropertyType.GetGenericArgument(typeof(IEnumerable<>)));
 				return (IAssociationEndSyncronizer)Activator.CreateInstance(syncronizerType, _property.Name, _actionManager);
 			});
-			return syncronizer;
 		}
 
 		/// <summary>
@@ -85,25 +84,25 @@ namespace SolmeTix.Actions.Associations
 			public void Add(object entity, object value)
 			{
 				TYPE concreteEntity = (TYPE)entity;
-				var property = getter.Execute(concreteEntity) as ICollection<ITEM>;
+				var collection = getter.Execute(concreteEntity) as ICollection<ITEM>;
 				// A null collection, or one that is not an ICollection of the item type, is left
 				// unchanged.
-				if (property == null)
+				if (collection == null)
 				{
 					return;
 				}
-				property.Add((ITEM)value);
+				collection.Add((ITEM)value);
 			}
 
 			public void Remove(object entity, object value)
 			{
 				TYPE concreteEntity = (TYPE)entity;
-				var property = getter.Execute(concreteEntity) as ICollection<ITEM>;
-				if (property == null)
+				var collection = getter.Execute(concreteEntity) as ICollection<ITEM>;
+				if (collection == null)
 				{
 					return;
 				}
-				property.Remove((ITEM)value);
+				collection.Remove((ITEM)value);
 			}
 		}
 	}

@@ -47,7 +47,7 @@ namespace SolmeTix.Actions.Collections
                 return;
             
             var actionInterceptor = CreateInterceptor(action.PropertyName, actionManager);
-            action.AddInterceptor(actionInterceptor, 400);
+            action.AddInterceptor(actionInterceptor, Constants.InterceptorsPriority.AutoCreateCollectionPriority);
         }
 
         private ActionInterceptor<TYPE, PROPERTY> CreateInterceptor(string propertyName, IActionManager actionManager)
@@ -55,10 +55,10 @@ namespace SolmeTix.Actions.Collections
             var collectionItemType = typeof (PROPERTY).GetGenericArgument(typeof (IEnumerable<>));
             // The nested provider is generic inside a generic class, so it needs the outer TYPE
             // and PROPERTY plus the item type.
-            var decoratorType = typeof (AutoCreateCollectionInterceptorProvider<>).MakeGenericType(typeof (TYPE), typeof (PROPERTY),
+            var providerType = typeof (AutoCreateCollectionInterceptorProvider<>).MakeGenericType(typeof (TYPE), typeof (PROPERTY),
                                                                                                   collectionItemType);
-            var decorator = Activator.CreateInstance(decoratorType, propertyName, actionManager) as IInterceptorProvider;
-            return decorator.Interceptor;
+            var provider = Activator.CreateInstance(providerType, propertyName, actionManager) as IInterceptorProvider;
+            return provider.Interceptor;
         }
         
         private class AutoCreateCollectionInterceptorProvider<ITEM> : IInterceptorProvider
@@ -114,8 +114,7 @@ namespace SolmeTix.Actions.Collections
 
                 // A null value, or one that is not an ICollection<ITEM>, reaches the factory as a
                 // null core collection.
-                var wrap = _createCollection((TYPE)instance, result as ICollection<ITEM>);
-                result = (PROPERTY)wrap;
+                result = (PROPERTY)_createCollection(instance, result as ICollection<ITEM>);
 
                 // Storing the wrapper makes later reads take the already-wrapped path above.
                 setPropertyAction.SetValueCore(instance, result);

@@ -51,7 +51,7 @@ namespace SolmeTix.Actions.PropertyAccess
             {
                 // Items is expected to be an object array of exactly owner then value; any other
                 // shape throws on the cast or the index.
-                var pairArgs = new Pair<T, PROPERTY>((T)((object[])args.Items)[0], (PROPERTY)((object[])args.Items)[1]);
+                var pairArgs = new Pair<T, PROPERTY>((T)args.Items[0], (PROPERTY)args.Items[1]);
                 return action.Validator.Validate(pairArgs, exceptionAction);
             }
 
@@ -82,7 +82,7 @@ namespace SolmeTix.Actions.PropertyAccess
 
                 if (pairArgs != null)
                 {
-                    return action.GetWrapper(((object[])pairArgs.Items)[0].GetType()).Validate(pairArgs, actionOnException);
+                    return action.GetWrapper(pairArgs.Items[0].GetType()).Validate(pairArgs, actionOnException);
                 }
 
                 throw new NotSupportedException();
@@ -168,12 +168,12 @@ namespace SolmeTix.Actions.PropertyAccess
                     }
                     // ActionWrapper is nested in a generic class, so its open form takes the outer
                     // TYPE and PROPERTY first and then its own T, three arguments in that order.
-                    var elementType = typeof(ActionWrapper<>).MakeGenericType(
+                    var wrapperType = typeof(ActionWrapper<>).MakeGenericType(
                                 new Type[] { typeof(TYPE), typeof(PROPERTY), valuePropertyDeclaringType });
 
                     // The wrapper is built by reflection because T is known only at runtime; the
                     // action manager comes from Type<IActionManager>.GetInstance().
-                    return (IActionWrapper)Activator.CreateInstance(elementType,
+                    return (IActionWrapper)Activator.CreateInstance(wrapperType,
                         Type<IActionManager>.GetInstance(),
                         _propertyName);
                 });
