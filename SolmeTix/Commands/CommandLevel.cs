@@ -22,8 +22,8 @@ namespace SolmeTix.Commands
         {
             _command.Do();
 
-            // The nested undo stack order is kept as given, so undo replays it after the outer
-            // command is undone.
+            // The nested undo stack is taken top first, so undo replays the nested work, newest
+            // first, before the outer command is undone.
             if (CanUndo)
                 return new CompositeCommand(_command).Add(UndoRedoStack.UndoStack);
 
@@ -79,8 +79,8 @@ namespace SolmeTix.Commands
 
             public void Undo()
             {
-                _doCommand.Undo();
                 _undoCommands?.ForEach(delegate (ICommand c) { c.Undo(); });
+                _doCommand.Undo();
             }
 
             public bool CanRedo

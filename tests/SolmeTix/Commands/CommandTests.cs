@@ -157,6 +157,10 @@ namespace Tests.SolmeTix.Commands
                 CommandManager.Execute(() => { list.Add("outer"); Add(list, "inner"); }, () => list.Remove("outer"));
                 CommandManager.Undo();
                 Assert.Empty(list);
+                // an outer undo that takes the last item off runs after the nested undo
+                CommandManager.Execute(() => { list.Add("outer"); Add(list, "inner"); }, () => list.RemoveAt(list.Count - 1));
+                CommandManager.Undo();
+                Assert.Empty(list);
 
                 CommandManager.BeginTransaction();
                 Add(list, "a");
