@@ -21,10 +21,10 @@ namespace SolmeTix.Entities
 
         public void Commit()
         {
-            // Set before submitting, so Dispose will not roll back even if the submit or commit
-            // throws.
-            _commited = true;
             _session.SubmitChanges();
+            // Set once the submit has succeeded, so Dispose rolls back a failed submit. The commit
+            // ends the underlying transaction itself, even when it throws.
+            _commited = true;
             ITransactionable transactionSession = _session as ITransactionable;
             
             if (transactionSession != null)

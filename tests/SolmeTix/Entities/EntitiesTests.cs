@@ -230,6 +230,29 @@ namespace Tests.SolmeTix.Entities
             session.SubmitChanges();
             Assert.Equal(1, session.Repository<Customer>().Items.Count());
             Assert.Throws<InvalidOperationException>(() => ((ITransactionable)session).CommitTransaction());
+
+            // a submit that fails leaves the transaction to be rolled back
+            var failing = new FailingSession();
+            using (var t = failing.BeginTransaction())
+                Assert.Throws<InvalidOperationException>(() => t.Commit());
+            Assert.Equal(0, failing.Open);
+        }
+
+        /// <summary>
+        /// A session whose submit fails; it counts its open transactions.
+        /// </summary>
+        class FailingSession : ISession, ITransactionable
+        {
+            public int Open;
+            public void Attach(object entity) { }
+            public void Detach(object entity) { }
+            public void Refresh(object entity) { }
+            public IRepository<ENTITY> Repository<ENTITY>() { return null; }
+            public void SubmitChanges() { throw new InvalidOperationException("submit"); }
+            public void Dispose() { }
+            void ITransactionable.BeginTransaction() { Open++; }
+            void ITransactionable.CommitTransaction() { Open--; }
+            void ITransactionable.RollbackTransaction() { Open--; }
         }
 
         [Fact]
