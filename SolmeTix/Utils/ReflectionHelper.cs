@@ -165,13 +165,17 @@ namespace SolmeTix.Utils
         }
 
         /// <summary>
-        /// Only a direct call body qualifies; a call wrapped in Convert, as a value-returning call
-        /// boxed to object can be, is rejected.
+        /// Accepts a direct call or one wrapped in a single Convert, which the compiler adds when a
+        /// value-returning call is boxed to object.
         /// </summary>
         private static MethodInfo GetMethodInternal(LambdaExpression expression)
         {
             MethodCallExpression methodExpression = null;
             Guard.Null(() => expression);
+            if (expression.Body.NodeType == ExpressionType.Convert)
+            {
+                methodExpression = ((UnaryExpression)expression.Body).Operand as MethodCallExpression;
+            }
             if (expression.Body.NodeType == ExpressionType.Call)
             {
                 methodExpression = expression.Body as MethodCallExpression;

@@ -167,6 +167,7 @@ namespace Tests.SolmeTix.Core
         {
             Assert.IsAssignableFrom<CoreWidget>(Type<CoreWidget>.Create.New());
             Assert.Equal("Name", Type<CoreWidget>.GetProperty(x => x.Name).Name);
+            Assert.Equal("GetHashCode", Type<CoreWidget>.GetMethod(x => x.GetHashCode()).Name);
             Assert.NotEqual(CRC64Helper.GetCRC64("abc"), CRC64Helper.GetCRC64("abd"));
             var set = new OrderedSet<int> { 3, 1, 3, 2 };
             Assert.Equal(new[] { 3, 1, 2 }, set);
