@@ -21,31 +21,31 @@ namespace SolmeTix.Actions
 
 		public void Wrap(Action<ARG, Action<ARG>> interceptor, string name, int priority = 0)
 		{
-			var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
+			var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction1, _methodName) as ActionInterceptor;
 			if (actionInterceptor == null)
 			{
 				actionInterceptor = new ActionInterceptor();
 				// One composite per instance and method name; later wraps add to it.
-				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallAction, _methodName, actionInterceptor);
+				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallAction1, _methodName, actionInterceptor);
 			}
 			actionInterceptor.AddInterceptor(interceptor, name, priority);
 		}
 
 		public void RemoveInterceptor(string name)
 		{
-			var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
+			var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction1, _methodName) as ActionInterceptor;
 			if (actionInterceptor == null)
 				return;
 			actionInterceptor.RemoveInterceptor(name);
 			// Unregistered only when no named interceptor is left.
 			if (actionInterceptor.GetOrderedInterceptors().Any())
 				return;
-			ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallAction, _methodName);
+			ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallAction1, _methodName);
 		}
 
 		public IEnumerable<string> GetOrderedInterceptors()
 		{
-			var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction, _methodName) as ActionInterceptor;
+			var actionInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallAction1, _methodName) as ActionInterceptor;
 			if (actionInterceptor == null)
 				return Enumerable.Empty<string>();
 			return actionInterceptor.GetOrderedInterceptors();

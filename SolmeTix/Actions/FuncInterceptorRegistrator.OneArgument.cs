@@ -24,18 +24,18 @@ namespace SolmeTix.Actions
 		/// </summary>
 		public void Wrap(Func<ARG, Func<ARG, RESULT>, RESULT> interceptor, string name, int priority = 0)
 		{
-			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc1, _methodName) as FuncInterceptor;
 			if (funcInterceptor == null)
 			{
 				funcInterceptor = new FuncInterceptor();
-				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallFunc, _methodName, funcInterceptor);
+				ObjectActionsInterceptors.SetInterceptor(_instance, ObjectActionType.CallFunc1, _methodName, funcInterceptor);
 			}
 			funcInterceptor.AddInterceptor(interceptor, name, priority);
 		}
 
 		public void RemoveInterceptor(string name)
 		{
-			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc1, _methodName) as FuncInterceptor;
 			if (funcInterceptor == null)
 				return;
 			funcInterceptor.RemoveInterceptor(name);
@@ -43,12 +43,12 @@ namespace SolmeTix.Actions
 			// returns to running unwrapped.
 			if (funcInterceptor.GetOrderedInterceptors().Any())
 				return;
-			ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallFunc, _methodName);
+			ObjectActionsInterceptors.RemoveInterceptor(_instance, ObjectActionType.CallFunc1, _methodName);
 		}
 
 		public IEnumerable<string> GetOrderedInterceptors()
 		{
-			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc, _methodName) as FuncInterceptor;
+			var funcInterceptor = ObjectActionsInterceptors.GetInterceptor(_instance, ObjectActionType.CallFunc1, _methodName) as FuncInterceptor;
 			if (funcInterceptor == null)
 				return Enumerable.Empty<string>();
 			return funcInterceptor.GetOrderedInterceptors();

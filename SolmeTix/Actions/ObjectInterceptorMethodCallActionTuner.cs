@@ -34,14 +34,14 @@ namespace SolmeTix.Actions
                 })
                 .First();
             
-            // Void methods are routed as CallAction and value-returning methods as CallFunc, so
+            // Void methods are routed as CallAction1 and value-returning methods as CallFunc1, so
             // interceptors are looked up per kind.
             if (method.ReturnType == typeof (void))
                 action.AddInterceptor(
                     (args, inner) =>
                         {
                             IObjectInterceptor interceptor = ObjectActionsInterceptors.GetInterceptor(
-                                args.Item1, ObjectActionType.CallAction, methodName);
+                                args.Item1, ObjectActionType.CallAction1, methodName);
                             if (interceptor == null)
                                 return inner(args);
 
@@ -59,7 +59,7 @@ namespace SolmeTix.Actions
                 action.AddInterceptor((args, inner) =>
                     {
                         IObjectInterceptor interceptor = ObjectActionsInterceptors.GetInterceptor(
-                            args.Item1, ObjectActionType.CallFunc, methodName);
+                            args.Item1, ObjectActionType.CallFunc1, methodName);
                         if (interceptor == null)
                             return inner(args);
 

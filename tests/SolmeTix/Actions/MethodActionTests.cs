@@ -43,7 +43,17 @@ namespace Tests.SolmeTix.Actions
         public static readonly ActionMethod<Shape, string, int> Log2 = new ActionMethod<Shape, string, int>(Of<Action<Shape, string, int>>("Note2"), null);
         public static readonly ActionMethod<Shape, string, int, int> Log3 = new ActionMethod<Shape, string, int, int>(Of<Action<Shape, string, int, int>>("Note3"), null);
 
+        static D Of<D>(string name, params Type[] types) where D : class { return (D)(object)Delegate.CreateDelegate(typeof(D), typeof(Shape).GetMethod(name, types)); }
+        public static readonly FuncMethod<Shape, int> Grow0 = new FuncMethod<Shape, int>(Of<Func<Shape, int>>("Grow", Type.EmptyTypes), null);
+        public static readonly FuncMethod<Shape, int, int> Grow1 = new FuncMethod<Shape, int, int>(Of<Func<Shape, int, int>>("Grow", typeof(int)), null);
+        public static readonly ActionMethod<Shape> Mark0 = new ActionMethod<Shape>(Of<Action<Shape>>("Mark", Type.EmptyTypes), null);
+        public static readonly ActionMethod<Shape, string> Mark1 = new ActionMethod<Shape, string>(Of<Action<Shape, string>>("Mark", typeof(string)), null);
+
         public override string ToString() { return "shape"; }
+        public int Grow() { return size; }
+        public int Grow(int k) { return size + k; }
+        public void Mark() { Calls.Add("mark"); }
+        public void Mark(string s) { Calls.Add("mark " + s); }
         public int Scale(int k) { return size * k; }
         public int Sum(int a, int b) { return a + b; }
         public int Add3(int a, int b, int c) { return a + b + c; }
@@ -154,6 +164,16 @@ namespace Tests.SolmeTix.Actions
             size.RemoveGetInterceptor("p1");
             size.RemoveGetInterceptor("unknown");
             Assert.Equal(30, s.Size);
+
+            // overloads without and with an argument keep their own interceptors
+            ObjectActions.For(s).MethodCall(x => x.Grow()).Wrap(inner => inner() + 100, "g0");
+            ObjectActions.For(s).MethodCall((Shape x, int k) => x.Grow(k)).Wrap((k, inner) => inner(k) * 10, "g1");
+            ObjectActions.For(s).MethodCall(x => x.Mark()).Wrap(inner => { }, "m0");
+            Assert.Equal(130, Shape.Grow0.Invoke(s));
+            Assert.Equal(320, Shape.Grow1.Invoke(s, 2));
+            Shape.Mark0.Invoke(s);
+            Shape.Mark1.Invoke(s, "a");
+            Assert.Equal(new[] { "mark a" }, s.Calls);
         }
 
         [Fact]
