@@ -47,6 +47,9 @@ namespace Tests.SolmeTix.Proxies
     public interface ILabelled { string Label { get; set; } }
     public abstract class Labelled : ILabelled { string ILabelled.Label { get; set; } }
 
+    public interface IGreeter { string Greet(); }
+    public abstract class Greeter : IGreeter { string IGreeter.Greet() { return "hi"; } }
+
     public interface ISink { string Value { set; } }
     public abstract class Sink : ISink { public string Got; public virtual string Value { set { Got = value; } } }
 
@@ -99,6 +102,9 @@ namespace Tests.SolmeTix.Proxies
             var sink = Type<Sink>.Create.New();
             ((ISink)sink).Value = "v";
             Assert.Equal("v", sink.Got);
+            // the proxy cannot call a private base method, so it has no implementation
+            IGreeter greeter = Type<Greeter>.Create.New();
+            Assert.Throws<NotImplementedException>(() => greeter.Greet());
         }
 
         [Fact]

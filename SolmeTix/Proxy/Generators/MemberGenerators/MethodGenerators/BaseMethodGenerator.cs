@@ -23,7 +23,8 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
 
 		/// <summary>
 		/// Returns null when no base method with the same name, parameter types and return type
-		/// exists. For interface methods the explicit implementation name is tried first.
+		/// exists. For interface methods the explicit implementation name is tried first. A private
+		/// method, which the proxy cannot call, is not taken, as private property accessors are not.
 		/// </summary>
 		protected MethodInfo GetBaseTypeMethodImplementation(MethodInfo method, IMethodGenerationInfo info)
 		{
@@ -37,7 +38,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
 					method.GetParameters().Select(x => x.ParameterType).ToArray(),
 					null);
 
-				if (implementation != null) return implementation;
+				if (implementation != null && !implementation.IsPrivate) return implementation;
 			}
 			var baseTypeMethod = baseType.GetMethod(
 				method.Name,
@@ -46,7 +47,7 @@ namespace SolmeTix.Proxy.Generators.MemberGenerators.MethodGenerators
 				method.GetParameters().Select(x => x.ParameterType).ToArray(),
 				null);
 
-			if (baseTypeMethod == null) return null;
+			if (baseTypeMethod == null || baseTypeMethod.IsPrivate) return null;
 
 			// A same-signature method that differs only in return type is not treated as an
 			// implementation.
