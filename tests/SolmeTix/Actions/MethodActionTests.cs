@@ -34,6 +34,7 @@ namespace Tests.SolmeTix.Actions
         public readonly List<string> Calls = new List<string>();
 
         static D Of<D>(string name) where D : class { return (D)(object)Delegate.CreateDelegate(typeof(D), typeof(Shape).GetMethod(name)); }
+        static D Of<D>(string name, params Type[] types) where D : class { return (D)(object)Delegate.CreateDelegate(typeof(D), typeof(Shape).GetMethod(name, types)); }
         public static readonly FuncMethod<Shape, string> Name = new FuncMethod<Shape, string>(Of<Func<Shape, string>>("ToString"), "ToString");
         public static readonly FuncMethod<Shape, int, int> Scale1 = new FuncMethod<Shape, int, int>(Of<Func<Shape, int, int>>("Scale"), null);
         public static readonly FuncMethod<Shape, int, int, int> Sum2 = new FuncMethod<Shape, int, int, int>(Of<Func<Shape, int, int, int>>("Sum"), null);
@@ -43,7 +44,6 @@ namespace Tests.SolmeTix.Actions
         public static readonly ActionMethod<Shape, string, int> Log2 = new ActionMethod<Shape, string, int>(Of<Action<Shape, string, int>>("Note2"), null);
         public static readonly ActionMethod<Shape, string, int, int> Log3 = new ActionMethod<Shape, string, int, int>(Of<Action<Shape, string, int, int>>("Note3"), null);
 
-        static D Of<D>(string name, params Type[] types) where D : class { return (D)(object)Delegate.CreateDelegate(typeof(D), typeof(Shape).GetMethod(name, types)); }
         public static readonly FuncMethod<Shape, int> Grow0 = new FuncMethod<Shape, int>(Of<Func<Shape, int>>("Grow", Type.EmptyTypes), null);
         public static readonly FuncMethod<Shape, int, int> Grow1 = new FuncMethod<Shape, int, int>(Of<Func<Shape, int, int>>("Grow", typeof(int)), null);
         public static readonly ActionMethod<Shape> Mark0 = new ActionMethod<Shape>(Of<Action<Shape>>("Mark", Type.EmptyTypes), null);
